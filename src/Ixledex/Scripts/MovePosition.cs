@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Game
+{
+    public class MovePosition : MonoBehaviour
+    {
+        public IxledexActor.Direction Direction;
+    }
+}

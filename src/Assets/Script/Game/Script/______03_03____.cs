@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Kayac;
-using ProjectNymph;
 
 using CreativeSpore.SuperTilemapEditor;
 using DG.Tweening;

@@ -46,6 +46,7 @@ namespace UnityEngine
             Input.ResetAll();
             Random.InitState(0);
             Physics2D.ResetAll();
+            Resources.ResetAll();
             OpenedUrls.Clear();
             Exceptions.Clear();
             ResetHooks?.Invoke();

@@ -100,3 +100,111 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static string persistentDataPath => Engine.PersistentDataPath;
+        public static string streamingAssetsPath => Engine.StreamingAssetsPath;
+        public static string temporaryCachePath => Engine.TemporaryCachePath;
+        public static int targetFrameRate = -1;
+        public static void OpenURL(string url)
+        {
+            Engine.OpenedUrls.Add(url);
+            Debug.Log("OpenURL: " + url);
+        }
+    }
+
+    /// <summary>Assets under Engine.ResourcesPath: a ScriptableObject from &lt;path&gt;.json, other assets as blank placeholders.</summary>
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type type)
+        {
+            string key = type.FullName + ":" + path;
+            if (cache.TryGetValue(key, out var o)) return o;
+            string file = Path.Combine(Engine.ResourcesPath, path + ".json");
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                if (!File.Exists(file)) return null;
+                var so = ScriptableObject.CreateInstance(type);
+                Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), so);
+                so.name = LastSegment(path);
+                o = so;
+            }
+            else o = Placeholder(type, LastSegment(path));
+            if (o != null) cache[key] = o;
+            return o;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var list = new List<T>();
+            string dir = Path.Combine(Engine.ResourcesPath, path);
+            if (Directory.Exists(dir))
+            {
+                var files = Directory.GetFiles(dir);
+                Array.Sort(files, StringComparer.Ordinal);
+                var seen = new HashSet<string>();
+                foreach (var f in files)
+                {
+                    var n = Path.GetFileNameWithoutExtension(f);
+                    if (f.EndsWith(".meta") || !seen.Add(n)) continue;
+                    if (Load(path + "/" + n, typeof(T)) is T t) list.Add(t);
+                }
+            }
+            return list.ToArray();
+        }
+
+        static Object Placeholder(Type type, string name)
+        {
+            if (type == typeof(Object) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
+            var o = (Object)Activator.CreateInstance(type);
+            o.name = name;
+            return o;
+        }
+
+        static string LastSegment(string path) { int i = path.LastIndexOf('/'); return i < 0 ? path : path.Substring(i + 1); }
+
+        internal static void ResetAll() => cache.Clear();
+    }
+
+    /// <summary>Reads a local file at once (isDone is true from the start).</summary>
+    public sealed class WWW
+    {
+        public byte[] bytes { get; }
+        public string error { get; }
+        public bool isDone => true;
+        public string text => System.Text.Encoding.UTF8.GetString(bytes);
+        public WWW(string url)
+        {
+            string path = url.StartsWith("file://") ? url.Substring(7) : url;
+            if (File.Exists(path)) bytes = File.ReadAllBytes(path);
+            else { bytes = new byte[0]; error = "404 Not Found: " + url; }
+        }
+    }
+
+    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+
+    public static class Handheld
+    {
+        public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
+        public static void StartActivityIndicator() { }
+        public static void StopActivityIndicator() { }
+    }
+
+    public static class ScreenCapture
+    {
+        /// <summary>Writes an empty file at Application.persistentDataPath/filename.</summary>
+        public static void CaptureScreenshot(string filename) => File.WriteAllBytes(Path.Combine(Engine.PersistentDataPath, filename), new byte[0]);
+    }
+
+    public static class Gizmos
+    {
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
+    }
+}

@@ -480,15 +480,6 @@ namespace UnityEngine
         }
     }
 
-    public static class RectTransformUtility
-    {
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect.InverseTransformPoint(screenPoint);
-            return true;
-        }
-    }
-
     // Attributes: markers only.
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }

@@ -340,6 +340,9 @@ namespace UnityEngine
             foreach (var c in coroutines.ToArray()) c.Stop();
         }
 
+        /// <summary>Calls the method of that name after time seconds (scaled time), after Update.</summary>
+        public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, due = Time.time + time });
+
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -392,6 +395,7 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
+        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 

@@ -25,6 +25,8 @@ namespace UnityEngine
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
+        internal struct PendingInvoke { public MonoBehaviour target; public string method; public float due; }
+        internal static List<PendingInvoke> invokes = new List<PendingInvoke>();
         static List<Object> pendingDestroy = new List<Object>();
         static List<KeyValuePair<float, Object>> timedDestroy = new List<KeyValuePair<float, Object>>();
         internal static Dictionary<string, Action<Scene>> builders = new Dictionary<string, Action<Scene>>();
@@ -39,7 +41,7 @@ namespace UnityEngine
             foreach (var s in SceneManager.scenes.ToArray())
                 foreach (var go in s.roots.ToArray()) DestroyNow(go);
             foreach (var go in objects.ToArray()) DestroyNow(go);
-            objects.Clear(); behaviours.Clear(); coroutines.Clear();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear();
             pendingDestroy.Clear(); timedDestroy.Clear(); builders.Clear();
             SceneManager.ResetAll();
             Time.ResetAll();
@@ -69,6 +71,12 @@ namespace UnityEngine
             }
             CallStarts();
             foreach (var mb in behaviours.ToArray()) if (Runs(mb)) Call(mb, "Update");
+            foreach (var inv in invokes.ToArray())
+                if (inv.due <= Time.time + 1e-5f)
+                {
+                    invokes.Remove(inv);
+                    if (!inv.target.destroyed) Call(inv.target, inv.method);
+                }
             foreach (var c in coroutines.ToArray()) if (!c.done && c.Ready()) c.Step();
             coroutines.RemoveAll(c => c.done);
             TweenUpdate?.Invoke();

@@ -297,7 +297,9 @@ namespace UnityEngine
         internal bool awoken, enableCalled, started;
         internal List<Coroutine> coroutines = new List<Coroutine>();
 
-        public Coroutine StartCoroutine(IEnumerator routine)
+        public Coroutine StartCoroutine(IEnumerator routine) => Run(routine, null);
+
+        Coroutine Run(IEnumerator routine, string methodName)
         {
             if (routine == null) return null;
             if (go == null || destroyed || !go.activeInHierarchy)
@@ -305,7 +307,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine(this, routine);
+            var c = new Coroutine(this, routine) { methodName = methodName };
             coroutines.Add(c);
             Engine.coroutines.Add(c);
             c.Step();
@@ -320,7 +322,7 @@ namespace UnityEngine
             object result;
             try { result = m.Invoke(this, ps.Length == 0 ? null : new[] { value }); }
             catch (TargetInvocationException e) { Engine.Report(e.InnerException); return null; }
-            return result is IEnumerator e2 ? StartCoroutine(e2) : null;
+            return result is IEnumerator e2 ? Run(e2, methodName) : null;
         }
 
         public void StopCoroutine(Coroutine routine)

@@ -38,11 +38,6 @@ namespace UnityEngine
             if (!Alive(obj)) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (Alive(obj)) Engine.DestroyNow(obj);
-        }
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type)
@@ -156,7 +151,6 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -204,14 +198,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return null;
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transformRef; t != null; t = t.parentRef)
-                if (includeInactive || t.go.activeInHierarchy)
-                    foreach (var c in t.go.components) if (c is T x) list.Add(x);
-            return list.ToArray();
         }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -263,12 +249,10 @@ namespace UnityEngine
         public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
     }
 
@@ -345,7 +329,6 @@ namespace UnityEngine
         /// <summary>Calls the method of that name after time seconds (scaled time), after Update.</summary>
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, due = Time.time + time });
 
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -370,7 +353,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get => parentRef; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (t.parentRef != null) t = t.parentRef; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
@@ -390,16 +372,7 @@ namespace UnityEngine
         }
 
         public int GetSiblingIndex() => parentRef != null ? parentRef.children.IndexOf(this) : Engine.Siblings(this).IndexOf(go);
-        public void SetSiblingIndex(int index)
-        {
-            if (parentRef == null) return;
-            var list = parentRef.children;
-            list.Remove(this);
-            list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-        }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -436,9 +409,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentRef == null ? ls : Vector3.Scale(parentRef.lossyScale, ls);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -451,17 +421,9 @@ namespace UnityEngine
             v = Quaternion.Inverse(lr) * (v - lp);
             return new Vector3(ls.x != 0 ? v.x / ls.x : 0, ls.y != 0 ? v.y / ls.y : 0, ls.z != 0 ? v.z / ls.z : 0);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * v : v;
         public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-        public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.Euler(euler);
-            if (relativeTo == Space.Self) lr = lr * q; else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
     }
 
     public sealed class RectTransform : Transform

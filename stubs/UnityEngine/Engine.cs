@@ -189,6 +189,7 @@ namespace UnityEngine
         internal static void Activate(Component c)
         {
             if (!(c is MonoBehaviour mb) || mb.destroyed || !mb.go.activeInHierarchy) return;
+            if (SceneData.building != null && mb.go.sceneData == SceneData.building) return; // after the whole scene is built
             if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
             if (mb.enabledFlag && !mb.enableCalled && !mb.destroyed && mb.go.activeInHierarchy) { mb.enableCalled = true; Call(mb, "OnEnable"); }
         }
@@ -345,12 +346,10 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float deltaTime => inFixed ? fixedDeltaTime : (frameCount == 0 ? 0 : Engine.FrameTime * timeScale);
         public static float unscaledDeltaTime => frameCount == 0 ? 0 : Engine.FrameTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float time => inFixed ? fixedT : scaledTime;
         public static float fixedTime => fixedT;
         public static float unscaledTime => unscaled;
         public static float realtimeSinceStartup => unscaled;
-        public static float timeSinceLevelLoad => scaledTime;
 
         internal static void BeginFrame()
         {
@@ -379,10 +378,7 @@ namespace UnityEngine
     {
         internal bool done;
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
-        public bool allowSceneActivation = true;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { done = true; completed?.Invoke(this); }
+        internal void Complete() { done = true; }
     }
 
     /// <summary>A running coroutine: a stack of nested enumerators run inline.</summary>

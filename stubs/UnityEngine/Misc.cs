@@ -69,8 +69,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public Color backgroundColor = Color.black;
         public float aspect => (float)Screen.width / Screen.height;
 
         public static Camera main
@@ -91,12 +89,6 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3(c.x + (p.x / Screen.width - 0.5f) * 2f * orthographicSize * aspect,
                                c.y + (p.y / Screen.height - 0.5f) * 2f * orthographicSize, c.z + p.z);
-        }
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            var c = transform.position;
-            return new Vector3(((w.x - c.x) / (2f * orthographicSize * aspect) + 0.5f) * Screen.width,
-                               ((w.y - c.y) / (2f * orthographicSize) + 0.5f) * Screen.height, w.z - c.z);
         }
     }
 }

@@ -109,10 +109,8 @@ namespace UnityEngine
         public Vector2 offset;
         public bool isTrigger;
         public Rigidbody2D attachedRigidbody => go.GetComponentInParent<Rigidbody2D>();
-        public Bounds bounds { get { var r = WorldShape().Aabb(); return new Bounds(r.center, r.size); } }
         internal virtual Shape2D WorldShape() => Shape2D.Circle(transform.TransformPoint(offset), 0);
         internal bool Live => !destroyed && enabledFlag && go != null && go.activeInHierarchy;
-        public bool OverlapPoint(Vector2 point) => WorldShape().Overlaps(Shape2D.Circle(point, 1e-4f));
     }
 
     public sealed class BoxCollider2D : Collider2D
@@ -164,16 +162,11 @@ namespace UnityEngine
         bool sleeping;
         public float mass = 1f;
         public float drag;
-        public float angularDrag = 0.05f;
         public float angularVelocity;
-        public float gravityScale = 1f;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         public RigidbodyConstraints2D constraints;
 
         public Vector2 velocity { get => v; set { v = value; if (value != Vector2.zero) sleeping = false; } }
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public void MovePosition(Vector2 p) => position = p;
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
             if (bodyType != RigidbodyType2D.Dynamic) return;
@@ -182,7 +175,6 @@ namespace UnityEngine
         public void Sleep() { sleeping = true; v = Vector2.zero; angularVelocity = 0; }
         public void WakeUp() { sleeping = false; }
         public bool IsSleeping() => sleeping;
-        public bool IsAwake() => !sleeping;
 
         internal void Integrate(float dt)
         {
@@ -199,24 +191,16 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody => collider.attachedRigidbody;
-        public Rigidbody2D otherRigidbody => otherCollider.attachedRigidbody;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
-        public Vector2 centroid { get; internal set; }
         public float distance { get; internal set; }
-        public float fraction { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public struct LayerMask
@@ -246,7 +230,6 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
 
         static readonly Dictionary<long, KeyValuePair<Collider2D, Collider2D>> contacts = new Dictionary<long, KeyValuePair<Collider2D, Collider2D>>();
 
@@ -295,11 +278,9 @@ namespace UnityEngine
                     if (!moved.Overlaps(cs)) continue;
                     var center = origin + dir * d;
                     var point = cs.ClosestPoint(center);
-                    var n = center - point;
                     hits.Add(new RaycastHit2D
                     {
-                        collider = c, point = point, centroid = center, distance = d,
-                        fraction = distance > 0 ? d / distance : 0, normal = n.sqrMagnitude > 0 ? n.normalized : -dir
+                        collider = c, point = point, distance = d
                     });
                     break;
                 }
@@ -316,7 +297,7 @@ namespace UnityEngine
                     foreach (var c in go.components.ToArray())
                         if (c is Rigidbody2D rb && !rb.destroyed) rb.Integrate(dt);
 
-            var cols = Colliders(AllLayers);
+            var cols = Colliders(-1);
             var shapes = new Shape2D[cols.Count];
             var bodies = new Rigidbody2D[cols.Count];
             for (int i = 0; i < cols.Count; i++) { shapes[i] = cols[i].WorldShape(); bodies[i] = cols[i].attachedRigidbody; }
@@ -362,8 +343,7 @@ namespace UnityEngine
             object arg = other;
             if (!trigger)
             {
-                var rs = self.attachedRigidbody; var ro = other.attachedRigidbody;
-                arg = new Collision2D { collider = other, otherCollider = self, relativeVelocity = (ro != null ? ro.velocity : Vector2.zero) - (rs != null ? rs.velocity : Vector2.zero) };
+                arg = new Collision2D { collider = other, otherCollider = self };
             }
             var targets = new List<GameObject> { self.go };
             var body = self.attachedRigidbody;

@@ -125,6 +125,13 @@ namespace UnityEngine.SceneManagement
             SceneData.building = s;
             try { build(new Scene(s)); }
             finally { SceneData.building = prev; }
+            // Unity wakes a scene's objects once they all exist.
+            foreach (var root in s.roots.ToArray())
+            {
+                var before = Engine.ActiveStates(root);
+                foreach (var k in new List<GameObject>(before.Keys)) before[k] = false;
+                Engine.ApplyActivation(root, before);
+            }
         }
 
         static void Unload(SceneData s)

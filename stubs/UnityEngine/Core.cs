@@ -101,7 +101,6 @@ namespace UnityEngine
             foreach (var t in components)
                 if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
         }
-        internal GameObject(bool raw) { }
 
         public Transform transform => transformRef;
         public GameObject gameObject => this;
@@ -377,17 +376,17 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            if (p == parentRef) return;
+            if (ReferenceEquals(p, parentRef)) return;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
             var before = Engine.ActiveStates(go);
             if (parentRef != null) parentRef.children.Remove(this); else go.sceneData?.roots.Remove(go);
             parentRef = p;
-            if (p != null) { p.children.Add(this); Engine.SetScene(go, p.go.sceneData); }
+            if (!ReferenceEquals(p, null)) { p.children.Add(this); Engine.SetScene(go, p.go.sceneData); }
             else go.sceneData?.roots.Add(go);
             if (worldPositionStays)
             {
                 position = wp; rotation = wr;
-                var ps = p != null ? p.lossyScale : Vector3.one;
+                var ps = !ReferenceEquals(p, null) ? p.lossyScale : Vector3.one;
                 ls = new Vector3(ps.x != 0 ? ws.x / ps.x : 0, ps.y != 0 ? ws.y / ps.y : 0, ps.z != 0 ? ws.z / ps.z : 0);
             }
             Engine.ApplyActivation(go, before);

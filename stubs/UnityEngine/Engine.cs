@@ -210,12 +210,12 @@ namespace UnityEngine
         internal static List<GameObject> Siblings(Transform t) => t.go.sceneData != null ? t.go.sceneData.roots : new List<GameObject>();
 
         // ---- messages ----
-        static Dictionary<string, MethodInfo> messageCache = new Dictionary<string, MethodInfo>();
+        static Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>The method of that name on the type or the nearest base declaring one (any access).</summary>
         internal static MethodInfo FindMessage(Type type, string name, int args)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + args;
+            var key = (type, name, args);
             if (messageCache.TryGetValue(key, out var m)) return m;
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {

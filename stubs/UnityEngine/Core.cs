@@ -105,7 +105,7 @@ namespace UnityEngine
         public Transform transform => transformRef;
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfFlag;
-        public bool activeInHierarchy => activeSelfFlag && !destroyed && (transformRef.parentRef == null || transformRef.parentRef.go.activeInHierarchy);
+        public bool activeInHierarchy => activeSelfFlag && !destroyed && (transformRef.parentRef is null || transformRef.parentRef.go.activeInHierarchy);
         public Scene scene => new Scene(sceneData);
         public bool CompareTag(string t) => tag == t;
 
@@ -190,7 +190,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
         public Component GetComponentInParent(Type type)
         {
-            for (var t = transformRef; t != null; t = t.parentRef)
+            for (var t = transformRef; t is not null; t = t.parentRef)
             {
                 if (!t.go.activeInHierarchy) continue;
                 var c = t.go.GetComponent(type);
@@ -214,9 +214,9 @@ namespace UnityEngine
             foreach (var go in Engine.objects)
             {
                 if (go.destroyed || !go.activeInHierarchy) continue;
-                if (name.IndexOf('/') < 0) { if (go.name == name) return go; }
-                else if (Engine.PathOf(go.transformRef).EndsWith("/" + name.TrimStart('/'))
-                         && (!name.StartsWith("/") || go.transformRef.parentRef == null || Engine.PathOf(go.transformRef) == name)) return go;
+                if (name.IndexOf('/') < 0) { if (go.name == name) return go; continue; }
+                string path = Engine.PathOf(go.transformRef);
+                if (name.StartsWith("/") ? path == name : path.EndsWith("/" + name)) return go;
             }
             return null;
         }
@@ -241,8 +241,8 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.transformRef;
         public string tag { get => go.tag; set => go.tag = value; }
-        internal override string GetName() => go != null ? go.name : base.GetName();
-        internal override void SetName(string n) { if (go != null) go.name = n; else base.SetName(n); }
+        internal override string GetName() => go is not null ? go.name : base.GetName();
+        internal override void SetName(string n) { if (go is not null) go.name = n; else base.SetName(n); }
         internal virtual void OnComponentDestroyed() { }
 
         public bool CompareTag(string t) => go.tag == t;
@@ -265,14 +265,14 @@ namespace UnityEngine
             {
                 if (enabledFlag == value) return;
                 enabledFlag = value;
-                if (this is MonoBehaviour mb && go != null && !destroyed && go.activeInHierarchy && mb.awoken)
+                if (this is MonoBehaviour mb && go is not null && !destroyed && go.activeInHierarchy && mb.awoken)
                 {
                     if (value && !mb.enableCalled) { mb.enableCalled = true; Engine.Call(mb, "OnEnable"); }
                     else if (!value && mb.enableCalled) { mb.enableCalled = false; Engine.Call(mb, "OnDisable"); }
                 }
             }
         }
-        public bool isActiveAndEnabled => enabledFlag && go != null && go.activeInHierarchy;
+        public bool isActiveAndEnabled => enabledFlag && go is not null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -285,7 +285,7 @@ namespace UnityEngine
         Coroutine Run(IEnumerator routine, string methodName)
         {
             if (routine == null) return null;
-            if (go == null || destroyed || !go.activeInHierarchy)
+            if (go is null || destroyed || !go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
@@ -347,7 +347,7 @@ namespace UnityEngine
         internal void CopyTo(Transform t)
         {
             t.lp = lp; t.lr = lr; t.ls = ls; t.parentRef = parentRef; t.children = children;
-            if (parentRef != null) parentRef.children[parentRef.children.IndexOf(this)] = t;
+            if (parentRef is not null) parentRef.children[parentRef.children.IndexOf(this)] = t;
             foreach (var c in children) c.parentRef = t;
         }
 
@@ -355,7 +355,7 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentRef) if (t == p) return true; return false; }
+        public bool IsChildOf(Transform p) { for (var t = this; t is not null; t = t.parentRef) if (t == p) return true; return false; }
 
         public Transform Find(string path)
         {
@@ -370,7 +370,7 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => parentRef != null ? parentRef.children.IndexOf(this) : Engine.Siblings(this).IndexOf(go);
+        public int GetSiblingIndex() => parentRef is not null ? parentRef.children.IndexOf(this) : Engine.Siblings(this).IndexOf(go);
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -379,7 +379,7 @@ namespace UnityEngine
             if (ReferenceEquals(p, parentRef)) return;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
             var before = Engine.ActiveStates(go);
-            if (parentRef != null) parentRef.children.Remove(this); else go.sceneData?.roots.Remove(go);
+            if (parentRef is not null) parentRef.children.Remove(this); else go.sceneData?.roots.Remove(go);
             parentRef = p;
             if (!ReferenceEquals(p, null)) { p.children.Add(this); Engine.SetScene(go, p.go.sceneData); }
             else go.sceneData?.roots.Add(go);
@@ -398,25 +398,25 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position
         {
-            get => parentRef == null ? lp : parentRef.TransformPoint(lp);
-            set => lp = parentRef == null ? value : parentRef.InverseTransformPoint(value);
+            get => parentRef is null ? lp : parentRef.TransformPoint(lp);
+            set => lp = parentRef is null ? value : parentRef.InverseTransformPoint(value);
         }
         public Quaternion rotation
         {
-            get => parentRef == null ? lr : parentRef.rotation * lr;
-            set => lr = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value;
+            get => parentRef is null ? lr : parentRef.rotation * lr;
+            set => lr = parentRef is null ? value : Quaternion.Inverse(parentRef.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => parentRef == null ? ls : Vector3.Scale(parentRef.lossyScale, ls);
+        public Vector3 lossyScale => parentRef is null ? ls : Vector3.Scale(parentRef.lossyScale, ls);
 
         public Vector3 TransformPoint(Vector3 p)
         {
             var v = lp + lr * Vector3.Scale(ls, p);
-            return parentRef == null ? v : parentRef.TransformPoint(v);
+            return parentRef is null ? v : parentRef.TransformPoint(v);
         }
         public Vector3 InverseTransformPoint(Vector3 w)
         {
-            var v = parentRef == null ? w : parentRef.InverseTransformPoint(w);
+            var v = parentRef is null ? w : parentRef.InverseTransformPoint(w);
             v = Quaternion.Inverse(lr) * (v - lp);
             return new Vector3(ls.x != 0 ? v.x / ls.x : 0, ls.y != 0 ? v.y / ls.y : 0, ls.z != 0 ? v.z / ls.z : 0);
         }

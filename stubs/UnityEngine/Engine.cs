@@ -126,7 +126,7 @@ namespace UnityEngine
                 foreach (var g in tree)
                     if (g.activeInHierarchy) foreach (var c in g.components.ToArray()) if (c is MonoBehaviour mb) Deactivate(mb);
                 var t = go.transformRef;
-                if (t.parentRef != null) { t.parentRef.children.Remove(t); t.parentRef = null; }
+                if (t.parentRef is not null) { t.parentRef.children.Remove(t); t.parentRef = null; }
                 else go.sceneData?.roots.Remove(go);
                 foreach (var g in tree)
                 {
@@ -206,7 +206,7 @@ namespace UnityEngine
             foreach (var c in go.transformRef.children) SetScene(c.go, s);
         }
 
-        internal static string PathOf(Transform t) => t.parentRef == null ? "/" + t.name : PathOf(t.parentRef) + "/" + t.name;
+        internal static string PathOf(Transform t) => t.parentRef is null ? "/" + t.name : PathOf(t.parentRef) + "/" + t.name;
         internal static List<GameObject> Siblings(Transform t) => t.go.sceneData != null ? t.go.sceneData.roots : new List<GameObject>();
 
         // ---- messages ----
@@ -269,14 +269,14 @@ namespace UnityEngine
             var root = CloneTree(srcRoot, map);
             foreach (var kv in map) if (kv.Value is Component cc) Remap(cc, map);
             root.name = srcRoot.name + "(Clone)";
-            var scene = parent != null ? parent.go.sceneData : SceneData.ForNewObject();
+            var scene = parent is not null ? parent.go.sceneData : SceneData.ForNewObject();
             SetScene(root, scene);
             var before = ActiveStates(root);
             foreach (var k in new List<GameObject>(before.Keys)) before[k] = false;
             var t = root.transformRef;
-            if (parent != null) { t.parentRef = parent; parent.children.Add(t); } else scene.roots.Add(root);
+            if (parent is not null) { t.parentRef = parent; parent.children.Add(t); } else scene.roots.Add(root);
             if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
-            else if (parent != null && worldStays) { t.position = srcRoot.transformRef.position; t.rotation = srcRoot.transformRef.rotation; }
+            else if (parent is not null && worldStays) { t.position = srcRoot.transformRef.position; t.rotation = srcRoot.transformRef.rotation; }
             ApplyActivation(root, before);
             return map[original];
         }

@@ -110,7 +110,7 @@ namespace UnityEngine
         public bool isTrigger;
         public Rigidbody2D attachedRigidbody => go.GetComponentInParent<Rigidbody2D>();
         internal virtual Shape2D WorldShape() => Shape2D.Circle(transform.TransformPoint(offset), 0);
-        internal bool Live => !destroyed && enabledFlag && go != null && go.activeInHierarchy;
+        internal bool Live => !destroyed && enabledFlag && go is not null && go.activeInHierarchy;
     }
 
     public sealed class BoxCollider2D : Collider2D
@@ -339,7 +339,7 @@ namespace UnityEngine
         /// <summary>To the collider's object and to its Rigidbody2D's object: the other collider, or a Collision2D.</summary>
         static void Deliver(Collider2D self, Collider2D other, string message, bool trigger)
         {
-            if (self.destroyed || self.go == null || self.go.destroyed) return;
+            if (self.destroyed || self.go is null || self.go.destroyed) return;
             object arg = other;
             if (!trigger)
             {

@@ -246,6 +246,7 @@ namespace UnityEngine
             if (m == null) return Missing;
             try { return m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null); }
             catch (TargetInvocationException e) { Report(e.InnerException); return null; }
+            catch (ArgumentException e) { Report(e); return null; }
         }
 
         internal static void Report(Exception e)

@@ -1,0 +1,100 @@
+// Stand-in for Unity's sound (UnityEngine.AudioSource, AudioClip, UnityEngine.Audio): nothing is heard; a source plays for its clip's length in simulated time.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        // Seconds; a placeholder clip lasts 1 s. The host may set it.
+        public float length { get; set; } = 1f;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+        bool playing;        // clip started by Play and not stopped or paused
+        float startTime;     // Time.time at which the clip was at 0
+        float pausedAt;      // playback position kept by Pause
+        float oneShotsEnd;   // Time.time at which the last PlayOneShot ends
+
+        float Length { get { return clip == null ? 0f : clip.length; } }
+
+        // True while the clip started by Play has not reached its end (always while looping) or a one-shot still sounds.
+        public bool isPlaying
+        {
+            get { return (playing && (loop || Time.time < startTime + Length)) || Time.time < oneShotsEnd; }
+        }
+
+        // Playback position of the clip in seconds.
+        public float time
+        {
+            get
+            {
+                if (!playing) return pausedAt;
+                float t = Time.time - startTime;
+                if (loop && Length > 0f) t %= Length;
+                return Mathf.Min(t, Length);
+            }
+            set
+            {
+                if (playing) startTime = Time.time - value;
+                else pausedAt = value;
+            }
+        }
+
+        public void Play()
+        {
+            playing = clip != null;
+            startTime = Time.time;
+            pausedAt = 0f;
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        {
+            if (clip == null) return;
+            oneShotsEnd = Mathf.Max(oneShotsEnd, Time.time + clip.length);
+        }
+
+        public void Stop()
+        {
+            playing = false;
+            pausedAt = 0f;
+            oneShotsEnd = 0f;
+        }
+
+        public void Pause()
+        {
+            pausedAt = time;
+            playing = false;
+            oneShotsEnd = 0f;
+        }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object { }
+
+    // Keeps the exposed parameters that were set.
+    public class AudioMixer : Object
+    {
+        readonly Dictionary<string, float> values = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            values[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value)
+        {
+            return values.TryGetValue(name, out value);
+        }
+    }
+}

@@ -1,0 +1,54 @@
+// Stand-in for UnityEngine.Events (Unity engine): UnityEvent and UnityAction, holding run-time listeners.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    // Listeners are called in the order they were added; Invoke works on a copy, so a listener may add or remove.
+    [Serializable]
+    public abstract class UnityEventBase<TAction> where TAction : Delegate
+    {
+        readonly List<TAction> listeners = new List<TAction>();
+
+        public void AddListener(TAction call) { listeners.Add(call); }
+        public void RemoveListener(TAction call) { listeners.Remove(call); }
+        public void RemoveAllListeners() { listeners.Clear(); }
+        protected TAction[] Listeners() { return listeners.ToArray(); }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase<UnityAction>
+    {
+        public void Invoke() { foreach (var l in Listeners()) l(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>>
+    {
+        public void Invoke(T0 arg0) { foreach (var l in Listeners()) l(arg0); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>>
+    {
+        public void Invoke(T0 arg0, T1 arg1) { foreach (var l in Listeners()) l(arg0, arg1); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>>
+    {
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (var l in Listeners()) l(arg0, arg1, arg2); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase<UnityAction<T0, T1, T2, T3>>
+    {
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (var l in Listeners()) l(arg0, arg1, arg2, arg3); }
+    }
+}

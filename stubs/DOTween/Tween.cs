@@ -1,0 +1,182 @@
+// Stand-in for DOTween (DG.Tweening): the tween core (Tween, Tweener, Sequence), eases, loops, settings and controls.
+using System;
+using System.Collections.Generic;
+
+namespace DG.Tweening
+{
+    public enum Ease { Linear, InQuad, OutQuad, InOutQuad }
+    public enum LoopType { Restart, Yoyo, Incremental }
+    public delegate void TweenCallback();
+
+    // A tween runs over `delay + duration * loops` seconds of its own time; GotoTime(t) puts it at time t.
+    public abstract class Tween
+    {
+        internal float duration, delay, elapsed;
+        internal int loops = 1, loopIndex;
+        internal LoopType loopType;
+        internal Ease ease;
+        internal bool active = true, playing = true, autoKill = true, started, complete, relative, unscaled;
+        internal object id;
+        internal TweenCallback onComplete;
+
+        internal Tween() { DOTween.Add(this); }
+
+        internal float FullDuration => loops < 0 ? float.PositiveInfinity : delay + duration * loops;
+
+        public bool IsActive() => active;
+        public bool IsPlaying() => active && playing && !complete;
+        public bool IsComplete() => complete;
+
+        public void Kill(bool complete = false)
+        {
+            if (!active) return;
+            if (complete) Complete();
+            active = false;
+            DOTween.tweens.Remove(this);
+        }
+
+        public void Complete()
+        {
+            if (active && !complete && loops >= 0) Advance(FullDuration);
+        }
+
+        public void Restart()
+        {
+            if (!active) return;
+            playing = true;
+            Advance(0f);
+        }
+
+        // Moves a top-level tween to time t; a finished tween is killed unless SetAutoKill(false).
+        internal void Advance(float t)
+        {
+            GotoTime(t);
+            if (complete && autoKill) Kill();
+        }
+
+        internal void GotoTime(float t)
+        {
+            elapsed = t;
+            if (t < delay && !started) return;
+            if (!started) { started = true; Startup(); }
+            float run = Math.Max(0f, t - delay);
+            bool done = loops >= 0 && run >= duration * loops - 1e-4f;
+            int loop = done ? loops - 1 : duration > 0 ? (int)(run / duration) : 0;
+            if (loop < loopIndex) { loopIndex = loop; NewLoop(); }
+            while (loopIndex < loop) { Evaluate(Pos(loopIndex, duration)); loopIndex++; NewLoop(); }
+            Evaluate(Pos(loop, done ? duration : run - loop * duration));
+            if (!done) complete = false;
+            else if (!complete) { complete = true; onComplete?.Invoke(); }
+        }
+
+        float Pos(int loop, float local) => loopType == LoopType.Yoyo && loop % 2 == 1 ? duration - local : local;
+
+        internal float Eased(float pos)
+        {
+            float x = duration > 0 ? Math.Min(1f, Math.Max(0f, pos / duration)) : 1f;
+            switch (ease)
+            {
+                case Ease.InQuad: return x * x;
+                case Ease.OutQuad: return x * (2f - x);
+                case Ease.InOutQuad: return x < 0.5f ? 2f * x * x : 1f - 2f * (1f - x) * (1f - x);
+                default: return x;
+            }
+        }
+
+        internal virtual void Startup() { }
+        internal virtual void NewLoop() { }
+        internal abstract void Evaluate(float pos);
+        internal abstract bool TargetGone();
+    }
+
+    // A tween of one target's value: `startup` reads the start value, `apply` sets the value at an eased fraction
+    // (plus the number of loops done when the loop type is Incremental).
+    public sealed class Tweener : Tween
+    {
+        internal readonly UnityEngine.Object target;
+        internal Action startup;
+        internal Action<float, int> apply;
+
+        internal Tweener(UnityEngine.Object target, float duration)
+        {
+            this.target = target;
+            this.duration = duration;
+            ease = DOTween.defaultEaseType;
+        }
+
+        internal override void Startup() => startup?.Invoke();
+        internal override void Evaluate(float pos) => apply(Eased(pos), loopType == LoopType.Incremental ? loopIndex : 0);
+        internal override bool TargetGone() => (object)target != null && target == null;
+    }
+
+    public sealed class Sequence : Tween
+    {
+        sealed class Item { public float time; public Tween tween; public TweenCallback callback; }
+
+        readonly List<Item> items = new List<Item>();
+        float lastStart, lastPos = -1f;
+
+        internal Sequence() { ease = Ease.Linear; }
+
+        public Sequence Append(Tween t) => Insert(duration, t);
+        public Sequence Join(Tween t) => Insert(lastStart, t);
+
+        public Sequence Insert(float atPosition, Tween t)
+        {
+            DOTween.tweens.Remove(t);
+            if (t.loops < 0) t.loops = 1;
+            items.Add(new Item { time = atPosition, tween = t });
+            lastStart = atPosition;
+            duration = Math.Max(duration, atPosition + t.FullDuration);
+            return this;
+        }
+
+        public Sequence AppendInterval(float interval) { duration += interval; return this; }
+        public Sequence AppendCallback(TweenCallback callback) => InsertCallback(duration, callback);
+
+        public Sequence InsertCallback(float atPosition, TweenCallback callback)
+        {
+            items.Add(new Item { time = atPosition, callback = callback });
+            duration = Math.Max(duration, atPosition);
+            return this;
+        }
+
+        internal override void NewLoop() { if (loopType != LoopType.Yoyo || loopIndex == 0) lastPos = -1f; }
+
+        // Puts every child at the sequence's (eased) position; a callback fires when the position passes its time.
+        internal override void Evaluate(float pos)
+        {
+            float p = duration > 0 ? Eased(pos) * duration : pos;
+            float from = lastPos;
+            lastPos = p;
+            for (int i = 0; i < items.Count && active; i++)
+            {
+                var it = items[i];
+                if (it.callback == null) it.tween.GotoTime(p - it.time);
+                else if (from < p ? from < it.time && it.time <= p : p <= it.time && it.time < from) it.callback();
+            }
+        }
+
+        internal override bool TargetGone() => items.Exists(it => it.tween != null && it.tween.TargetGone());
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
+        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
+        {
+            t.loops = loops == 0 ? 1 : loops;
+            t.loopType = loopType;
+            return t;
+        }
+        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
+        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
+        public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
+        // true: the tween runs on unscaled time (Time.unscaledDeltaTime).
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+        public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
+        public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
+    }
+}

@@ -34,7 +34,7 @@ namespace DG.Tweening
                 q0 = target.localRotation;
                 e0 = target.localEulerAngles;
                 var end = tw.relative ? e0 + endValue : endValue;
-                change = new Vector3(Mathf.DeltaAngle(e0.x, end.x), Mathf.DeltaAngle(e0.y, end.y), Mathf.DeltaAngle(e0.z, end.z));
+                change = new Vector3(Turn(e0.x, end.x), Turn(e0.y, end.y), Turn(e0.z, end.z));
             };
             tw.apply = (e, inc) =>
             {
@@ -181,6 +181,13 @@ namespace DG.Tweening
                 if (s < 0f) s *= elasticity;
                 return punch * (s * (1f - e));
             };
+        }
+
+        // The shortest turn from angle a to angle b, in -180..180 degrees.
+        static float Turn(float a, float b)
+        {
+            float d = (b - a) % 360f;
+            return d > 180f ? d - 360f : d < -180f ? d + 360f : d;
         }
 
         static Vector3 Snap(Vector3 v, bool snapping)

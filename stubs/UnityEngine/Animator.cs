@@ -1,5 +1,5 @@
 // Stand-in for Unity's Animator: a state machine of named states and transitions that the host gives (a controller is an asset); it animates nothing.
-using System.Collections.Generic;
+using System;
 
 namespace UnityEngine
 {
@@ -25,36 +25,33 @@ namespace UnityEngine
     // and before LateUpdate, an enabled animator on an active object advances its state time, then takes the transition
     // from its current state whose trigger is set (consuming the trigger) or, once the state has played through
     // (normalizedTime >= 1), a transition given with a null trigger.
+    // Its arrays are replaced, never changed in place, so an Instantiate'd copy (field by field) has its own.
     public class Animator : Behaviour
     {
+        class State { public string name; public float length; }
         class Transition { public string from, trigger, to; }
-
-        static readonly List<Animator> animators = new List<Animator>();
 
         static Animator()
         {
             Engine.TweenUpdate += StepAll;
-            Engine.ResetHooks += () => animators.Clear();
         }
 
-        readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
-        readonly List<Transition> transitions = new List<Transition>();
-        readonly HashSet<string> triggers = new HashSet<string>();
+        State[] states = new State[0];
+        Transition[] transitions = new Transition[0];
+        string[] triggers = new string[0];
         string state;
         float stateTime;
 
-        public Animator() { animators.Add(this); }
-
         public void AddState(string name, float length = 1f)
         {
-            lengths[name] = length;
+            states = Append(states, new State { name = name, length = length });
             if (state == null) state = name;
         }
 
         // trigger null: taken when the from-state has played through.
         public void AddTransition(string fromState, string trigger, string toState)
         {
-            transitions.Add(new Transition { from = fromState, trigger = trigger, to = toState });
+            transitions = Append(transitions, new Transition { from = fromState, trigger = trigger, to = toState });
         }
 
         public void Play(string stateName)
@@ -63,8 +60,15 @@ namespace UnityEngine
             stateTime = 0f;
         }
 
-        public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
+        public void SetTrigger(string name)
+        {
+            if (Array.IndexOf(triggers, name) < 0) triggers = Append(triggers, name);
+        }
+
+        public void ResetTrigger(string name)
+        {
+            triggers = Array.FindAll(triggers, t => t != name);
+        }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -74,14 +78,21 @@ namespace UnityEngine
 
         float Length(string name)
         {
-            float length;
-            return name != null && lengths.TryGetValue(name, out length) ? length : 1f;
+            State s = Array.Find(states, x => x.name == name);
+            return s != null ? s.length : 1f;
+        }
+
+        static T[] Append<T>(T[] array, T item)
+        {
+            var a = new T[array.Length + 1];
+            array.CopyTo(a, 0);
+            a[array.Length] = item;
+            return a;
         }
 
         static void StepAll()
         {
-            animators.RemoveAll(a => a == null);
-            foreach (Animator a in animators.ToArray())
+            foreach (Animator a in Object.FindObjectsOfType<Animator>())
                 if (a.isActiveAndEnabled) a.Step(Time.deltaTime);
         }
 
@@ -91,8 +102,8 @@ namespace UnityEngine
             foreach (Transition t in transitions)
             {
                 if (t.from != state) continue;
-                bool take = t.trigger == null ? stateTime >= Length(state) : triggers.Remove(t.trigger);
-                if (!take) continue;
+                if (t.trigger == null ? stateTime < Length(state) : Array.IndexOf(triggers, t.trigger) < 0) continue;
+                if (t.trigger != null) ResetTrigger(t.trigger);
                 Play(t.to);
                 break;
             }

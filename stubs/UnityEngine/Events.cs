@@ -10,16 +10,28 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    // Listeners are called in the order they were added; Invoke works on a copy, so a listener may add or remove.
+    // Listeners are called in the order they were added. The list is replaced, never changed in place, so a listener
+    // may add or remove listeners while the event runs, and a field-by-field copy of the event (Instantiate) has its own.
     [Serializable]
     public abstract class UnityEventBase<TAction> where TAction : Delegate
     {
-        readonly List<TAction> listeners = new List<TAction>();
+        TAction[] listeners = new TAction[0];
 
-        public void AddListener(TAction call) { listeners.Add(call); }
-        public void RemoveListener(TAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-        protected TAction[] Listeners() { return listeners.ToArray(); }
+        public void AddListener(TAction call)
+        {
+            var l = new List<TAction>(listeners) { call };
+            listeners = l.ToArray();
+        }
+
+        public void RemoveListener(TAction call)
+        {
+            var l = new List<TAction>(listeners);
+            l.Remove(call);
+            listeners = l.ToArray();
+        }
+
+        public void RemoveAllListeners() { listeners = new TAction[0]; }
+        protected TAction[] Listeners() { return listeners; }
     }
 
     [Serializable]

@@ -4,28 +4,22 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
+    [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour { }
 
     public interface ICanvasRaycastFilter
     {
         bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
     }
-
-    public static class RectTransformUtility
-    {
-        // Overlay canvas: screen pixels are world units, so the local point is the screen point relative to the rect's position.
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = screenPoint - (Vector2)rect.position;
-            return true;
-        }
-    }
 }
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+
         public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
 
         // The nearest Canvas on this object or above it.

@@ -11,6 +11,16 @@ namespace UnityEngine
     {
         bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
     }
+
+    public static class RectTransformUtility
+    {
+        // Overlay canvas: a screen point is a world point; the result is in the rect's local space.
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(screenPoint);
+            return true;
+        }
+    }
 }
 
 namespace UnityEngine.UI

@@ -297,7 +297,9 @@ namespace UnityEngine
         internal bool awoken, enableCalled, started;
         internal List<Coroutine> coroutines = new List<Coroutine>();
 
-        public Coroutine StartCoroutine(IEnumerator routine)
+        public Coroutine StartCoroutine(IEnumerator routine) => Run(routine, null);
+
+        Coroutine Run(IEnumerator routine, string methodName)
         {
             if (routine == null) return null;
             if (go == null || destroyed || !go.activeInHierarchy)
@@ -305,7 +307,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine(this, routine);
+            var c = new Coroutine(this, routine) { methodName = methodName };
             coroutines.Add(c);
             Engine.coroutines.Add(c);
             c.Step();
@@ -320,7 +322,7 @@ namespace UnityEngine
             object result;
             try { result = m.Invoke(this, ps.Length == 0 ? null : new[] { value }); }
             catch (TargetInvocationException e) { Engine.Report(e.InnerException); return null; }
-            return result is IEnumerator e2 ? StartCoroutine(e2) : null;
+            return result is IEnumerator e2 ? Run(e2, methodName) : null;
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -339,6 +341,9 @@ namespace UnityEngine
         {
             foreach (var c in coroutines.ToArray()) c.Stop();
         }
+
+        /// <summary>Calls the method of that name after time seconds (scaled time), after Update.</summary>
+        public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, due = Time.time + time });
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -392,6 +397,7 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
+        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
@@ -477,15 +483,6 @@ namespace UnityEngine
         {
             get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
             set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
-        }
-    }
-
-    public static class RectTransformUtility
-    {
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect.InverseTransformPoint(screenPoint);
-            return true;
         }
     }
 

@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
+    [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour { }
 
     public interface ICanvasRaycastFilter
@@ -13,10 +14,10 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
-        // Overlay canvas: screen pixels are world units, so the local point is the screen point relative to the rect's position.
+        // Overlay canvas: a screen point is a world point; the result is in the rect's local space.
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            localPoint = screenPoint - (Vector2)rect.position;
+            localPoint = rect.InverseTransformPoint(screenPoint);
             return true;
         }
     }
@@ -24,8 +25,11 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+
         public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
 
         // The nearest Canvas on this object or above it.

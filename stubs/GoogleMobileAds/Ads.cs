@@ -45,7 +45,11 @@ namespace GoogleMobileAds.Api
         {
             var now = pending.ToArray();
             pending.Clear();
-            foreach (var a in now) a();
+            foreach (var a in now)
+            {
+                try { a(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         static void Reset()

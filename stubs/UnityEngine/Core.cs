@@ -136,6 +136,7 @@ namespace UnityEngine
             }
             if (type == typeof(Transform)) return transformRef;
             var c = (Component)Activator.CreateInstance(type, true);
+            Engine.InitSerialized(c);
             c.go = this;
             components.Add(c);
             if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);

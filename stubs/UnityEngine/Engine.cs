@@ -311,10 +311,74 @@ namespace UnityEngine
             return n;
         }
 
+        // Unity's serializer: a serialized field is public or [SerializeField], not static, const or [NonSerialized].
+        static bool IsSerialized(FieldInfo f) => !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+
+        static bool IsPlainSerializable(Type t) => t.IsClass && !t.IsArray && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+            && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+
+        static bool UnitySerializable(Type t) => t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray
+            || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || IsPlainSerializable(t);
+
+        static bool IsGameType(Type t) => t.Assembly != typeof(Object).Assembly;
+
+        /// <summary>Like Unity when it makes a component: serialized strings, lists, arrays and [Serializable] classes of the game's own fields are never null.</summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            if (depth > 7) return;
+            for (var t = o.GetType(); t != null && IsGameType(t); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(f) || f.GetValue(o) != null) continue;
+                    var ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(o, "");
+                    else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (IsPlainSerializable(ft) && !ft.IsAbstract)
+                    {
+                        var v = Activator.CreateInstance(ft, true);
+                        InitSerialized(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
+        }
+
+        /// <summary>Like Unity's Instantiate: serialized values are copied (plain classes, lists and arrays deeply), the rest comes fresh from the constructor.</summary>
+        static object CopySerialized(object v, Dictionary<Object, Object> map)
+        {
+            if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            if (v == null || v is string || v.GetType().IsValueType) return v;
+            if (v is Array arr)
+            {
+                var na = (Array)arr.Clone();
+                for (int i = 0; i < na.Length; i++) na.SetValue(CopySerialized(na.GetValue(i), map), i);
+                return na;
+            }
+            var t = v.GetType();
+            if (v is IList list && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var nl = (IList)Activator.CreateInstance(t);
+                foreach (var e in list) nl.Add(CopySerialized(e, map));
+                return nl;
+            }
+            if (!IsPlainSerializable(t)) return v;
+            var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+            for (var bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
+                foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(copy, CopySerialized(f.GetValue(copy), map));
+            return copy;
+        }
+
         static void Remap(Component c, Dictionary<Object, Object> map)
         {
+            object fresh = IsGameType(c.GetType()) ? Activator.CreateInstance(c.GetType(), true) : null;
+            for (var t = c.GetType(); t != null && IsGameType(t); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(c, IsSerialized(f) && UnitySerializable(f.FieldType) ? CopySerialized(f.GetValue(c), map) : f.GetValue(fresh));
             for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Transform); t = t.BaseType)
             {
+                if (IsGameType(t)) continue;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var v = f.GetValue(c);
@@ -333,6 +397,7 @@ namespace UnityEngine
                         foreach (var e in list) nl.Add(e is Object eo && map.TryGetValue(eo, out var m) ? m : e);
                         f.SetValue(c, nl);
                     }
+                    else if (v != null && IsPlainSerializable(v.GetType())) f.SetValue(c, CopySerialized(v, map));
                 }
             }
         }

@@ -30,6 +30,9 @@ namespace Game
             DG.Tweening.DOTween.defaultEaseType = DG.Tweening.Ease.Linear;
 
             EmotionIcon.Load();
+            ItemData.Load();
+            EnemyData.Load();
+            LevelData.Load();
 
             MyInput.Init();
 

@@ -373,6 +373,8 @@ namespace Game
 			MyInput.SetDisableTime(0.01f);
 		}
 
+		public const string Tap = "[tap]";
+
 		public void AddTap()
 		{
 			Add("[tap]", false);
@@ -453,9 +455,10 @@ namespace Game
 			return string.Format("[moveByForSpeed,{0},{1},{2},{3}]", GetObjectId(obj), x, y, speed);
 		}
 
-		public void AddMoveByForSpeed(GameObject obj, float x, float y, float speed)
+		public ScriptEngine AddMoveByForSpeed(GameObject obj, float x, float y, float speed)
 		{
 			Add(MoveByForSpeed(obj, x, y, speed), false);
+			return this;
 		}
 
 		public void InsertMoveByForSpeed(int index, GameObject obj, float x, float y, float speed)
@@ -676,9 +679,10 @@ namespace Game
 		}
 
 		// ジャンプ移動（１回移動して戻る)(今いる座標に対して処理を行う)
-		public void AddJumpObjNum(GameObject obj, int numJumps = 1)
+		public ScriptEngine AddJumpObjNum(GameObject obj, int numJumps = 1)
 		{
 			AddJumpByObj(obj, Vector3.zero, 0.5f, numJumps, 0.2f * (float)numJumps);
+			return this;
 		}
 
 		// ジャンプ移動（１回移動して戻る)(今いる座標に対して処理を行う)
@@ -1021,9 +1025,10 @@ namespace Game
 			tweenList.Clear();
 		}
 
-		public void AddWaitTween()
+		public ScriptEngine AddWaitTween()
 		{
 			Add("[waitTween]", false);
+			return this;
 		}
 
 		public void InsertWaitTween(int index)
@@ -1149,9 +1154,10 @@ namespace Game
 			return string.Format("[charaAction,{0},{1}]", GetObjectId(obj), action.ToString());
 		}
 
-		public void AddCharaAction(GameObject obj, IxledexActor.Action action)
+		public ScriptEngine AddCharaAction(GameObject obj, IxledexActor.Action action)
 		{
 			Add(CharaAction(obj, action), false);
+			return this;
 		}
 
 		public void InsertCharaAction(int index, GameObject obj, IxledexActor.Action action)
@@ -1206,9 +1212,10 @@ namespace Game
 			return string.Format("[charaDirection,{0},{1}]", GetObjectId(obj), direction.ToString());
 		}
 
-		public void AddCharaDirection(GameObject obj, IxledexActor.Direction direction)
+		public ScriptEngine AddCharaDirection(GameObject obj, IxledexActor.Direction direction)
 		{
 			Add(CharaDirection(obj, direction), false);
+			return this;
 		}
 
 		public void InsertCharaDirection(int index, GameObject obj, IxledexActor.Direction direction)
@@ -1301,9 +1308,10 @@ namespace Game
 			yield return new WaitForSeconds(float.Parse(args[0]));
 		}
 
-		public void AddWait(float time)
+		public ScriptEngine AddWait(float time)
 		{
 			Add("[wait," + time + "]", false);
+			return this;
 		}
 
 		public void InsertWait(int index, float time)
@@ -1636,13 +1644,14 @@ namespace Game
 			Fade.StartAlphaFade(color, true, null, time);
 		}
 
-		public void AddFadeIn(float time = defaultFadeTime, float r = 0.0f, float g = 0.0f, float b = 0.0f, bool wait = true)
+		public ScriptEngine AddFadeIn(float time = defaultFadeTime, float r = 0.0f, float g = 0.0f, float b = 0.0f, bool wait = true)
 		{
 			Add(string.Format("[fadeIn,{0},{1},{2},{3}]", time, r, g, b), false);
 			if (wait)
 			{
 				AddWaitFade();
 			}
+			return this;
 		}
 
 		public void InsertFadeIn(int index, float time = defaultFadeTime, float r = 0.0f, float g = 0.0f, float b = 0.0f)
@@ -1698,9 +1707,10 @@ namespace Game
 			return string.Format("[showEmotionObj,{0},{1},{2}]", GetObjectId(obj), id, emotion.ToString());
 		}
 
-		public void AddShowEmotion(string id, GameObject obj, EmotionIcon.Id emotion)
+		public ScriptEngine AddShowEmotion(string id, GameObject obj, EmotionIcon.Id emotion)
 		{
 			Add(ShowEmotionObj(obj, id, emotion), false);
+			return this;
 		}
 
 		public void InsertShowEmotion(int index, GameObject obj, string id, EmotionIcon.Id emotion)
@@ -1717,9 +1727,10 @@ namespace Game
 			}
 		}
 
-		public void AddHideEmotion(string id)
+		public ScriptEngine AddHideEmotion(string id)
 		{
 			Add(string.Format("[hideEmotion,{0}]", id), false);
+			return this;
 		}
 
 		public void InsertHideEmotion(int index, string id)

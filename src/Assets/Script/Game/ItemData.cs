@@ -78,6 +78,7 @@ public class ItemData
         ライター,
         洋館３階部屋03のカギ,
         女神像,
+        None = なし,
     }
     public enum Type
     {

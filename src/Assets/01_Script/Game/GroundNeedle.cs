@@ -11,6 +11,7 @@ namespace Game
 
         private Animator _animator;
         private Collider2D _collider;
+        private bool _isStop;
 
         // 初期化
         private void Start()
@@ -22,6 +23,11 @@ namespace Game
         // 更新
         private void Update()
         {
+            if (_isStop)
+            {
+                return;
+            }
+
             AnimatorStateInfo animatorStateInfo = _animator.GetCurrentAnimatorStateInfo(0);
 
             if (animatorStateInfo.IsName("針山00_DownIdole"))
@@ -48,5 +54,17 @@ namespace Game
             }
         }
 
+        /// <summary>
+        /// 上下をやめて下がったままにする
+        /// </summary>
+        public void Stop()
+        {
+            _isStop = true;
+            _collider.enabled = false;
+            if (!_animator.GetCurrentAnimatorStateInfo(0).IsName("針山00_DownIdole"))
+            {
+                _animator.SetTrigger("Down");
+            }
+        }
     }
 }

@@ -7,7 +7,7 @@ namespace Game
   public class 洋館１階部屋00_03_針山にあたる : Script
   {
     public GameObject startPosition;
-    public 針山[] needles;
+    public GroundNeedle[] needles;
 
     bool runHint;
 

@@ -34,16 +34,16 @@ namespace Game
             {
                 FieldPlayer.Instance.transform.position = StartPosition.transform.position;
                 FieldPlayer.Instance.gameObject.SetActive(true);
-                FieldPlayer.Instance.Actor.SetDirection(UsuiActor.Direction.Right);
-                FieldPlayer.Instance.Actor.SetAction(UsuiActor.Action.Walk);
+                FieldPlayer.Instance.Actor.SetDirection(IxledexActor.Direction.Right);
+                FieldPlayer.Instance.Actor.SetAction(IxledexActor.Action.Walk);
                 FieldCharacter1.Instance.transform.position = StartPosition.transform.position + new Vector3(-1, 0, 0);
                 FieldCharacter1.Instance.gameObject.SetActive(true);
-                FieldCharacter1.Instance.Actor.SetDirection(UsuiActor.Direction.Right);
-                FieldCharacter1.Instance.Actor.SetAction(UsuiActor.Action.Walk);
+                FieldCharacter1.Instance.Actor.SetDirection(IxledexActor.Direction.Right);
+                FieldCharacter1.Instance.Actor.SetAction(IxledexActor.Action.Walk);
                 FieldCharacter2.Instance.transform.position = StartPosition.transform.position + new Vector3(-2, 0, 0);
                 FieldCharacter2.Instance.gameObject.SetActive(true);
-                FieldCharacter2.Instance.Actor.SetDirection(UsuiActor.Direction.Right);
-                FieldCharacter2.Instance.Actor.SetAction(UsuiActor.Action.Walk);
+                FieldCharacter2.Instance.Actor.SetDirection(IxledexActor.Direction.Right);
+                FieldCharacter2.Instance.Actor.SetAction(IxledexActor.Action.Walk);
             });
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddMoveToForSpeed(playerObj, EndPosition.transform.position.x, EndPosition.transform.position.y, 1.0f);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddMoveToForSpeed(chara1Obj, EndPosition.transform.position.x - 1, EndPosition.transform.position.y, 1.0f);
@@ -66,25 +66,25 @@ namespace Game
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddHideMessageWindow();
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddHideEmotion("0");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddWaitTween();
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldPlayer.Instance.gameObject, UsuiActor.Action.Wait);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter1.Instance.gameObject, UsuiActor.Action.Wait);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter2.Instance.gameObject, UsuiActor.Action.Wait);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldPlayer.Instance.gameObject, IxledexActor.Action.Wait);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter1.Instance.gameObject, IxledexActor.Action.Wait);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter2.Instance.gameObject, IxledexActor.Action.Wait);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddShowEmotion("0", FieldPlayer.Instance.gameObject, EmotionIcon.Id.ビックリ);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldPlayer.Instance.gameObject, UsuiActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldPlayer.Instance.gameObject, IxledexActor.Direction.Up);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("おいみろよ[tap]");
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, UsuiActor.Direction.Up);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, UsuiActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, IxledexActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, IxledexActor.Direction.Up);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddShowEmotion("0", FieldCharacter1.Instance.gameObject, EmotionIcon.Id.パチクリ);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("うわぁ、大きな屋敷だなぁ[tap]");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddShowEmotion("0", FieldCharacter2.Instance.gameObject, EmotionIcon.Id.クエスチョン);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("……でも、こんなところにお屋敷なんてあったかな[tap]");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddShowEmotion("0", FieldCharacter1.Instance.gameObject, EmotionIcon.Id.ヨダレ);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, UsuiActor.Direction.Right);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, IxledexActor.Direction.Right);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddJumpObjNum(FieldCharacter1.Instance.gameObject, 2);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("こんな大きな屋敷だし、すごいお菓子をもらえるんじゃないか？[tap]");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddWaitTween();
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddShowEmotion("0", FieldPlayer.Instance.gameObject, EmotionIcon.Id.キラキラ);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldPlayer.Instance.gameObject, UsuiActor.Direction.Left);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldPlayer.Instance.gameObject, IxledexActor.Direction.Left);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add(() =>
             {
                 CameraController.Instance.IsClamp = false;
@@ -101,16 +101,16 @@ namespace Game
 
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddHideMessageWindow();
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddHideEmotion("0");
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldPlayer.Instance.gameObject, UsuiActor.Action.Walk);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldPlayer.Instance.gameObject, UsuiActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldPlayer.Instance.gameObject, IxledexActor.Action.Walk);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldPlayer.Instance.gameObject, IxledexActor.Direction.Up);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddMoveByForSpeed(FieldPlayer.Instance.gameObject, 0, 1.0f, 3.0f);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter1.Instance.gameObject, UsuiActor.Action.Walk);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, UsuiActor.Direction.Right);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter1.Instance.gameObject, IxledexActor.Action.Walk);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, IxledexActor.Direction.Right);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddMoveByForSpeed(FieldCharacter1.Instance.gameObject, 1.0f, 0, 3.0f);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddWaitTween();
 
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddMoveByForSpeed(FieldPlayer.Instance.gameObject, 0, 6.0f, 3.0f);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, UsuiActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, IxledexActor.Direction.Up);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddMoveByForSpeed(FieldCharacter1.Instance.gameObject, 0, 6.0f, 3.0f);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddWaitTween();
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add(() =>
@@ -123,11 +123,11 @@ namespace Game
             {
                 FieldCharacter1.Instance.gameObject.SetActive(false);
             });
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter2.Instance.gameObject, UsuiActor.Action.Walk);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, UsuiActor.Direction.Right);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter2.Instance.gameObject, IxledexActor.Action.Walk);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, IxledexActor.Direction.Right);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddMoveByForSpeed(FieldCharacter2.Instance.gameObject, 2.0f, 0, 3.0f);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddWaitTween();
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, UsuiActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, IxledexActor.Direction.Up);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddMoveByForSpeed(FieldCharacter2.Instance.gameObject, 0, 6.0f, 3.0f);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("ちょっと、ちょっと、まってよ");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddWait(1.0f);
@@ -146,27 +146,27 @@ namespace Game
                 FieldCharacter1.Instance.transform.position = FieldPlayer.Instance.transform.position + new Vector3(-1, 0, 0);
                 FieldCharacter2.Instance.transform.position = FieldPlayer.Instance.transform.position + new Vector3(1, 0, 0);
             });
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldPlayer.Instance.gameObject, UsuiActor.Action.Wait);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter1.Instance.gameObject, UsuiActor.Action.Wait);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter2.Instance.gameObject, UsuiActor.Action.Wait);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldPlayer.Instance.gameObject, UsuiActor.Direction.Up);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, UsuiActor.Direction.Up);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, UsuiActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldPlayer.Instance.gameObject, IxledexActor.Action.Wait);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter1.Instance.gameObject, IxledexActor.Action.Wait);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaAction(FieldCharacter2.Instance.gameObject, IxledexActor.Action.Wait);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldPlayer.Instance.gameObject, IxledexActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, IxledexActor.Direction.Up);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, IxledexActor.Direction.Up);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddFadeIn(0.3f, 0, 0, 0, true);
 
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddShowEmotion("0", FieldPlayer.Instance.gameObject, EmotionIcon.Id.汗);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddJumpObjNum(FieldPlayer.Instance.gameObject, 1);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("なんだ？？？真っ暗だぞ[tap]");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddShowEmotion("0", FieldCharacter1.Instance.gameObject, EmotionIcon.Id.汗汗);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, UsuiActor.Direction.Down);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter1.Instance.gameObject, IxledexActor.Direction.Down);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddJumpObjNum(FieldCharacter1.Instance.gameObject, 2);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("あれ？出口はどこだ？[tap]");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddHideEmotion("0");
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("トリックオアトリート[tap]");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddShowEmotion("0", FieldCharacter2.Instance.gameObject, EmotionIcon.Id.汗汗);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, UsuiActor.Direction.Right);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, IxledexActor.Direction.Right);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddWait(0.2f);
-            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, UsuiActor.Direction.Left);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.AddCharaDirection(FieldCharacter2.Instance.gameObject, IxledexActor.Direction.Left);
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddWait(0.2f);
             SingletonMonoBehaviour<ScriptEngine>.Instance.Add("な、なんなの？[tap]");
             SingletonMonoBehaviour<ScriptEngine>.Instance.AddHideEmotion("0");

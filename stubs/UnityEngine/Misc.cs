@@ -1,0 +1,202 @@
+// Stand-in for UnityEngine (Unity engine): Debug, Input, Application, Screen, Camera, Resources, WWW and small platform helpers.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    /// <summary>Writes to standard error only when the environment variable UNITY_LOG is 1.</summary>
+    public static class Debug
+    {
+        static bool On => Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
+        static void Write(string kind, object message) { if (On) Console.Error.WriteLine(kind + message); }
+        public static void Log(object message) => Write("", message);
+        public static void Log(object message, Object context) => Write("", message);
+        public static void LogWarning(object message) => Write("Warning: ", message);
+        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
+        public static void LogError(object message) => Write("Error: ", message);
+        public static void LogError(object message, Object context) => Write("Error: ", message);
+        public static void LogException(Exception e) => Write("Exception: ", e);
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
+    }
+
+    public static class Input
+    {
+        static Vector3 mouse;
+        static bool mouseDown, mousePrev;
+        static Dictionary<string, bool> buttons = new Dictionary<string, bool>(), buttonsPrev = new Dictionary<string, bool>();
+
+        /// <summary>Host: the pointer position (screen pixels) and whether the left button (or a touch) is down.</summary>
+        public static void SetMouse(Vector3 position, bool down) { mouse = position; mouseDown = down; }
+        /// <summary>Host: the state of a named virtual button (e.g. "Fire1").</summary>
+        public static void SetButton(string name, bool down) { buttons[name] = down; }
+
+        public static Vector3 mousePosition => mouse;
+        public static bool GetMouseButton(int button) => button == 0 && mouseDown;
+        public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown && !mousePrev;
+        public static bool GetMouseButtonUp(int button) => button == 0 && !mouseDown && mousePrev;
+        static bool State(Dictionary<string, bool> d, string name) => d.TryGetValue(name, out var v) && v;
+        public static bool GetButton(string name) => State(buttons, name);
+        public static bool GetButtonDown(string name) => State(buttons, name) && !State(buttonsPrev, name);
+        public static bool GetButtonUp(string name) => !State(buttons, name) && State(buttonsPrev, name);
+
+        internal static void EndFrame()
+        {
+            mousePrev = mouseDown;
+            buttonsPrev = new Dictionary<string, bool>(buttons);
+        }
+        internal static void ResetAll()
+        {
+            mouse = Vector3.zero; mouseDown = mousePrev = false;
+            buttons.Clear(); buttonsPrev.Clear();
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>A phone held upright: 640 x 1136 pixels.</summary>
+    public static class Screen
+    {
+        public static int width = 640;
+        public static int height = 1136;
+    }
+
+    /// <summary>An orthographic camera looking down -z; main is the active camera tagged MainCamera.</summary>
+    public sealed class Camera : Behaviour
+    {
+        public float orthographicSize = 5f;
+        public float aspect => (float)Screen.width / Screen.height;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (var go in GameObject.FindGameObjectsWithTag("MainCamera"))
+                {
+                    var c = go.GetComponent<Camera>();
+                    if (c != null && c.enabled) return c;
+                }
+                return null;
+            }
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            var c = transform.position;
+            return new Vector3(c.x + (p.x / Screen.width - 0.5f) * 2f * orthographicSize * aspect,
+                               c.y + (p.y / Screen.height - 0.5f) * 2f * orthographicSize, c.z + p.z);
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static string persistentDataPath => Engine.PersistentDataPath;
+        public static string streamingAssetsPath => Engine.StreamingAssetsPath;
+        public static string temporaryCachePath => Engine.TemporaryCachePath;
+        public static int targetFrameRate = -1;
+        public static void OpenURL(string url)
+        {
+            Engine.OpenedUrls.Add(url);
+            Debug.Log("OpenURL: " + url);
+        }
+    }
+
+    /// <summary>Assets under Engine.ResourcesPath: a ScriptableObject from &lt;path&gt;.json, other assets as blank placeholders.</summary>
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type type)
+        {
+            string key = type.FullName + ":" + path;
+            if (cache.TryGetValue(key, out var o)) return o;
+            string file = Path.Combine(Engine.ResourcesPath, path + ".json");
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                if (!File.Exists(file)) return null;
+                var so = ScriptableObject.CreateInstance(type);
+                Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), so);
+                so.name = LastSegment(path);
+                o = so;
+            }
+            else o = Placeholder(type, LastSegment(path));
+            if (o != null) cache[key] = o;
+            return o;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var list = new List<T>();
+            string dir = Path.Combine(Engine.ResourcesPath, path);
+            if (Directory.Exists(dir))
+            {
+                var files = Directory.GetFiles(dir);
+                Array.Sort(files, StringComparer.Ordinal);
+                var seen = new HashSet<string>();
+                foreach (var f in files)
+                {
+                    var n = Path.GetFileNameWithoutExtension(f);
+                    if (f.EndsWith(".meta") || !seen.Add(n)) continue;
+                    if (Load(path + "/" + n, typeof(T)) is T t) list.Add(t);
+                }
+            }
+            return list.ToArray();
+        }
+
+        static Object Placeholder(Type type, string name)
+        {
+            if (type == typeof(Object) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
+            var o = (Object)Activator.CreateInstance(type);
+            o.name = name;
+            return o;
+        }
+
+        static string LastSegment(string path) { int i = path.LastIndexOf('/'); return i < 0 ? path : path.Substring(i + 1); }
+
+        internal static void ResetAll() => cache.Clear();
+    }
+
+    /// <summary>Reads a local file at once (isDone is true from the start).</summary>
+    public sealed class WWW
+    {
+        public byte[] bytes { get; }
+        public string error { get; }
+        public bool isDone => true;
+        public string text => System.Text.Encoding.UTF8.GetString(bytes);
+        public WWW(string url)
+        {
+            string path = url.StartsWith("file://") ? url.Substring(7) : url;
+            if (File.Exists(path)) bytes = File.ReadAllBytes(path);
+            else { bytes = new byte[0]; error = "404 Not Found: " + url; }
+        }
+    }
+
+    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+
+    public static class Handheld
+    {
+        public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
+        public static void StartActivityIndicator() { }
+        public static void StopActivityIndicator() { }
+    }
+
+    public static class ScreenCapture
+    {
+        /// <summary>Writes an empty file at Application.persistentDataPath/filename.</summary>
+        public static void CaptureScreenshot(string filename) => File.WriteAllBytes(Path.Combine(Engine.PersistentDataPath, filename), new byte[0]);
+    }
+
+    public static class Gizmos
+    {
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
+    }
+}

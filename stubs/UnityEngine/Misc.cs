@@ -137,7 +137,14 @@ namespace UnityEngine
         {
             var list = new List<T>();
             string dir = Path.Combine(Engine.ResourcesPath, path);
-            if (Directory.Exists(dir))
+            string sheet = dir + ".json";
+            if (!typeof(ScriptableObject).IsAssignableFrom(typeof(T)) && File.Exists(sheet))
+            {
+                // A sliced sprite sheet: its placeholder file gives how many sprites the importer cut from it.
+                int count = (int)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(sheet))["sprites"];
+                for (int i = 0; i < count; i++) list.Add((T)Placeholder(typeof(T), LastSegment(path) + "_" + i));
+            }
+            else if (Directory.Exists(dir))
             {
                 var files = Directory.GetFiles(dir);
                 Array.Sort(files, StringComparer.Ordinal);

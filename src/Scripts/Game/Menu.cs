@@ -11,11 +11,12 @@ namespace Game
         private void Start()
         {
             会話ログ.GetComponent<MessageLog>().Initialize();
+            Information.Instance.Initialize();
         }
 
         public void On情報()
         {
-
+            Information.Instance.Open();
         }
         public void On会話ログ()
         {

@@ -531,6 +531,7 @@ namespace Game
                 if (deg < 0) deg += 360;
                 var rot = deg - direAngle;
                 if (180 <= rot) rot = 360 - rot;
+                if (rot <= -180) rot += 360;
                 if (Mathf.Abs(rot) < nearRot)
                 {
                     nearRot = Mathf.Abs(rot);
@@ -584,6 +585,7 @@ namespace Game
             if (item)
             {
                 SaveData.Instance.SetFlag(item.SaveId, true);
+                SaveData.Instance.AddItemNum(item.Id, (int)item.Value);
                 Destroy(other.gameObject);
             }
         }

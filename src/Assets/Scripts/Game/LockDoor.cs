@@ -27,6 +27,8 @@ namespace Game
 
         public override void RunScript()
         {
+            SingletonMonoBehaviour<ScriptEngine>.Instance.Add(LockText);
+            SingletonMonoBehaviour<ScriptEngine>.Instance.Run();
         }
     }
 }

@@ -18,8 +18,7 @@ namespace Example
             Controls(canvas);
             MessageWindow(canvas);
             Battle(canvas);
-            var log = MessageLog(canvas);
-            MenuWindow(canvas, log);
+            MenuWindow(canvas).会話ログ = MessageLog(canvas);
             MiniStatus(canvas);
             StatusWindow(canvas);
             ItemWindow(canvas);
@@ -148,10 +147,9 @@ namespace Example
             return window;
         }
 
-        static void MenuWindow(Transform canvas, GameObject log)
+        static Menu MenuWindow(Transform canvas)
         {
             var menu = Go("メニュー", canvas).AddComponent<Menu>();
-            menu.会話ログ = log;
             var panel = Go("メニュー画面", menu.transform, false).transform;
             var info = Btn("情報", panel, menu.On情報);
             info.gameObject.AddComponent<InformationButton>().caution = Go("New", info.transform);
@@ -164,6 +162,7 @@ namespace Example
             Btn("タイトル", panel, menu.Onタイトル);
             Btn("回復", panel, menu.On回復);
             Btn("とじる", panel, () => menu.Show(false));
+            return menu;
         }
 
         static void MiniStatus(Transform canvas)

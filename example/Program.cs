@@ -11,7 +11,7 @@ namespace Example
         {
             Boot.Start();
             Host.Settle();
-            int errors = Show(0);
+            Show();
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -29,18 +29,23 @@ namespace Example
                 }
                 catch (FormatException) { Console.WriteLine("unknown command: " + line); continue; }
                 catch (ArgumentException e) { Console.WriteLine(e.Message); continue; }
-                errors = Show(errors);
+                Show();
             }
         }
 
         static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        // Prints what the screen shows, and the game's exceptions since the last call.
-        static int Show(int errors)
+        static int shares, urls, errors;
+
+        // Prints what the screen shows since the last call: texts and scenes, the share sheet, the pages opened,
+        // and the game's exceptions.
+        static void Show()
         {
             foreach (var l in Host.Screen()) Console.WriteLine(l);
+            var shared = SocialConnector.SocialConnector.Shared;
+            for (; shares < shared.Count; shares++) Console.WriteLine("share: " + shared[shares].Text + " " + shared[shares].Url + " " + shared[shares].ImagePath);
+            for (; urls < Engine.OpenedUrls.Count; urls++) Console.WriteLine("open: " + Engine.OpenedUrls[urls]);
             for (; errors < Engine.Exceptions.Count; errors++) Console.WriteLine("exception: " + Engine.Exceptions[errors].Message);
-            return errors;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Example
         // Builds every window under the canvas; returns Information (to be hidden once awake).
         static GameObject Canvas(Transform canvas)
         {
-            ((RectTransform)canvas.gameObject.AddComponent<RectTransform>()).sizeDelta = new Vector2(640, 1136);
+            canvas = Full(canvas.gameObject).transform; // now a RectTransform
             canvas.gameObject.AddComponent<Canvas>();
             var scaler = canvas.gameObject.AddComponent<CanvasScaler>();
             scaler.referenceResolution = new Vector2(640, 1136);

@@ -253,7 +253,7 @@ namespace Example
 
         static GameObject Full(GameObject go)
         {
-            ((RectTransform)go.transform).sizeDelta = new Vector2(640, 1136);
+            go.AddComponent<RectTransform>().sizeDelta = new Vector2(640, 1136);
             return go;
         }
 
@@ -286,7 +286,7 @@ namespace Example
 
     /// <summary>Calls target.method on a click; Instantiate points a clone's relay at the clone's own component
     /// (as Unity does with a button's persistent listener).</summary>
-    public class Relay : MonoBehaviour, IPointerClickHandler
+    class Relay : MonoBehaviour, IPointerClickHandler
     {
         public MonoBehaviour target;
         public string method;

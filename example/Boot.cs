@@ -150,7 +150,13 @@ namespace Example
             go.AddComponent<T>().Actor = Actor(go);
         }
 
-        static IxledexActor Actor(GameObject owner) => Child("Actor", owner).AddComponent<IxledexActor>();
+        // The character chip: 3 frames by 4 directions.
+        static IxledexActor Actor(GameObject owner)
+        {
+            var actor = Child("Actor", owner).AddComponent<IxledexActor>();
+            actor.sprites = Sprites(owner.name, 12);
+            return actor;
+        }
 
         // ---- タイトル ----
 

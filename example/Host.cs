@@ -74,15 +74,29 @@ namespace Example
             }
         }
 
+        // Fading, loading a room, a tween playing, or a script or a battle going on without asking anything.
         static bool Busy()
         {
-            var script = ScriptEngine.Instance;
             var game = GameController.Instance;
             if (Fade.IsFade() || GameData.Instance.loadingScene || (game != null && game._isLoadingRoom)) return true;
-            if (script != null && !script.IsEnd && !script.isTapWait) return true;
             foreach (Tween t in tweens) if (t.IsPlaying()) return true;
-            return false;
+            var script = ScriptEngine.Instance;
+            var battle = BattleController.Instance;
+            bool running = (script != null && !script.IsEnd && !script.isTapWait) || (battle != null && battle.IsRun);
+            return running && !Asks();
         }
+
+        // A choice, a message, a name to type, or the battle's touch, commands or lists.
+        static bool Asks()
+        {
+            var battle = BattleController.Instance;
+            return Shown(MessageWindowController.Instance.Choice) || GameDialog.Instance.IsShow || Shown(GameChoiceDialog.Instance.Title)
+                || Shown(GameInputDialog.Instance.Title) || Shown(ChoiceCharacter.Instance.Title) || !NameInput.Instance.IsEnd
+                || Shown(battle.AnyTouch) || Shown(battle.BattleCommand.Commands) || Shown(battle.BattleItem) || Shown(battle.BattleSkill);
+        }
+
+        static bool Shown(Component c) => c.gameObject.activeInHierarchy;
+        static bool Shown(GameObject go) => go.activeInHierarchy;
 
         /// <summary>What the screen shows since the last call: each scene loaded or unloaded, and each active Text that
         /// appeared or changed ("Name: text", or the text alone when it is the object's own name).</summary>

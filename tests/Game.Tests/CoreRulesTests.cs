@@ -7,8 +7,6 @@ using UnityEngine;
 using Xunit;
 using Id = ItemData.Id;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class CoreRulesTests
 {
     [Fact]

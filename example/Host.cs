@@ -1,9 +1,7 @@
 // The start: the host's hands and eyes. It delivers taps and drags as Unity's event system would, runs the frames
 // until the game waits for input, and tells what the screen shows.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using BindingFlags = System.Reflection.BindingFlags;
 using System.Text.RegularExpressions;
 using DG.Tweening;
 using Game;
@@ -19,7 +17,6 @@ namespace Example
     {
         static Dictionary<Text, string> shown = new Dictionary<Text, string>();
         static List<string> scenes = new List<string>();
-        static readonly IList tweens = (IList)typeof(DOTween).GetField("tweens", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
         internal static void Clear()
         {
@@ -79,7 +76,7 @@ namespace Example
         {
             var game = GameController.Instance;
             if (Fade.IsFade() || GameData.Instance.loadingScene || (game != null && game._isLoadingRoom)) return true;
-            foreach (Tween t in tweens) if (t.IsPlaying()) return true;
+            if (DOTween.TotalPlayingTweens() > 0) return true;
             var script = ScriptEngine.Instance;
             var battle = BattleController.Instance;
             bool running = (script != null && !script.IsEnd && !script.isTapWait) || (battle != null && battle.IsRun);

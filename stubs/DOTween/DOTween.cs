@@ -41,6 +41,9 @@ namespace DG.Tweening
             return all.Length;
         }
 
+        // How many tweens are playing now (the host waits for them).
+        public static int TotalPlayingTweens() => tweens.FindAll(t => t.IsPlaying()).Count;
+
         internal static void Add(Tween t) { Hook(); tweens.Add(t); }
 
         static void Hook()

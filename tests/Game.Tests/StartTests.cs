@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Play;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -13,27 +14,6 @@ namespace Game.Tests
 {
     public class StartTests
     {
-        static string NewFolder() => Directory.CreateTempSubdirectory("halloween-test").FullName;
-
-        static string Start(string folder = null)
-        {
-            folder ??= NewFolder();
-            Boot.Start(folder);
-            Host.Settle();
-            return folder;
-        }
-
-        // はじめから; the player shows as 洋館外観's opening script would show it (rooms are not built here).
-        static void NewGameOnField()
-        {
-            Host.Tap("はじめから");
-            FieldPlayer.Instance.gameObject.SetActive(true);
-            Host.Settle();
-        }
-
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
-        static bool Shown(string name) => GameObject.Find(name) != null;
-        static string TextOf(string name) => GameObject.Find(name).GetComponentInChildren<Text>().text;
         static AudioSource Bgm => SoundManager.Instance.GetComponent<AudioSource>();
 
         [Fact]

@@ -115,7 +115,7 @@ namespace Example
             return row;
         }
 
-        // プレイヤー: the actor's sprite is the first SpriteRenderer; ToMapCollider on the root; the search circle is geometry only.
+        // プレイヤー: the actor's sprite is the first SpriteRenderer; ToMapCollider on the root; the search circle is a trigger of its own.
         static void Player()
         {
             var go = Root("プレイヤー");
@@ -137,7 +137,10 @@ namespace Example
             ground.gameObject.layer = LayerMask.NameToLayer("GroundHit");
             player.SearchArea = Child("SearchArea", go).AddComponent<CircleCollider2D>();
             player.SearchArea.radius = 0.6f;
-            player.SearchArea.enabled = false;
+            player.SearchArea.isTrigger = true; // with its own body, so its contacts are not the player's
+            player.SearchArea.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+            player.SearchArea.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            player.SearchArea.gameObject.AddComponent<ItemSearch>(); // hides the "!" of what leaves the circle
             player.Smoke = Child("Smoke", go).AddComponent<ParticleSystem>();
         }
 

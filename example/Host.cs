@@ -83,12 +83,12 @@ namespace Example
             return running && !Asks();
         }
 
-        // A choice, a message, a name to type, or the battle's touch, commands or lists.
+        // A choice, a message, a name to type, a lock's panels (its hint button shows), or the battle's touch, commands or lists.
         static bool Asks()
         {
             var battle = BattleController.Instance;
             return Shown(MessageWindowController.Instance.Choice) || GameDialog.Instance.IsShow || Shown(GameChoiceDialog.Instance.Title)
-                || Shown(GameInputDialog.Instance.Title) || Shown(ChoiceCharacter.Instance.Title) || !NameInput.Instance.IsEnd
+                || Shown(GameInputDialog.Instance.Title) || Shown(GameHintDialog.Instance.button) || Shown(ChoiceCharacter.Instance.Title) || !NameInput.Instance.IsEnd
                 || Shown(battle.AnyTouch) || Shown(battle.BattleCommand.Commands) || Shown(battle.BattleItem) || Shown(battle.BattleSkill);
         }
 

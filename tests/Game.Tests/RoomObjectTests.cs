@@ -1,0 +1,572 @@
+// Room objects (issue 5): examine, pick up, use an item, locks and switch puzzles, each built as its scene holds it
+// next to the player and driven with the player's buttons and taps; the lines reach the message window and the log.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using CreativeSpore.SuperTilemapEditor;
+using Example;
+using Game;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.Play;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class RoomObjectTests
+    {
+        static SaveData Save => SaveData.Instance;
+        // The Search button hides as the game hides it: its image off, its touch inactive.
+        static bool SearchShown => GameControllerManager.Instance.Search.IsActive;
+        static string Flag(Component c, string suffix = "") => c.gameObject.scene.name + "_" + c.name + suffix;
+
+        // Taps through the running script; each message the window showed when it waited for the tap.
+        static List<string> Read()
+        {
+            var lines = new List<string>();
+            while (ScriptEngine.Instance.isTapWait)
+            {
+                Assert.True(MessageWindowController.Instance.MessageWindow.activeInHierarchy);
+                lines.Add(Regex.Replace(MessageWindowController.Instance.Message.text, "<[^>]*>", ""));
+                Host.Tap();
+            }
+            return lines;
+        }
+
+        static List<string> Search()
+        {
+            Assert.True(SearchShown);
+            Host.Tap("Search");
+            return Read();
+        }
+
+        // Menu → アイテム → the 使う of that item's row.
+        static List<string> Use(ItemData.Id id)
+        {
+            Host.Tap("Menu");
+            Host.Tap("アイテム");
+            if (ItemData.GetType(id) == ItemData.Type.Weapon) Host.Tap("ぶき");
+            Pointer.Tap(Object.FindObjectsOfType<MenuItem>().Single(m => m.ItemId == id).SubButton.gameObject);
+            Host.Settle();
+            return Read();
+        }
+
+        // The player stands just above that point, facing down.
+        static void StandAbove(Vector3 p)
+        {
+            FieldPlayer.Instance.transform.position = p + Vector3.up * 0.5f;
+            FieldPlayer.Instance.Actor.SetDirection(IxledexActor.Direction.Down);
+            Host.Settle();
+        }
+
+        static void Fresh()
+        {
+            Start();
+            NewGameOnField();
+        }
+
+        static GameObject Go(string name, Transform parent = null, bool active = true)
+        {
+            var go = new GameObject(name);
+            go.SetActive(active);
+            if (parent) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        static GameObject Exclamation(Component c)
+        {
+            var mark = Go("！", c.transform);
+            c.gameObject.AddComponent<SearchPopup>().Exclamation = mark;
+            return mark;
+        }
+
+        static Tilemap Wall(Vector2 door)
+        {
+            var kabe = Go("kabe").AddComponent<Tilemap>();
+            kabe.SetTileData(door, 7);
+            return kabe;
+        }
+
+        [Fact]
+        public void ExamineShowsTheCluesNearASearchableObject()
+        {
+            Fresh();
+            Assert.False(SearchShown);
+            var clock = Place<洋館３階部屋02_時計>("時計", new Vector2(0, -0.5f), c => Exclamation(c));
+            var paper = Place<洋館２階部屋04_紙>("紙", new Vector2(0.3f, -0.45f));
+            Host.Settle();
+            Assert.True(SearchShown && Shown("！"));
+            // The nearest in the facing first, then the one searched fewer times.
+            Assert.Equal(new[] { "どうやら動いていないようだ\n針は１０：４３をさしている" }, Search());
+            Assert.Equal(new[] { "太陽と星と月のスイッチを決まった数だけ踏め" }, Search());
+            Assert.Equal(new[] { "どうやら動いていないようだ\n針は１０：４３をさしている" }, Search());
+            Assert.True(SearchShown);
+
+            // Away from them: no button, no "!".
+            StandAbove(new Vector3(10, 0));
+            Assert.False(SearchShown || Shown("！"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ExamineHonoursTheFacingAndALockedDoorSaysItsLockText()
+        {
+            Fresh();
+            // Searchable only from below (facing up): the player faces down, so neither the button nor the "!".
+            var clock = Place<洋館３階部屋02_時計>("時計", new Vector2(0, -0.5f), c =>
+            {
+                Exclamation(c);
+                c.gameObject.AddComponent<SearchDirection>().Directions = new[] { IxledexActor.Direction.Up };
+            });
+            Host.Settle();
+            Assert.False(SearchShown || Shown("！"));
+            FieldPlayer.Instance.Actor.SetDirection(IxledexActor.Direction.Up);
+            Host.Settle();
+            Assert.True(SearchShown && Shown("！"));
+
+            // Facing down with one object to the right and one up-left: the one to the right is nearer the facing.
+            StandAbove(new Vector3(10, 0));
+            Place<LockDoor>("扉", new Vector2(0.5f, 0), d => d.LockText = "扉はびくともしない[tap]");
+            Place<LockDoor>("裏口", new Vector2(-0.35f, 0.35f));
+            Host.Settle();
+            Assert.Equal(new[] { "扉はびくともしない" }, Search());
+            Assert.Equal(IxledexActor.Direction.Right, FieldPlayer.Instance.Actor.GetDirection());
+            Assert.Equal(new[] { "カギがない！" }, Search());
+
+            // A door opened before (its flag set) is gone when the room is entered.
+            StandAbove(new Vector3(20, 0));
+            Save.SetFlag(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "_開いた扉", true);
+            var open = Place<LockDoor>("開いた扉", new Vector2(0, -0.5f));
+            Host.Settle();
+            Assert.False(open.gameObject.activeSelf);
+            Assert.False(SearchShown);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheLinesReachTheConversationLog()
+        {
+            Fresh();
+            Place<洋館２階部屋04_紙>("紙", new Vector2(0, -0.5f));
+            Place<LockDoor>("扉", new Vector2(20, -0.5f), d => d.LockText = "＜ゆうき＞あかない[tap]");
+            Host.Settle();
+            Search();
+            StandAbove(new Vector3(20, -1));
+            Search();
+            Host.Screen();
+            Host.Tap("Menu");
+            Host.Tap("会話ログ");
+            var log = Host.Screen().Where(l => l.StartsWith("ログ: ")).ToList();
+            Assert.Equal(new[] { "ログ: 太陽と星と月のスイッチを決まった数だけ踏め", "ログ: ゆうき あかない" }, log);
+            Host.Tap("とじる");
+            Assert.False(Shown("ログ画面"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void PickUpOnceAndTheFlagKeepsItFromRepeating()
+        {
+            Fresh();
+            // An ItemGet that hides once taken.
+            var light = Place<ItemGet>("懐中電灯", new Vector2(0, -0.5f), g => { g.ItemId.value = ItemData.Id.ライト; g.GotType.value = ItemGet.Got.Hide; });
+            Host.Settle();
+            Assert.Equal(new[] { "ライトを手に入れた" }, Search());
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.ライト));
+            Assert.False(light.gameObject.activeSelf);
+            Assert.True(Save.IsFlag(Flag(light, "_ItemGet")));
+            // The room entered again: it stays hidden.
+            var again = Place<ItemGet>("懐中電灯", new Vector2(0, -0.5f), g => g.GotType.value = ItemGet.Got.Hide);
+            Host.Settle();
+            Assert.False(again.gameObject.activeSelf);
+            Assert.False(SearchShown);
+
+            // One that stays, and one with nothing in it.
+            StandAbove(new Vector3(10, 0));
+            var box = Place<ItemGet>("箱", new Vector2(0, -0.5f), g => g.ItemId.value = ItemData.Id.チョコ);
+            Host.Settle();
+            Assert.Equal(new[] { "チョコを手に入れた" }, Search());
+            Assert.Equal(new[] { "めぼしいものはない" }, Search());
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.チョコ));
+            StandAbove(new Vector3(20, 0));
+            Place<ItemGet>("空き箱", new Vector2(0, -0.5f));
+            Host.Settle();
+            Assert.Equal(new[] { "めぼしいものはない" }, Search());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheClockGivesItsBatteryOnlyOnceALightIsHeld()
+        {
+            Fresh();
+            Place<洋館３階部屋01_時計>("時計", new Vector2(0, -0.5f));
+            Host.Settle();
+            Assert.Equal(new[] { "へんてつのない時計だ\n正確に針を刻んでいる" }, Search());
+            Assert.Equal(0, Save.GetItemNum(ItemData.Id.電池));
+            Save.AddItemNum(ItemData.Id.ライト, 1);
+            Assert.Equal(new[] { "時計は規則正しく動いている", "時計から電池を抜き取った" }, Search());
+            Assert.Equal(new[] { "電池を抜き取られた時計は静かにたたずんでいる" }, Search());
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.電池));
+
+            // The rag under the sofa.
+            StandAbove(new Vector3(10, 0));
+            var rag = Place<洋館２階部屋02_雑巾>("雑巾", new Vector2(0, -0.5f));
+            Host.Settle();
+            Assert.Equal(new[] { "ソファーの下に何かある", "雑巾を手に入れた" }, Search());
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.雑巾));
+            Assert.False(rag.gameObject.activeSelf);
+            var ragAgain = Place<洋館２階部屋02_雑巾>("雑巾", new Vector2(0, -0.5f));
+            Host.Settle();
+            Assert.False(ragAgain.gameObject.activeSelf);
+            Assert.False(SearchShown);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void UseItemsOnTheDoors()
+        {
+            Fresh();
+            Save.AddItemNum(ItemData.Id.庭建物00のカギ, 1);
+            Save.AddItemNum(ItemData.Id.ライター, 1);
+            Save.AddItemNum(ItemData.Id.バール, 1);
+            var door = Place<庭_建物00扉>("扉", new Vector2(0, -0.5f));
+            Host.Settle();
+            Assert.Equal(new[] { "カギがかかっている" }, Search());
+            Assert.Equal(new[] { "カギが回らなかった\nどうやらカギ穴が凍って回せなくなっているようだ" }, Use(ItemData.Id.庭建物00のカギ));
+            Assert.True(door.gameObject.activeSelf);
+            Assert.Equal(new[] { "カギをライターであぶって熱した" }, Use(ItemData.Id.ライター));
+            Assert.False(Shown("メニュー画面"));
+            Assert.Equal(new[] { "カギがあいた" }, Use(ItemData.Id.庭建物00のカギ));
+            Assert.False(door.gameObject.activeSelf);
+            Assert.Equal(0, Save.GetItemNum(ItemData.Id.庭建物00のカギ));
+            Assert.True(Save.IsFlag(Flag(door)));
+            var doorAgain = Place<庭_建物00扉>("扉", new Vector2(0, -0.5f));
+            Host.Settle();
+            Assert.False(doorAgain.gameObject.activeSelf);
+
+            var boarded = Place<洋館２階廊下_クギと板で打ちどめられたドア>("ドア", new Vector2(0, -0.5f));
+            Host.Settle();
+            // The crowbar is all it takes.
+            Assert.Equal(new[] { "ここでは使用できません" }, UseRefused(ItemData.Id.ライター));
+            Assert.Equal(new[] { "バールでクギを抜いた", "板とクギを手に入れた" }, Use(ItemData.Id.バール));
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.板));
+            Assert.Equal(10, Save.GetItemNum(ItemData.Id.クギ));
+            Assert.False(boarded.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // An item the object does not take: the menu says so and stays open; closed again.
+        static List<string> UseRefused(ItemData.Id id)
+        {
+            Host.Tap("Menu");
+            Host.Tap("アイテム");
+            Pointer.Tap(Object.FindObjectsOfType<MenuItem>().Single(m => m.ItemId == id).SubButton.gameObject);
+            Host.Settle();
+            var said = new List<string> { GameDialog.Instance.text.text };
+            Assert.True(GameDialog.Instance.IsShow && Shown("アイテム一覧"));
+            Host.Tap("ダイアログ");
+            Host.Tap("戻る");
+            Host.Tap("とじる");
+            return said;
+        }
+
+        [Fact]
+        public void UseTheBucketAtTheTapAndFireOnTheSnow()
+        {
+            Fresh();
+            Save.AddItemNum(ItemData.Id.バケツ, 1);
+            Save.AddItemNum(ItemData.Id.ライター, 1);
+            Save.AddItemNum(ItemData.Id.ガソリン, 1);
+            Place<洋館１階台所_水道>("水道", new Vector2(0, -0.5f));
+            Host.Settle();
+            Assert.Equal(new[] { "ここでは使用できません" }, UseRefused(ItemData.Id.ライター));
+            Assert.Equal(0, Save.GetItemNum(ItemData.Id.水入りバケツ));
+            Assert.Equal(new[] { "水道から水を汲んだ", "水入りバケツを手に入れた" }, Use(ItemData.Id.バケツ));
+            Assert.Equal(0, Save.GetItemNum(ItemData.Id.バケツ));
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.水入りバケツ));
+
+            StandAbove(new Vector3(10, 0));
+            var fire = Go("火");
+            var snow = Place<庭_雪かたまり>("雪かたまり", new Vector2(0, -0.5f), s => s.fire = fire);
+            Host.Settle();
+            Assert.False(fire.activeSelf);
+            Assert.Equal(new[] { "ライターの火では溶けそうにない" }, Use(ItemData.Id.ライター));
+            Assert.True(snow.gameObject.activeSelf);
+            Assert.Equal(new[] { "雪にガソリンをふりそそいだ" }, Use(ItemData.Id.ガソリン));
+            Assert.Equal(0, Save.GetItemNum(ItemData.Id.ガソリン));
+            Use(ItemData.Id.ライター);
+            Assert.True(fire.activeSelf);
+            Assert.False(snow.gameObject.activeSelf);
+            Assert.True(snow.IsSave);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheShelfOpensWith1031()
+        {
+            Fresh();
+            var shelf = Place<洋館４階部屋02_棚01>("棚01", new Vector2(0, -0.5f), s => s.gameObject.AddComponent<ItemGet>().ItemId.value = ItemData.Id.小さなカギ);
+            Host.Settle();
+            List<string> Try(string number)
+            {
+                var said = Search();
+                Assert.Equal("暗証番号を入力", TextOf("入力の質問"));
+                Assert.True(Shown("ヒントをみる"));
+                GameInputDialog.Instance.InputField.text = number;
+                Host.Tap("OK");
+                Assert.False(Shown("入力ウィンドウ"));
+                return said.Concat(Read()).ToList();
+            }
+            const string locked = "カギがかかっている\n４ケタの暗証番号を入力するようだ";
+            Assert.Equal(new[] { locked }, Try(""));
+            Assert.True(ScriptEngine.Instance.IsEnd);
+            Assert.Equal(new[] { locked, "………", "………間違いのようだ" }, Try("1234"));
+            Assert.False(shelf.unLocked);
+            Assert.Equal(0, Save.GetItemNum(ItemData.Id.小さなカギ));
+            Assert.Equal(new[] { locked, "………", "………ロックが外れた！！", "小さなカギを手に入れた" }, Try("1031"));
+            Assert.True(shelf.unLocked);
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.小さなカギ));
+            Assert.False(Shown("ヒントをみる"));
+            Assert.Equal(new[] { "めぼしいものはない" }, Search());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // The panels of a lock: rows under content, each a row of MyButtons named "パネル row-column".
+        static Transform Panels(Transform content, int rows, int columns, Action<MyButton> onClick)
+        {
+            for (int i = 0; i < rows; i++)
+            {
+                var row = Go("列" + i, content);
+                for (int n = 0; n < columns; n++)
+                {
+                    var go = Go("パネル" + i + "-" + n, row.transform);
+                    go.AddComponent<Image>();
+                    var b = go.AddComponent<MyButton>();
+                    b.OnClick.AddListener(() => onClick(b));
+                }
+            }
+            return content;
+        }
+
+        [Fact]
+        public void TheShelfPanelsShowTheTime()
+        {
+            Fresh();
+            var shelf = Place<洋館３階部屋02_棚パネル>("棚パネル", new Vector2(0, -0.5f), s =>
+            {
+                var window = Go("パネル画面", s.transform, false);
+                s.Content = Panels(Go("Content", window.transform).transform, 4, 15, b => s.OnClickPanel(b.transform));
+                Go("閉じる", window.transform).AddComponent<MyButton>().OnClick.AddListener(s.OnCansel);
+                s.gameObject.AddComponent<ItemGet>().ItemId.value = ItemData.Id.ライト;
+            });
+            Host.Settle();
+            Assert.Equal(new[] { "カギがかかっている棚がある\nその棚の面に４つのパネルがある\nどうやらボタンになっているようだ" }, Search());
+            Assert.True(Shown("パネル画面") && Shown("ヒントをみる"));
+            Host.Tap("パネル0-0");
+            Host.Tap("閉じる");
+            Assert.True(ScriptEngine.Instance.IsEnd);
+            Assert.False(Shown("パネル画面") || Shown("ヒントをみる"));
+            Assert.False(shelf.unLocked);
+
+            Search();
+            Host.Tap("パネル0-0"); // a wrong panel, pressed again
+            for (int i = 0; i < 4; i++)
+                for (int n = 0; n < 15; n++)
+                    if (shelf.answer[i][n] == 1) Host.Tap("パネル" + i + "-" + n);
+            Assert.True(shelf.unLocked);
+            Assert.False(Shown("パネル画面"));
+            Assert.Equal(new[] { "カギが外れた", "ライトを手に入れた", "しかし、あかりはつかない\nどうやら電池が入っていないようだ" }, Read());
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.ライト));
+            Assert.Equal(new[] { "めぼしいものはない" }, Search());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheCarpetPanelsOpenTheHiddenDoor()
+        {
+            Fresh();
+            var doorAt = new Vector2(3, 4);
+            var kabe = Wall(doorAt);
+            var door = Go("隠し扉", null, false);
+            int[][] answer = { new[] { 1, 1, 1, 1, 0, 1, 1, 1, 1 }, new[] { 0, 1, 0, 0, 1, 1, 0, 1, 0 }, new[] { 0, 0, 0, 1, 1, 1, 0, 0, 0 }, new[] { 1, 0, 1, 0, 0, 1, 1, 1, 1 } };
+            var panel = Place<洋館２階部屋03_03_パネル>("パネル", new Vector2(0, -0.5f), p =>
+            {
+                var window = Go("パネル画面", p.transform, false);
+                p.Content = Panels(Go("Content", window.transform).transform, 4, 9, p.OnClick);
+                Go("閉じる", window.transform).AddComponent<MyButton>().OnClick.AddListener(() => p.Show(false));
+                p.kabe = kabe;
+                p.door = door;
+                p.doorPosition = doorAt;
+            });
+            Host.Settle();
+            Assert.Equal(new[] { "パネルがある" }, Search());
+            Host.Tap("パネル3-8");
+            Host.Tap("閉じる");
+            Assert.True(ScriptEngine.Instance.IsEnd);
+            Assert.False(door.activeSelf || Save.IsFlag(Flag(panel)));
+            Assert.Equal(7u, kabe.GetTileData(3, 4));
+
+            Search();
+            for (int i = 0; i < 4; i++)
+                for (int n = 0; n < 9; n++)
+                    if (answer[i][n] == 1 && !(i == 3 && n == 8)) Host.Tap("パネル" + i + "-" + n);
+            Assert.Equal(new[] { "星＝７という文字が表示された" }, Read());
+            Assert.True(door.activeSelf);
+            Assert.Equal(uint.MaxValue, kabe.GetTileData(3, 4));
+            Assert.True(Save.IsFlag(洋館２階部屋03.ClearSaveName) && Save.IsFlag(洋館２階部屋04_ヒント.Save星));
+            Assert.Equal(new[] { "星＝７という文字が表示されている" }, Search());
+            Assert.False(Shown("パネル画面"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // Switches in a row under a holder, 3 apart, away from the player; each one's change goes to onChange.
+        static FieldSwitch[] Switches(string name, int count, float y, Action<FieldSwitch> onChange, bool collider = true)
+        {
+            var holder = Go(name, null, false).transform;
+            var list = new FieldSwitch[count];
+            for (int i = 0; i < count; i++)
+            {
+                var go = Go(name + i, holder);
+                go.layer = LayerMask.NameToLayer("Gimmick");
+                go.transform.position = new Vector3(10 + 3 * i, y);
+                if (collider) go.AddComponent<BoxCollider2D>();
+                var fs = list[i] = go.AddComponent<FieldSwitch>();
+                fs.onChangeSwitch.AddListener(s => onChange(s));
+            }
+            return list;
+        }
+
+        static void Toggle(FieldSwitch fs)
+        {
+            StandAbove(fs.transform.position);
+            Assert.True(SearchShown);
+            Host.Tap("Search");
+        }
+
+        [Fact]
+        public void AllTheLeversDown()
+        {
+            Fresh();
+            var doorAt = new Vector2(1, 2);
+            var kabe = Wall(doorAt);
+            var door = Go("扉", null, false);
+            洋館１階部屋00_02_すべてのスイッチ puzzle = null;
+            var levers = Switches("レバー", 6, 0, fs => puzzle.OnChange(fs));
+            puzzle = Place<洋館１階部屋00_02_すべてのスイッチ>("すべてのスイッチ", new Vector2(0, -0.5f), p =>
+            {
+                p.Switchs = levers[0].transform.parent;
+                p.kabe = kabe;
+                p.door = door;
+                p.doorPosition = doorAt;
+            });
+            Wake(levers);
+            Host.Settle();
+            Assert.Equal(new[] { false, true, false, true, false, true }, levers.Select(l => l.IsOn));
+            Assert.Equal(new[] { "すべてのレバーをおろせ\n最初の状態に戻したい時は入り直せ" }, Search());
+
+            Toggle(levers[0]);
+            Assert.Equal(new[] { true, false, false, true, true, true }, levers.Select(l => l.IsOn));
+            Assert.False(door.activeSelf || Save.IsFlag(Flag(puzzle)));
+            Toggle(levers[0]);
+            Toggle(levers[1]);
+            Toggle(levers[3]);
+            Assert.False(door.activeSelf);
+            Toggle(levers[5]);
+            Assert.True(levers.All(l => l.IsOn && l.IsChanged));
+            Assert.True(door.activeSelf && Save.IsFlag(Flag(puzzle)));
+            Assert.Equal(uint.MaxValue, kabe.GetTileData(1, 2));
+            StandAbove(levers[2].transform.position);
+            Assert.False(SearchShown);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // The holder wakes with its switches once the puzzle is placed.
+        static void Wake(FieldSwitch[] switches) => switches[0].transform.parent.gameObject.SetActive(true);
+
+        [Fact]
+        public void TheSwitchesMatchTheOrbs()
+        {
+            Fresh();
+            var doorAt = new Vector2(-2, 5);
+            var kabe = Wall(doorAt);
+            var door = Go("扉", null, false);
+            洋館１階部屋00_宝玉とスイッチ puzzle = null;
+            var orbs = Switches("宝玉", 3, 20, fs => { }, false);
+            orbs[0].IsOn = orbs[2].IsOn = true;
+            var switches = Switches("スイッチ", 3, 0, fs => puzzle.OnChange());
+            puzzle = Place<洋館１階部屋00_宝玉とスイッチ>("宝玉とスイッチ", new Vector2(0, -0.5f), p =>
+            {
+                p.Hougyokus = orbs[0].transform.parent;
+                p.Switchs = switches[0].transform.parent;
+                p.kabe = kabe;
+                p.door = door;
+                p.doorPosition = doorAt;
+            });
+            Wake(orbs);
+            Wake(switches);
+            Host.Settle();
+            Toggle(switches[0]);
+            Toggle(switches[1]);
+            Assert.False(door.activeSelf || Save.IsFlag(Flag(puzzle)));
+            Assert.Equal(7u, kabe.GetTileData(-2, 5));
+            Toggle(switches[1]);
+            Toggle(switches[2]);
+            Assert.True(door.activeSelf && Save.IsFlag(Flag(puzzle)));
+            Assert.Equal(uint.MaxValue, kabe.GetTileData(-2, 5));
+            Assert.True(switches.All(s => s.IsChanged));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void StepOnTheSunStarAndMoonSwitches()
+        {
+            Fresh();
+            var chest = Go("宝箱");
+            chest.transform.position = new Vector3(0, 6);
+            var content = Go("スイッチ", null, false).transform;
+            var types = Enumerable.Repeat(洋館２階部屋04_スイッチ.SwitchType.太陽, 6)
+                .Concat(Enumerable.Repeat(洋館２階部屋04_スイッチ.SwitchType.星, 7))
+                .Concat(Enumerable.Repeat(洋館２階部屋04_スイッチ.SwitchType.月, 8)).ToArray();
+            var plates = new List<洋館２階部屋04_スイッチ>();
+            var events = Place<洋館２階部屋04_スイッチイベント>("スイッチイベント", new Vector2(0, -3), e =>
+            {
+                e.takarabako = chest;
+                e.Content = content;
+            });
+            for (int i = 0; i < types.Length; i++)
+            {
+                var go = Go("床スイッチ" + i, content);
+                go.transform.position = new Vector3(10 + 2 * i, 0);
+                go.AddComponent<BoxCollider2D>().isTrigger = true;
+                var s = go.AddComponent<洋館２階部屋04_スイッチ>();
+                s.type = types[i];
+                s.onChange.AddListener(events.OnChangeSwitch);
+                plates.Add(s);
+            }
+            content.gameObject.SetActive(true);
+            Host.Settle();
+            Assert.False(chest.activeSelf);
+
+            void Step(int i)
+            {
+                FieldPlayer.Instance.transform.position = plates[i].transform.position;
+                Host.Settle();
+                FieldPlayer.Instance.transform.position = new Vector3(0, 0);
+                Host.Settle();
+            }
+            for (int i = 0; i < 20; i++) Step(i);
+            Step(0);
+            Step(0);
+            Assert.False(chest.activeSelf || Save.IsFlag(Flag(events)));
+            Assert.Equal(20, plates.Count(p => p.IsOn));
+            Step(20);
+            Assert.True(chest.activeSelf && Save.IsFlag(Flag(events)));
+            Assert.True(ScriptEngine.Instance.IsEnd);
+            Step(3);
+            Assert.True(plates.All(p => p.IsOn && p.IsChanged));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}

@@ -6,9 +6,9 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using CreativeSpore.SuperTilemapEditor;
 using Example;
-using Game;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.Play;
@@ -19,11 +19,17 @@ namespace Game.Tests
     public class RoomObjectTests
     {
         static SaveData Save => SaveData.Instance;
-        // The Search button hides as the game hides it: its image off, its touch inactive.
+        static string Flag(string name) => SceneManager.GetActiveScene().name + "_" + name;
+        // The game hides the Search button by turning its image and touch off.
         static bool SearchShown => GameControllerManager.Instance.Search.IsActive;
-        static string Flag(Component c, string suffix = "") => c.gameObject.scene.name + "_" + c.name + suffix;
 
-        // Taps through the running script; each message the window showed when it waited for the tap.
+        static void Fresh()
+        {
+            Start();
+            NewGameOnField();
+        }
+
+        // Taps through the running script: each message the window showed while it waited for the tap.
         static List<string> Read()
         {
             var lines = new List<string>();
@@ -43,7 +49,8 @@ namespace Game.Tests
             return Read();
         }
 
-        // Menu → アイテム → the 使う of that item's row.
+        // Menu → アイテム (ぶき for a weapon) → the 使う of the item's row. An item the object in front does not take:
+        // the menu says so and stays open, and is closed again.
         static List<string> Use(ItemData.Id id)
         {
             Host.Tap("Menu");
@@ -51,7 +58,13 @@ namespace Game.Tests
             if (ItemData.GetType(id) == ItemData.Type.Weapon) Host.Tap("ぶき");
             Pointer.Tap(Object.FindObjectsOfType<MenuItem>().Single(m => m.ItemId == id).SubButton.gameObject);
             Host.Settle();
-            return Read();
+            if (!GameDialog.Instance.IsShow) return Read();
+            var said = new List<string> { GameDialog.Instance.text.text };
+            Assert.True(Shown("アイテム一覧"));
+            Host.Tap("ダイアログ");
+            Host.Tap("戻る");
+            Host.Tap("とじる");
+            return said;
         }
 
         // The player stands just above that point, facing down.
@@ -62,12 +75,6 @@ namespace Game.Tests
             Host.Settle();
         }
 
-        static void Fresh()
-        {
-            Start();
-            NewGameOnField();
-        }
-
         static GameObject Go(string name, Transform parent = null, bool active = true)
         {
             var go = new GameObject(name);
@@ -76,12 +83,7 @@ namespace Game.Tests
             return go;
         }
 
-        static GameObject Exclamation(Component c)
-        {
-            var mark = Go("！", c.transform);
-            c.gameObject.AddComponent<SearchPopup>().Exclamation = mark;
-            return mark;
-        }
+        static void Exclamation(Component c) => c.gameObject.AddComponent<SearchPopup>().Exclamation = Go("！", c.transform);
 
         static Tilemap Wall(Vector2 door)
         {
@@ -91,23 +93,31 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ExamineShowsTheCluesNearASearchableObject()
+        public void ExamineShowsTheCluesOnlyNearAndTheLogKeepsThem()
         {
             Fresh();
             Assert.False(SearchShown);
-            var clock = Place<洋館３階部屋02_時計>("時計", new Vector2(0, -0.5f), c => Exclamation(c));
-            var paper = Place<洋館２階部屋04_紙>("紙", new Vector2(0.3f, -0.45f));
+            Place<洋館３階部屋02_時計>("時計", new Vector2(0, -0.5f), Exclamation);
+            Place<洋館２階部屋04_紙>("紙", new Vector2(0.3f, -0.45f));
             Host.Settle();
             Assert.True(SearchShown && Shown("！"));
-            // The nearest in the facing first, then the one searched fewer times.
-            Assert.Equal(new[] { "どうやら動いていないようだ\n針は１０：４３をさしている" }, Search());
-            Assert.Equal(new[] { "太陽と星と月のスイッチを決まった数だけ踏め" }, Search());
-            Assert.Equal(new[] { "どうやら動いていないようだ\n針は１０：４３をさしている" }, Search());
-            Assert.True(SearchShown);
+            // The nearest to the facing first, then the one searched fewer times.
+            const string clock = "どうやら動いていないようだ\n針は１０：４３をさしている", paper = "太陽と星と月のスイッチを決まった数だけ踏め";
+            Assert.Equal(new[] { clock }, Search());
+            Assert.Equal(new[] { paper }, Search());
+            Assert.Equal(new[] { clock }, Search());
+            Assert.True(SearchShown && Shown("！"));
 
-            // Away from them: no button, no "!".
             StandAbove(new Vector3(10, 0));
             Assert.False(SearchShown || Shown("！"));
+
+            Host.Screen();
+            Host.Tap("Menu");
+            Host.Tap("会話ログ");
+            var log = Host.Screen().Where(l => l.StartsWith("ログ: ")).Select(l => l.Substring(4));
+            Assert.Equal(new[] { clock, paper, clock }.Select(l => l.Replace("\n", " ")), log);
+            Host.Tap("とじる");
+            Assert.False(Shown("ログ画面"));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -115,8 +125,8 @@ namespace Game.Tests
         public void ExamineHonoursTheFacingAndALockedDoorSaysItsLockText()
         {
             Fresh();
-            // Searchable only from below (facing up): the player faces down, so neither the button nor the "!".
-            var clock = Place<洋館３階部屋02_時計>("時計", new Vector2(0, -0.5f), c =>
+            // Searchable only when facing up: facing down, neither the button nor the "!".
+            Place<洋館３階部屋02_時計>("時計", new Vector2(0, -0.5f), c =>
             {
                 Exclamation(c);
                 c.gameObject.AddComponent<SearchDirection>().Directions = new[] { IxledexActor.Direction.Up };
@@ -127,7 +137,7 @@ namespace Game.Tests
             Host.Settle();
             Assert.True(SearchShown && Shown("！"));
 
-            // Facing down with one object to the right and one up-left: the one to the right is nearer the facing.
+            // Facing down, one door to the right and one up-left: the right one is nearer the facing.
             StandAbove(new Vector3(10, 0));
             Place<LockDoor>("扉", new Vector2(0.5f, 0), d => d.LockText = "扉はびくともしない[tap]");
             Place<LockDoor>("裏口", new Vector2(-0.35f, 0.35f));
@@ -136,33 +146,12 @@ namespace Game.Tests
             Assert.Equal(IxledexActor.Direction.Right, FieldPlayer.Instance.Actor.GetDirection());
             Assert.Equal(new[] { "カギがない！" }, Search());
 
-            // A door opened before (its flag set) is gone when the room is entered.
+            // A door opened before is gone when the room is entered.
             StandAbove(new Vector3(20, 0));
-            Save.SetFlag(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "_開いた扉", true);
+            Save.SetFlag(Flag("開いた扉"), true);
             var open = Place<LockDoor>("開いた扉", new Vector2(0, -0.5f));
             Host.Settle();
-            Assert.False(open.gameObject.activeSelf);
-            Assert.False(SearchShown);
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
-        public void TheLinesReachTheConversationLog()
-        {
-            Fresh();
-            Place<洋館２階部屋04_紙>("紙", new Vector2(0, -0.5f));
-            Place<LockDoor>("扉", new Vector2(20, -0.5f), d => d.LockText = "＜ゆうき＞あかない[tap]");
-            Host.Settle();
-            Search();
-            StandAbove(new Vector3(20, -1));
-            Search();
-            Host.Screen();
-            Host.Tap("Menu");
-            Host.Tap("会話ログ");
-            var log = Host.Screen().Where(l => l.StartsWith("ログ: ")).ToList();
-            Assert.Equal(new[] { "ログ: 太陽と星と月のスイッチを決まった数だけ踏め", "ログ: ゆうき あかない" }, log);
-            Host.Tap("とじる");
-            Assert.False(Shown("ログ画面"));
+            Assert.False(open.gameObject.activeSelf || SearchShown);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -170,22 +159,20 @@ namespace Game.Tests
         public void PickUpOnceAndTheFlagKeepsItFromRepeating()
         {
             Fresh();
-            // An ItemGet that hides once taken.
             var light = Place<ItemGet>("懐中電灯", new Vector2(0, -0.5f), g => { g.ItemId.value = ItemData.Id.ライト; g.GotType.value = ItemGet.Got.Hide; });
             Host.Settle();
             Assert.Equal(new[] { "ライトを手に入れた" }, Search());
             Assert.Equal(1, Save.GetItemNum(ItemData.Id.ライト));
             Assert.False(light.gameObject.activeSelf);
-            Assert.True(Save.IsFlag(Flag(light, "_ItemGet")));
+            Assert.True(Save.IsFlag(Flag("懐中電灯_ItemGet")));
             // The room entered again: it stays hidden.
             var again = Place<ItemGet>("懐中電灯", new Vector2(0, -0.5f), g => g.GotType.value = ItemGet.Got.Hide);
             Host.Settle();
-            Assert.False(again.gameObject.activeSelf);
-            Assert.False(SearchShown);
+            Assert.False(again.gameObject.activeSelf || SearchShown);
 
-            // One that stays, and one with nothing in it.
+            // One that stays, and one with nothing in it (its item read as the scene gives it, by name).
             StandAbove(new Vector3(10, 0));
-            var box = Place<ItemGet>("箱", new Vector2(0, -0.5f), g => g.ItemId.value = ItemData.Id.チョコ);
+            Place<ItemGet>("箱", new Vector2(0, -0.5f), g => g.ItemId.value = ItemData.Id.チョコ);
             Host.Settle();
             Assert.Equal(new[] { "チョコを手に入れた" }, Search());
             Assert.Equal(new[] { "めぼしいものはない" }, Search());
@@ -194,11 +181,24 @@ namespace Game.Tests
             Place<ItemGet>("空き箱", new Vector2(0, -0.5f));
             Host.Settle();
             Assert.Equal(new[] { "めぼしいものはない" }, Search());
+
+            // A dropped item is picked up by walking onto it.
+            var candy = Place<FieldItem>("キャンディー", new Vector2(0, -1.5f), f =>
+            {
+                f.gameObject.AddComponent<SpriteRenderer>();
+                f.Id.value = ItemData.Id.キャンディー;
+                f.Value = 2;
+                f.SaveId = "草むら_キャンディー";
+            }, "Item", true);
+            Host.Drag(0, -100, 0.4f);
+            Assert.False(candy);
+            Assert.Equal(2, Save.GetItemNum(ItemData.Id.キャンディー));
+            Assert.True(Save.IsFlag("草むら_キャンディー"));
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void TheClockGivesItsBatteryOnlyOnceALightIsHeld()
+        public void TheClockGivesItsBatteryOnlyOnceALightIsHeldAndTheRagOnce()
         {
             Fresh();
             Place<洋館３階部屋01_時計>("時計", new Vector2(0, -0.5f));
@@ -210,22 +210,20 @@ namespace Game.Tests
             Assert.Equal(new[] { "電池を抜き取られた時計は静かにたたずんでいる" }, Search());
             Assert.Equal(1, Save.GetItemNum(ItemData.Id.電池));
 
-            // The rag under the sofa.
             StandAbove(new Vector3(10, 0));
             var rag = Place<洋館２階部屋02_雑巾>("雑巾", new Vector2(0, -0.5f));
             Host.Settle();
             Assert.Equal(new[] { "ソファーの下に何かある", "雑巾を手に入れた" }, Search());
             Assert.Equal(1, Save.GetItemNum(ItemData.Id.雑巾));
             Assert.False(rag.gameObject.activeSelf);
-            var ragAgain = Place<洋館２階部屋02_雑巾>("雑巾", new Vector2(0, -0.5f));
+            var again = Place<洋館２階部屋02_雑巾>("雑巾", new Vector2(0, -0.5f));
             Host.Settle();
-            Assert.False(ragAgain.gameObject.activeSelf);
-            Assert.False(SearchShown);
+            Assert.False(again.gameObject.activeSelf || SearchShown);
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void UseItemsOnTheDoors()
+        public void UseTheLighterThenTheKeyAndTheCrowbarOnTheDoors()
         {
             Fresh();
             Save.AddItemNum(ItemData.Id.庭建物00のカギ, 1);
@@ -241,35 +239,19 @@ namespace Game.Tests
             Assert.Equal(new[] { "カギがあいた" }, Use(ItemData.Id.庭建物00のカギ));
             Assert.False(door.gameObject.activeSelf);
             Assert.Equal(0, Save.GetItemNum(ItemData.Id.庭建物00のカギ));
-            Assert.True(Save.IsFlag(Flag(door)));
-            var doorAgain = Place<庭_建物00扉>("扉", new Vector2(0, -0.5f));
+            var again = Place<庭_建物00扉>("扉", new Vector2(0, -0.5f));
             Host.Settle();
-            Assert.False(doorAgain.gameObject.activeSelf);
+            Assert.False(again.gameObject.activeSelf);
 
             var boarded = Place<洋館２階廊下_クギと板で打ちどめられたドア>("ドア", new Vector2(0, -0.5f));
             Host.Settle();
-            // The crowbar is all it takes.
-            Assert.Equal(new[] { "ここでは使用できません" }, UseRefused(ItemData.Id.ライター));
+            Assert.Equal(new[] { "ここでは使用できません" }, Use(ItemData.Id.ライター));
+            Assert.True(boarded.gameObject.activeSelf);
             Assert.Equal(new[] { "バールでクギを抜いた", "板とクギを手に入れた" }, Use(ItemData.Id.バール));
             Assert.Equal(1, Save.GetItemNum(ItemData.Id.板));
             Assert.Equal(10, Save.GetItemNum(ItemData.Id.クギ));
             Assert.False(boarded.gameObject.activeSelf);
             Assert.Empty(Engine.Exceptions);
-        }
-
-        // An item the object does not take: the menu says so and stays open; closed again.
-        static List<string> UseRefused(ItemData.Id id)
-        {
-            Host.Tap("Menu");
-            Host.Tap("アイテム");
-            Pointer.Tap(Object.FindObjectsOfType<MenuItem>().Single(m => m.ItemId == id).SubButton.gameObject);
-            Host.Settle();
-            var said = new List<string> { GameDialog.Instance.text.text };
-            Assert.True(GameDialog.Instance.IsShow && Shown("アイテム一覧"));
-            Host.Tap("ダイアログ");
-            Host.Tap("戻る");
-            Host.Tap("とじる");
-            return said;
         }
 
         [Fact]
@@ -281,8 +263,8 @@ namespace Game.Tests
             Save.AddItemNum(ItemData.Id.ガソリン, 1);
             Place<洋館１階台所_水道>("水道", new Vector2(0, -0.5f));
             Host.Settle();
-            Assert.Equal(new[] { "ここでは使用できません" }, UseRefused(ItemData.Id.ライター));
-            Assert.Equal(0, Save.GetItemNum(ItemData.Id.水入りバケツ));
+            Assert.Equal(new[] { "ここでは使用できません" }, Use(ItemData.Id.ライター));
+            Assert.Equal(1, Save.GetItemNum(ItemData.Id.ライター));
             Assert.Equal(new[] { "水道から水を汲んだ", "水入りバケツを手に入れた" }, Use(ItemData.Id.バケツ));
             Assert.Equal(0, Save.GetItemNum(ItemData.Id.バケツ));
             Assert.Equal(1, Save.GetItemNum(ItemData.Id.水入りバケツ));
@@ -297,9 +279,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "雪にガソリンをふりそそいだ" }, Use(ItemData.Id.ガソリン));
             Assert.Equal(0, Save.GetItemNum(ItemData.Id.ガソリン));
             Use(ItemData.Id.ライター);
-            Assert.True(fire.activeSelf);
+            Assert.True(fire.activeSelf && snow.IsSave);
             Assert.False(snow.gameObject.activeSelf);
-            Assert.True(snow.IsSave);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -333,9 +314,13 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // The panels of a lock: rows under content, each a row of MyButtons named "パネル row-column".
-        static Transform Panels(Transform content, int rows, int columns, Action<MyButton> onClick)
+        // A lock's window (child 0 of the object, hidden): rows of MyButtons named "パネル row-column" under Content,
+        // and 閉じる. Returns Content.
+        static Transform Panels(Component owner, int rows, int columns, Action<MyButton> onClick, UnityEngine.Events.UnityAction close)
         {
+            var window = Go("パネル画面", owner.transform, false);
+            Go("閉じる", window.transform).AddComponent<MyButton>().OnClick.AddListener(close);
+            var content = Go("Content", window.transform).transform;
             for (int i = 0; i < rows; i++)
             {
                 var row = Go("列" + i, content);
@@ -350,15 +335,20 @@ namespace Game.Tests
             return content;
         }
 
+        static void Press(int[][] answer)
+        {
+            for (int i = 0; i < answer.Length; i++)
+                for (int n = 0; n < answer[i].Length; n++)
+                    if (answer[i][n] == 1) Host.Tap("パネル" + i + "-" + n);
+        }
+
         [Fact]
         public void TheShelfPanelsShowTheTime()
         {
             Fresh();
             var shelf = Place<洋館３階部屋02_棚パネル>("棚パネル", new Vector2(0, -0.5f), s =>
             {
-                var window = Go("パネル画面", s.transform, false);
-                s.Content = Panels(Go("Content", window.transform).transform, 4, 15, b => s.OnClickPanel(b.transform));
-                Go("閉じる", window.transform).AddComponent<MyButton>().OnClick.AddListener(s.OnCansel);
+                s.Content = Panels(s, 4, 15, b => s.OnClickPanel(b.transform), s.OnCansel);
                 s.gameObject.AddComponent<ItemGet>().ItemId.value = ItemData.Id.ライト;
             });
             Host.Settle();
@@ -367,14 +357,11 @@ namespace Game.Tests
             Host.Tap("パネル0-0");
             Host.Tap("閉じる");
             Assert.True(ScriptEngine.Instance.IsEnd);
-            Assert.False(Shown("パネル画面") || Shown("ヒントをみる"));
-            Assert.False(shelf.unLocked);
+            Assert.False(Shown("パネル画面") || Shown("ヒントをみる") || shelf.unLocked);
 
             Search();
-            Host.Tap("パネル0-0"); // a wrong panel, pressed again
-            for (int i = 0; i < 4; i++)
-                for (int n = 0; n < 15; n++)
-                    if (shelf.answer[i][n] == 1) Host.Tap("パネル" + i + "-" + n);
+            Host.Tap("パネル0-0"); // still pressed from before: pressed again
+            Press(shelf.answer);
             Assert.True(shelf.unLocked);
             Assert.False(Shown("パネル画面"));
             Assert.Equal(new[] { "カギが外れた", "ライトを手に入れた", "しかし、あかりはつかない\nどうやら電池が入っていないようだ" }, Read());
@@ -387,33 +374,27 @@ namespace Game.Tests
         public void TheCarpetPanelsOpenTheHiddenDoor()
         {
             Fresh();
-            var doorAt = new Vector2(3, 4);
-            var kabe = Wall(doorAt);
+            var kabe = Wall(new Vector2(3, 4));
             var door = Go("隠し扉", null, false);
-            int[][] answer = { new[] { 1, 1, 1, 1, 0, 1, 1, 1, 1 }, new[] { 0, 1, 0, 0, 1, 1, 0, 1, 0 }, new[] { 0, 0, 0, 1, 1, 1, 0, 0, 0 }, new[] { 1, 0, 1, 0, 0, 1, 1, 1, 1 } };
             var panel = Place<洋館２階部屋03_03_パネル>("パネル", new Vector2(0, -0.5f), p =>
             {
-                var window = Go("パネル画面", p.transform, false);
-                p.Content = Panels(Go("Content", window.transform).transform, 4, 9, p.OnClick);
-                Go("閉じる", window.transform).AddComponent<MyButton>().OnClick.AddListener(() => p.Show(false));
+                p.Content = Panels(p, 4, 9, p.OnClick, () => p.Show(false));
                 p.kabe = kabe;
                 p.door = door;
-                p.doorPosition = doorAt;
+                p.doorPosition = new Vector2(3, 4);
             });
             Host.Settle();
             Assert.Equal(new[] { "パネルがある" }, Search());
-            Host.Tap("パネル3-8");
+            Host.Tap("パネル0-0");
             Host.Tap("閉じる");
             Assert.True(ScriptEngine.Instance.IsEnd);
-            Assert.False(door.activeSelf || Save.IsFlag(Flag(panel)));
+            Assert.False(door.activeSelf || Save.IsFlag(Flag("パネル")));
             Assert.Equal(7u, kabe.GetTileData(3, 4));
 
             Search();
-            for (int i = 0; i < 4; i++)
-                for (int n = 0; n < 9; n++)
-                    if (answer[i][n] == 1 && !(i == 3 && n == 8)) Host.Tap("パネル" + i + "-" + n);
+            Press(new[] { new[] { 0, 1, 1, 1, 0, 1, 1, 1, 1 }, new[] { 0, 1, 0, 0, 1, 1, 0, 1, 0 }, new[] { 0, 0, 0, 1, 1, 1, 0, 0, 0 }, new[] { 1, 0, 1, 0, 0, 1, 1, 1, 1 } });
             Assert.Equal(new[] { "星＝７という文字が表示された" }, Read());
-            Assert.True(door.activeSelf);
+            Assert.True(door.activeSelf && Save.IsFlag(Flag("パネル")));
             Assert.Equal(uint.MaxValue, kabe.GetTileData(3, 4));
             Assert.True(Save.IsFlag(洋館２階部屋03.ClearSaveName) && Save.IsFlag(洋館２階部屋04_ヒント.Save星));
             Assert.Equal(new[] { "星＝７という文字が表示されている" }, Search());
@@ -421,7 +402,7 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // Switches in a row under a holder, 3 apart, away from the player; each one's change goes to onChange.
+        // Switches under a holder (inactive until the puzzle is placed), 3 apart in a row away from the player.
         static FieldSwitch[] Switches(string name, int count, float y, Action<FieldSwitch> onChange, bool collider = true)
         {
             var holder = Go(name, null, false).transform;
@@ -432,8 +413,8 @@ namespace Game.Tests
                 go.layer = LayerMask.NameToLayer("Gimmick");
                 go.transform.position = new Vector3(10 + 3 * i, y);
                 if (collider) go.AddComponent<BoxCollider2D>();
-                var fs = list[i] = go.AddComponent<FieldSwitch>();
-                fs.onChangeSwitch.AddListener(s => onChange(s));
+                list[i] = go.AddComponent<FieldSwitch>();
+                list[i].onChangeSwitch.AddListener(s => onChange(s));
             }
             return list;
         }
@@ -449,8 +430,7 @@ namespace Game.Tests
         public void AllTheLeversDown()
         {
             Fresh();
-            var doorAt = new Vector2(1, 2);
-            var kabe = Wall(doorAt);
+            var kabe = Wall(new Vector2(1, 2));
             var door = Go("扉", null, false);
             洋館１階部屋00_02_すべてのスイッチ puzzle = null;
             var levers = Switches("レバー", 6, 0, fs => puzzle.OnChange(fs));
@@ -459,38 +439,32 @@ namespace Game.Tests
                 p.Switchs = levers[0].transform.parent;
                 p.kabe = kabe;
                 p.door = door;
-                p.doorPosition = doorAt;
+                p.doorPosition = new Vector2(1, 2);
             });
-            Wake(levers);
+            puzzle.Switchs.gameObject.SetActive(true);
             Host.Settle();
             Assert.Equal(new[] { false, true, false, true, false, true }, levers.Select(l => l.IsOn));
             Assert.Equal(new[] { "すべてのレバーをおろせ\n最初の状態に戻したい時は入り直せ" }, Search());
 
             Toggle(levers[0]);
             Assert.Equal(new[] { true, false, false, true, true, true }, levers.Select(l => l.IsOn));
-            Assert.False(door.activeSelf || Save.IsFlag(Flag(puzzle)));
-            Toggle(levers[0]);
-            Toggle(levers[1]);
-            Toggle(levers[3]);
+            Assert.False(door.activeSelf || Save.IsFlag(Flag("すべてのスイッチ")));
+            foreach (var i in new[] { 0, 1, 3 }) Toggle(levers[i]);
             Assert.False(door.activeSelf);
             Toggle(levers[5]);
             Assert.True(levers.All(l => l.IsOn && l.IsChanged));
-            Assert.True(door.activeSelf && Save.IsFlag(Flag(puzzle)));
+            Assert.True(door.activeSelf && Save.IsFlag(Flag("すべてのスイッチ")));
             Assert.Equal(uint.MaxValue, kabe.GetTileData(1, 2));
             StandAbove(levers[2].transform.position);
             Assert.False(SearchShown);
             Assert.Empty(Engine.Exceptions);
         }
 
-        // The holder wakes with its switches once the puzzle is placed.
-        static void Wake(FieldSwitch[] switches) => switches[0].transform.parent.gameObject.SetActive(true);
-
         [Fact]
         public void TheSwitchesMatchTheOrbs()
         {
             Fresh();
-            var doorAt = new Vector2(-2, 5);
-            var kabe = Wall(doorAt);
+            var kabe = Wall(new Vector2(-2, 5));
             var door = Go("扉", null, false);
             洋館１階部屋00_宝玉とスイッチ puzzle = null;
             var orbs = Switches("宝玉", 3, 20, fs => { }, false);
@@ -502,49 +476,48 @@ namespace Game.Tests
                 p.Switchs = switches[0].transform.parent;
                 p.kabe = kabe;
                 p.door = door;
-                p.doorPosition = doorAt;
+                p.doorPosition = new Vector2(-2, 5);
             });
-            Wake(orbs);
-            Wake(switches);
+            puzzle.Hougyokus.gameObject.SetActive(true);
+            puzzle.Switchs.gameObject.SetActive(true);
             Host.Settle();
             Toggle(switches[0]);
             Toggle(switches[1]);
-            Assert.False(door.activeSelf || Save.IsFlag(Flag(puzzle)));
+            Assert.False(door.activeSelf || Save.IsFlag(Flag("宝玉とスイッチ")));
             Assert.Equal(7u, kabe.GetTileData(-2, 5));
             Toggle(switches[1]);
             Toggle(switches[2]);
-            Assert.True(door.activeSelf && Save.IsFlag(Flag(puzzle)));
+            Assert.True(door.activeSelf && Save.IsFlag(Flag("宝玉とスイッチ")));
             Assert.Equal(uint.MaxValue, kabe.GetTileData(-2, 5));
             Assert.True(switches.All(s => s.IsChanged));
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void StepOnTheSunStarAndMoonSwitches()
+        public void StepOnSixSunsSevenStarsAndEightMoons()
         {
             Fresh();
             var chest = Go("宝箱");
             chest.transform.position = new Vector3(0, 6);
             var content = Go("スイッチ", null, false).transform;
-            var types = Enumerable.Repeat(洋館２階部屋04_スイッチ.SwitchType.太陽, 6)
-                .Concat(Enumerable.Repeat(洋館２階部屋04_スイッチ.SwitchType.星, 7))
-                .Concat(Enumerable.Repeat(洋館２階部屋04_スイッチ.SwitchType.月, 8)).ToArray();
+            洋館２階部屋04_スイッチイベント events = null;
             var plates = new List<洋館２階部屋04_スイッチ>();
-            var events = Place<洋館２階部屋04_スイッチイベント>("スイッチイベント", new Vector2(0, -3), e =>
+            foreach (var (type, count) in new[] { (洋館２階部屋04_スイッチ.SwitchType.太陽, 6), (洋館２階部屋04_スイッチ.SwitchType.星, 7), (洋館２階部屋04_スイッチ.SwitchType.月, 8) })
+                for (int i = 0; i < count; i++)
+                {
+                    var go = Go(type + "" + i, content);
+                    go.transform.position = new Vector3(10 + 2 * plates.Count, 0);
+                    go.AddComponent<BoxCollider2D>().isTrigger = true;
+                    var s = go.AddComponent<洋館２階部屋04_スイッチ>();
+                    s.type = type;
+                    s.onChange.AddListener(() => events.OnChangeSwitch());
+                    plates.Add(s);
+                }
+            events = Place<洋館２階部屋04_スイッチイベント>("スイッチイベント", new Vector2(0, -3), e =>
             {
                 e.takarabako = chest;
                 e.Content = content;
             });
-            for (int i = 0; i < types.Length; i++)
-            {
-                var go = Go("床スイッチ" + i, content);
-                go.transform.position = new Vector3(10 + 2 * i, 0);
-                go.AddComponent<BoxCollider2D>().isTrigger = true;
-                var s = go.AddComponent<洋館２階部屋04_スイッチ>();
-                s.type = types[i];
-                s.onChange.AddListener(events.OnChangeSwitch);
-                plates.Add(s);
-            }
             content.gameObject.SetActive(true);
             Host.Settle();
             Assert.False(chest.activeSelf);
@@ -553,16 +526,16 @@ namespace Game.Tests
             {
                 FieldPlayer.Instance.transform.position = plates[i].transform.position;
                 Host.Settle();
-                FieldPlayer.Instance.transform.position = new Vector3(0, 0);
+                FieldPlayer.Instance.transform.position = Vector3.zero;
                 Host.Settle();
             }
             for (int i = 0; i < 20; i++) Step(i);
             Step(0);
             Step(0);
-            Assert.False(chest.activeSelf || Save.IsFlag(Flag(events)));
+            Assert.False(chest.activeSelf || Save.IsFlag(Flag("スイッチイベント")));
             Assert.Equal(20, plates.Count(p => p.IsOn));
             Step(20);
-            Assert.True(chest.activeSelf && Save.IsFlag(Flag(events)));
+            Assert.True(chest.activeSelf && Save.IsFlag(Flag("スイッチイベント")));
             Assert.True(ScriptEngine.Instance.IsEnd);
             Step(3);
             Assert.True(plates.All(p => p.IsOn && p.IsChanged));

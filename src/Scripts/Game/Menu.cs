@@ -16,6 +16,7 @@ namespace Game
 
         public void On情報()
         {
+            Show(false); // the memo book pauses the field itself, and its とじる resumes it
             Information.Instance.Open();
         }
         public void On会話ログ()

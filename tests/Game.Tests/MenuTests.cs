@@ -418,6 +418,13 @@ namespace Game.Tests
             public void OnPointerClick(PointerEventData e) { if (add) menu.Add(gameObject); else menu.Dec(gameObject); }
         }
 
+        static Button Button(Transform parent, string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
+            go.transform.SetParent(parent, false);
+            return go.GetComponent<Button>();
+        }
+
         [Fact]
         public void DebugTools_ItemMenuListsEveryItem_ZenkaiHeals_CanvasHidesDuringScripts()
         {
@@ -425,7 +432,8 @@ namespace Game.Tests
             // The debug canvas as its scene holds it: the item menu (window, rows of name, count, +, -), the heal button.
             var canvas = new GameObject("DebugCanvas", typeof(RectTransform));
             canvas.SetActive(false);
-            var menu = new GameObject("DebugItemMenu", typeof(RectTransform)).AddComponent<DebugItemMenu>();
+            var menu = new GameObject("DebugItemMenu", typeof(RectTransform), typeof(Image), typeof(Button)).AddComponent<DebugItemMenu>();
+            menu.GetComponent<Button>().onClick.AddListener(menu.Open);
             menu.transform.SetParent(canvas.transform, false);
             var window = new GameObject("アイテム増減", typeof(RectTransform));
             window.transform.SetParent(menu.transform, false);
@@ -442,14 +450,14 @@ namespace Game.Tests
                 b.GetComponent<Press>().add = add;
                 b.transform.SetParent(row, false);
             }
-            var zenkai = new GameObject("全快", typeof(RectTransform), typeof(Image), typeof(Button), typeof(DebugZenkai));
-            zenkai.GetComponent<Button>().onClick.AddListener(zenkai.GetComponent<DebugZenkai>().OnClick);
-            zenkai.transform.SetParent(canvas.transform, false);
+            Button(window.transform, "閉じる").onClick.AddListener(menu.Close);
+            var zenkai = Button(canvas.transform, "全快").gameObject;
+            zenkai.GetComponent<Button>().onClick.AddListener(zenkai.AddComponent<DebugZenkai>().OnClick);
             canvas.AddComponent<DebugCanvas>();
             canvas.SetActive(true);
             Host.Settle();
 
-            menu.Open();
+            Host.Tap("DebugItemMenu");
             var rows = Enumerable.Range(0, menu.Content.childCount).Select(menu.Content.GetChild).ToArray();
             Assert.Equal(Enumerable.Range(1, (int)Id.女神像).Select(i => ItemData.GetName((Id)i)), rows.Select(r => r.GetChild(0).GetComponent<Text>().text));
             Click(rows[(int)Id.クギ - 1].GetChild(2).gameObject);
@@ -459,7 +467,7 @@ namespace Game.Tests
             Click(rows[(int)Id.棒 - 1].GetChild(3).gameObject); // none to take away
             Assert.Equal((1, 1, 0), (SaveData.Instance.GetItemNum(Id.クギ), SaveData.Instance.GetItemNum(Id.女神像), SaveData.Instance.GetItemNum(Id.棒)));
             Assert.Equal("1", rows[(int)Id.クギ - 1].GetChild(1).GetComponent<Text>().text);
-            menu.Close();
+            Host.Tap("閉じる");
             Assert.False(window.activeSelf);
 
             Chara(0).Heart = 1;

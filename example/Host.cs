@@ -71,12 +71,12 @@ namespace Example
             }
         }
 
-        // Fading, loading a room, a tween playing, or a script or a battle going on without asking anything.
+        // Fading, loading a room, a tween playing (one that ends), or a script or a battle going on without asking anything.
         static bool Busy()
         {
             var game = GameController.Instance;
             if (Fade.IsFade() || GameData.Instance.loadingScene || (game != null && game._isLoadingRoom)) return true;
-            if (DOTween.TotalPlayingTweens() > 0) return true;
+            if (DOTween.PlayingTweens().Exists(t => t.Loops() >= 0)) return true; // an endless loop is never waited for
             var script = ScriptEngine.Instance;
             var battle = BattleController.Instance;
             bool running = (script != null && !script.IsEnd && !script.isTapWait) || (battle != null && battle.IsRun);

@@ -44,6 +44,9 @@ namespace DG.Tweening
         // How many tweens are playing now (the host waits for them).
         public static int TotalPlayingTweens() => tweens.FindAll(t => t.IsPlaying()).Count;
 
+        // The tweens playing now (the host waits for those that end: see Tween.Loops).
+        public static List<Tween> PlayingTweens() => tweens.FindAll(t => t.IsPlaying());
+
         internal static void Add(Tween t) { Hook(); tweens.Add(t); }
 
         static void Hook()

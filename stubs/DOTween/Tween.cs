@@ -26,6 +26,7 @@ namespace DG.Tweening
         public bool IsActive() => active;
         public bool IsPlaying() => active && playing && !complete;
         public bool IsComplete() => complete;
+        public int Loops() => loops; // -1: endless
 
         public void Kill(bool complete = false)
         {

@@ -14,6 +14,11 @@ namespace Game
 
         void Awake()
         {
+            if (Exclamation == null) // added at run time (洋館２階廊下_大穴): it holds its own "!"
+            {
+                Exclamation = new GameObject("！");
+                Exclamation.transform.SetParent(transform, false);
+            }
             HideExclamation();
         }
 

@@ -41,9 +41,6 @@ namespace DG.Tweening
             return all.Length;
         }
 
-        // How many tweens are playing now (the host waits for them).
-        public static int TotalPlayingTweens() => tweens.FindAll(t => t.IsPlaying()).Count;
-
         // The tweens playing now (the host waits for those that end: see Tween.Loops).
         public static List<Tween> PlayingTweens() => tweens.FindAll(t => t.IsPlaying());
 

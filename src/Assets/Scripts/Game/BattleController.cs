@@ -246,7 +246,7 @@ namespace Game
             {
                 if (CanBattlerBehavior((BattleCommand.Command.Battler)i))
                 {
-                    cantBehaviorCharacterNum = 0;
+                    cantBehaviorCharacterNum++;
                 }
             }
 

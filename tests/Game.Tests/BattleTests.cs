@@ -47,15 +47,16 @@ namespace Game.Tests
             Host.Settle();
         }
 
-        // Taps AnyTouch until the battle asks for commands again or ends; gives each message it waited on.
+        // Taps AnyTouch until the battle asks for commands again or ends; gives each message it waited on (what was
+        // added to the window since the last wait, or the whole window once cleared).
         static List<string> Go()
         {
             var seen = new List<string>();
-            for (int n = 0; n < 300 && Shown("AnyTouch"); n++)
+            for (string last = null; seen.Count < 300 && Shown("AnyTouch"); Host.Tap("AnyTouch"), Host.Wait(0.3f))
             {
-                if (seen.Count == 0 || seen[^1] != Message) seen.Add(Message);
-                Host.Tap("AnyTouch");
-                Host.Wait(0.3f);
+                var now = Message;
+                if (now != last) seen.Add(last != null && last != "" && now.StartsWith(last) ? now.Substring(last.Length) : now);
+                last = now;
             }
             return seen;
         }
@@ -141,12 +142,95 @@ namespace Game.Tests
             Assert.False(Shown("Commands"));
             Assert.Empty(Engine.Exceptions);
         }
+        [Fact]
+        public void ResolutionOrderDamageDefendAndCover()
+        {
+            // 速攻 and かんしゃく go first; ゆうき covers あい; とものぶ defends (60 against 51 × 1.5).
+            foreach (var (seed, skill) in new[] { (2, "速攻"), (1, "かんしゃく") })
+            {
+                Appear(EnemyData.Id.おおぐちピアノ, seed, () => Level(2100));
+                Host.Tap("AnyTouch");
+                Choose("とくぎ", "かばう", "キャラ2", "身をまもる", "とくぎ", skill);
+                var log = Go();
+                Assert.Equal("あいの" + skill, log[0]);
+                int dealt = Damage(log[1], "おおぐちピアノ");
+                Assert.Equal(570 - dealt, EnemyHp);
+                Assert.Contains("ゆうきのかばうゆうきはあいをかばっている", log);
+                Assert.Equal(Party[2].MaxHeart, Party[2].Heart);
+                Assert.Equal(Party[0].MaxHeart - log.Where(l => l.StartsWith("ゆうきに")).Sum(l => Damage(l, "ゆうき")), Party[0].Heart);
+                Assert.Equal(64, Party[0].Mp);
+                if (skill == "速攻")
+                {
+                    Assert.InRange(dealt, 13, 15); // (50 - 36) ± 10 %
+                    Assert.Contains("ゆうきはあいをかばった！", log);
+                    Assert.Contains("とものぶにダメージは与えられなかった", log);
+                    Assert.Equal(96, Party[2].Mp);
+                }
+                else
+                {
+                    Assert.InRange(dealt, 297, 363); // あいの体力 165 × 2 ± 10 %
+                    Assert.Equal(0, Party[2].Mp);
+                }
+            }
+
+            // こうもりん (回避 15): a critical hit of ゆうき (level.json: 5 %) is 10 × 1.5 whatever the defense; both sides evade.
+            Appear(EnemyData.Id.こうもりん, 38);
+            Host.Tap("AnyTouch");
+            var fight = new List<string>();
+            while (Shown("Commands"))
+            {
+                Choose("たたかう", "たたかう", "たたかう");
+                fight.AddRange(Go());
+            }
+            var all = string.Join("|", fight);
+            Assert.Contains("とものぶの攻撃|こうもりんはひらりと身をかわした", all);
+            Assert.Contains("こうもりんの攻撃|とものぶはひらりと身をかわした", all);
+            Assert.Contains("ゆうきの攻撃|こうもりんに3のダメージ！", all); // (10 - 6) ± 10 %
+            Assert.Contains("会心の一撃！！こうもりんに16のダメージ！", all);
+            Assert.Contains("こうもりんをたおした！", all);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AttackSkillsCostTheirMp()
+        {
+            // おおぐちピアノ: 防御 36, 回避 0; ゆうき and あい at level 15 (攻撃 66 and 50, 精神 66 and 99).
+            Appear(EnemyData.Id.おおぐちピアノ, 0, () => Level(2100));
+            Host.Tap("AnyTouch");
+            Choose("とくぎ", "二回攻撃", "身をまもる", "とくぎ", "連撃");
+            var log = string.Join("|", Go());
+            Assert.Contains("ゆうきの二回攻撃|おおぐちピアノに32のダメージ！|２撃目！おおぐちピアノに32のダメージ！", log); // (66 - 36) ± 10 %
+            Assert.Contains("あいの連撃|おおぐちピアノに14のダメージ！|２連撃目！|おおぐちピアノに15のダメージ！|", log);
+            Assert.Equal((60, 91), (Party[0].Mp, Party[2].Mp));
+            Choose("とくぎ", "一撃", "身をまもる", "とくぎ", "必中");
+            log = string.Join("|", Go());
+            Assert.Contains("ゆうきの一撃|おおぐちピアノに65のダメージ！", log); // (66 × 1.5 - 36) ± 10 %
+            Assert.Contains("あいの必中|おおぐちピアノに13のダメージ！", log);
+            Assert.Equal((56, 88), (Party[0].Mp, Party[2].Mp));
+            Assert.Equal(570 - 32 - 32 - 14 - 15 - 65 - 13, EnemyHp);
+
+            // Too little 精神 for 一撃 (4): its row cannot be chosen, かばう (2) can; やめる goes back to the commands.
+            Party[0].Mp = 3;
+            Choose("とくぎ");
+            var rows = Battle.BattleSkill.Content.GetComponentsInChildren<Button>();
+            Assert.Equal(new[] { "一撃", "4", "False", "かばう", "2", "True" }, rows.Take(2).SelectMany(b =>
+                new[] { b.transform.GetChild(0).GetComponent<Text>().text, b.transform.GetChild(1).GetComponent<Text>().text, b.interactable.ToString() }));
+            Choose("一撃");
+            Assert.True(Shown("とくぎリスト"));
+            Choose("やめる");
+            Assert.Equal("ゆうき", TextOf("行動する人"));
+            Assert.True(Shown("Commands"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         void Turn(EnemyData.Id id, int seed, System.Action setup, params string[] steps)
         {
             Appear(id, seed, setup);
             Host.Tap("AnyTouch");
             Choose(steps);
-            output.WriteLine($"== {id} {seed}: " + string.Join(" | ", Go()) + " || now: " + Message + " sleep " + string.Join(",", Battle.statusChange.Select(c => c.睡眠Time)));
+            var all = Go();
+            for (int t = 0; t < 5 && Shown("Commands"); t++) { Choose(steps); all.AddRange(Go()); }
+            output.WriteLine($"== {id} {seed}: " + string.Join(" | ", all) + " || now: " + Message + " sleep " + string.Join(",", Battle.statusChange.Select(c => c.睡眠Time)));
             foreach (var e in Engine.Exceptions) output.WriteLine(e.ToString());
         }
 

@@ -223,13 +223,45 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        [Fact]
+        public void SupportSkillsHealAndWearOff()
+        {
+            // Level 17 (攻撃: ゆうき 74; 精神: ゆうき 74, とものぶ 37, あい 111); あい is down, ゆうき hurt.
+            Appear(EnemyData.Id.おおぐちピアノ, 0, () => { Level(2720); Party[0].Heart = 50; Party[2].Heart = 0; });
+            Host.Tap("AnyTouch");
+            Choose("とくぎ", "熱血", "とくぎ", "手当て", "キャラ3");
+            var log = Go();
+            Assert.Contains("とものぶの手当て|あいの体力が100回復した！", string.Join("|", log)); // revives with 100
+            Assert.Contains("ゆうきの熱血ゆうきの攻撃力がアップした！", log);
+            Assert.Equal("熱", TextOf("状態1"));
+            Choose("たたかう", "とくぎ", "いたわる", "キャラ1", "とくぎ", "根性");
+            log = Go();
+            Assert.Contains("ゆうきの攻撃|おおぐちピアノに70のダメージ！", string.Join("|", log)); // (74 × 1.5 - 36) ± 10 %
+            Assert.Contains("とものぶのいたわる|ゆうきの体力が26回復した！", string.Join("|", log));
+            Assert.Equal("熱根", TextOf("状態1") + TextOf("状態3"));
+            Choose("身をまもる", "とくぎ", "応援", "キャラ1", "身をまもる");
+            log = Go();
+            Assert.Contains("とものぶの応援ゆうきの攻撃力と防御力がアップした！", log);
+            Assert.Equal("ゆうきの熱血の効果がなくなった", log[^1]); // at the end of its third turn
+            Assert.Equal("応", TextOf("状態1"));
+            Choose("身をまもる", "とくぎ", "いのる", "身をまもる");
+            log = Go();
+            Assert.Contains("とものぶのいのる全員の攻撃力と防御力がアップした！", log);
+            Assert.Equal(new[] { "応", "応", "根応" }, new[] { TextOf("状態1"), TextOf("状態2"), TextOf("状態3") });
+            Assert.Equal(new[] { 74 - 4, 37 - 8 - 3 - 5 - 12, 111 - 3 }, Party.Select(c => c.Mp));
+            Choose("身をまもる", "身をまもる", "身をまもる");
+            Assert.Equal("あいの根性の効果がなくなった", Go()[^1]);
+            Assert.Equal("応", TextOf("状態3"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         void Turn(EnemyData.Id id, int seed, System.Action setup, params string[] steps)
         {
             Appear(id, seed, setup);
             Host.Tap("AnyTouch");
             Choose(steps);
             var all = Go();
-            for (int t = 0; t < 5 && Shown("Commands"); t++) { Choose(steps); all.AddRange(Go()); }
+            for (int t = 0; t < int.Parse(System.Environment.GetEnvironmentVariable("TURNS") ?? "5") && Shown("Commands"); t++) { Choose(steps); all.AddRange(Go()); }
             output.WriteLine($"== {id} {seed}: " + string.Join(" | ", all) + " || now: " + Message + " sleep " + string.Join(",", Battle.statusChange.Select(c => c.睡眠Time)));
             foreach (var e in Engine.Exceptions) output.WriteLine(e.ToString());
         }

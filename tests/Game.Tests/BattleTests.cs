@@ -255,6 +255,47 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        [Fact]
+        public void ItemsFromTheInventory()
+        {
+            // Level 11 (体力 150/175/125, 精神 50/25/75); げるるん (攻撃 12) hurts no more than 1.
+            var items = new[] { ItemData.Id.キャンディー, ItemData.Id.キャンディー, ItemData.Id.チョコ, ItemData.Id.ケーキ, ItemData.Id.ジュース, ItemData.Id.エナジードリンク, ItemData.Id.女神像 };
+            Appear(EnemyData.Id.げるるん, 0, () =>
+            {
+                Level(1100);
+                Party[0].Heart = 10;
+                Party[1].Heart = 0;
+                Party[2].Mp = 0;
+                foreach (var id in items) SaveData.Instance.AddItemNum(id, 1);
+            });
+            Host.Tap("AnyTouch");
+            Choose("どうぐ", "キャンディー", "キャラ1", "どうぐ", "チョコ", "キャラ2");
+            var log = string.Join("|", Go());
+            Assert.Contains("ゆうきはキャンディーをつかった|ゆうきの体力が27回復した！", log);
+            Assert.Contains("あいはチョコをつかった|とものぶの体力が50回復した！", log); // revives with 50
+            Choose("どうぐ");
+            Assert.Equal("キャンディー,1,ケーキ,1,ジュース,1,エナジードリンク,1,女神像,1", ItemRows());
+            // Both choose the last キャンディー: the second finds none.
+            Choose("ジュース", "キャラ3", "どうぐ", "キャンディー", "キャラ1", "どうぐ", "キャンディー", "キャラ2");
+            log = string.Join("|", Go());
+            Assert.Contains("とものぶはキャンディーをつかった|ゆうきの体力が31回復した！", log);
+            Assert.Contains("あいはキャンディーをつかった|しかし、キャンディーが無かった", log);
+            Assert.Contains("ゆうきはジュースをつかった|あいの精神が32回復した！", log);
+            Assert.Equal(32, Party[2].Mp);
+            Battle.statusChange[0].封印Time = 3;
+            Choose("どうぐ", "エナジードリンク", "キャラ3", "どうぐ", "ケーキ", "キャラ1", "どうぐ", "女神像");
+            log = string.Join("|", Go());
+            Assert.Contains("あいは女神像をつかった|全員の体力と精神と状態異常が回復した", log);
+            Assert.Equal(new[] { 150, 50, 175, 25, 125, 75 }, Party.SelectMany(c => new[] { c.Heart, c.Mp }));
+            Assert.Equal("", TextOf("状態1"));
+            Assert.All(items, id => Assert.Equal(0, SaveData.Instance.GetItemNum(id)));
+            Choose("どうぐ");
+            Assert.Equal("", ItemRows());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        static string ItemRows() => string.Join(",", Battle.BattleItem.Content.GetComponentsInChildren<Text>().Select(t => t.text));
+
         void Turn(EnemyData.Id id, int seed, System.Action setup, params string[] steps)
         {
             Appear(id, seed, setup);

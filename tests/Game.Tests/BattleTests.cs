@@ -296,6 +296,54 @@ namespace Game.Tests
 
         static string ItemRows() => string.Join(",", Battle.BattleItem.Content.GetComponentsInChildren<Text>().Select(t => t.text));
 
+        [Fact]
+        public void EnemyActionsByEnemy()
+        {
+            // ぴよとるめん charges (力ため), hits with twice its 攻撃 (37 × 2 against 身をまもる's 38 × 1.5 at level 11), charges again.
+            Appear(EnemyData.Id.ぴよとるめん, 0, () => Level(1100));
+            Host.Tap("AnyTouch");
+            var turns = Enumerable.Range(0, 3).Select(t => { Choose("身をまもる", "身をまもる", "身をまもる"); return string.Join("|", Go()); }).ToList();
+            Assert.Contains("ぴよとるめんの力ため|ぴよとるめんは力をためた", turns[0]);
+            Assert.Contains("ぴよとるめんの攻撃|ゆうきに17のダメージ！", turns[1]);
+            Assert.Contains("ぴよとるめんは力をためた", turns[2]);
+
+            // ヴァンパイア acts twice a turn; 吸血 gives it back half the damage, up to its 体力.
+            Appear(EnemyData.Id.ヴァンパイア, 1, () => Level(1100));
+            Host.Tap("AnyTouch");
+            int hp = 690;
+            for (int t = 0; t < 2; t++)
+            {
+                Choose("たたかう", "たたかう", "たたかう");
+                var log = Go();
+                Assert.Equal(2, log.Count(l => l.StartsWith("ヴァンパイアの")));
+                Assert.Contains("吸血の効果で", string.Join("|", log));
+                foreach (var l in log)
+                {
+                    var m = System.Text.RegularExpressions.Regex.Match(l, "(ヴァンパイアに|吸血の効果で)(\\d+)");
+                    if (m.Success) hp = m.Groups[1].Value == "吸血の効果で" ? System.Math.Min(690, hp + int.Parse(m.Groups[2].Value)) : hp - int.Parse(m.Groups[2].Value);
+                }
+                Assert.Equal(hp, EnemyHp);
+            }
+            Assert.True(hp < 690);
+
+            // デビルプリンセス by turn: 誘惑 (ゆうき, confused, hits とものぶ), 闇の波動 (熱血 gone) and a hit on everyone,
+            // 痛恨 on とものぶ (132 ± 10 %, whatever the defense), two hits on everyone. Its numbers stay hidden.
+            Appear(EnemyData.Id.デビルプリンセス, 0, () => Level(3800));
+            Assert.Equal("体力      :?????????", TextOf("敵の数値0"));
+            Host.Tap("AnyTouch");
+            Choose("とくぎ", "熱血", "身をまもる", "身をまもる");
+            Assert.Contains("デビルプリンセスの誘惑|ゆうきは混乱した|", string.Join("|", Go()));
+            Assert.Equal("熱混", TextOf("状態1"));
+            turns = Enumerable.Range(0, 3).Select(t => { Choose("身をまもる", "身をまもる", "身をまもる"); return string.Join("|", Go()); }).ToList();
+            Assert.Contains("ゆうきは混乱している|ゆうきの攻撃|とものぶに31のダメージ！", turns[0]); // 107 - 66 × 1.5
+            Assert.Contains("デビルプリンセスの闇の波動|ゆうきたちのステータスアップの効果が消え去った|デビルプリンセスが全員を攻撃|", turns[0]);
+            Assert.EndsWith("ゆうきは正気を取り戻した", turns[0]);
+            Assert.Equal("", TextOf("状態1"));
+            Assert.Contains("デビルプリンセスの攻撃|攻撃痛恨の一撃！！とものぶに144のダメージ！", turns[1]);
+            Assert.Equal(2, turns[2].Split("が全員を攻撃").Length - 1);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         void Turn(EnemyData.Id id, int seed, System.Action setup, params string[] steps)
         {
             Appear(id, seed, setup);

@@ -294,6 +294,9 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // 身をまもる for each character who can act.
+        static void Defend() => Choose(Enumerable.Range(0, 3).Where(i => Battle.CanBattlerBehavior((Cmd.Battler)i)).Select(i => "身をまもる").ToArray());
+
         static string ItemRows() => string.Join(",", Battle.BattleItem.Content.GetComponentsInChildren<Text>().Select(t => t.text));
 
         [Fact]
@@ -344,13 +347,52 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        [Fact]
+        public void StatusChangesWearOff()
+        {
+            // いんぷ's 子守唄 puts everyone to sleep: the next turn いんぷ acts alone; each wakes in time.
+            Appear(EnemyData.Id.いんぷ, 1, () => Level(1100));
+            Host.Tap("AnyTouch");
+            Choose("身をまもる", "身をまもる", "身をまもる");
+            Assert.Contains("あいは眠ってしまった|いんぷの攻撃|ゆうきに8のダメージ！|とものぶは目を覚ました", string.Join("|", Go()));
+            Assert.Equal(new[] { "とものぶ", "眠", "", "眠" }, new[] { TextOf("行動する人"), TextOf("状態1"), TextOf("状態2"), TextOf("状態3") });
+            Defend();
+            Assert.EndsWith("あいは目を覚ました", string.Join("|", Go()));
+            Defend();
+            Assert.Contains("ゆうきはごろんと寝返ってよけた", Go()); // 回避 doubled while asleep
+            Defend();
+            Assert.EndsWith("ゆうきは目を覚ました", string.Join("|", Go()));
+            Assert.Equal("", TextOf("状態1"));
+
+            // 死神's 封印 before ゆうき's 熱血: the skill fails and costs nothing; sealed, no skill can be chosen until it wears off.
+            Appear(EnemyData.Id.死神, 19, () => Level(2100));
+            Host.Tap("AnyTouch");
+            Choose("とくぎ", "熱血", "とくぎ", "努力", "とくぎ", "根性");
+            var log = string.Join("|", Go());
+            Assert.Contains("死神の封印|ゆうきは特技を封印されてしまった|", log);
+            Assert.Contains("ゆうきの熱血|しかし、特技は封印されている", log);
+            Assert.Contains("とものぶの努力とものぶの命中率がアップした！", log);
+            Assert.Equal((66, 33 - 3), (Party[0].Mp, Party[1].Mp));
+            Assert.Equal("封", TextOf("状態1"));
+            Defend();
+            Assert.Contains("ゆうきは眠ってしまった", string.Join("|", Go()));
+            Defend();
+            Assert.Contains("ゆうきの封印が解けた", Go());
+            Defend();
+            Assert.Contains("とものぶは特技を封印されてしまった", Go());
+            Choose("とくぎ");
+            Assert.All(Battle.BattleSkill.Content.GetComponentsInChildren<Button>(), b => Assert.False(b.interactable));
+            Choose("やめる", "身をまもる");
+            Assert.Empty(Engine.Exceptions);
+        }
+
         void Turn(EnemyData.Id id, int seed, System.Action setup, params string[] steps)
         {
             Appear(id, seed, setup);
             Host.Tap("AnyTouch");
             Choose(steps);
             var all = Go();
-            for (int t = 0; t < int.Parse(System.Environment.GetEnvironmentVariable("TURNS") ?? "5") && Shown("Commands"); t++) { Choose(steps); all.AddRange(Go()); }
+            for (int t = 0; t < int.Parse(System.Environment.GetEnvironmentVariable("TURNS") ?? "5") && Shown("Commands"); t++) { if (steps[0] == "身をまもる") Defend(); else Choose(steps); all.Add("//"); all.AddRange(Go()); }
             output.WriteLine($"== {id} {seed}: " + string.Join(" | ", all) + " || now: " + Message + " sleep " + string.Join(",", Battle.statusChange.Select(c => c.睡眠Time)));
             foreach (var e in Engine.Exceptions) output.WriteLine(e.ToString());
         }

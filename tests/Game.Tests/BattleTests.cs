@@ -386,6 +386,35 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        [Fact]
+        public void WinGivesExpAndLevels()
+        {
+            // ゆうき 1 short of level 10 (0-based 9), あい 1 short of level 2, とものぶ down.
+            Appear(EnemyData.Id.げるるん, 0, () =>
+            {
+                Party[0].Exp = 899;
+                Party[0].Heart = Party[0].MaxHeart;
+                Party[1].Heart = 0;
+                Party[2].Exp = 19;
+            });
+            AdNetwork.Deliver = true;
+            Host.Tap("AnyTouch");
+            Choose("たたかう", "たたかう");
+            Assert.Equal(new[] { "ゆうきの攻撃", "げるるんに42のダメージ！", "げるるんをたおした！", "ゆうきたちは4の経験値を獲得！",
+                "ゆうきはレベルが10になった！", "体力 ＋12　精神 ＋ 4攻撃 ＋ 4　防御 ＋ 3",
+                "あいはレベルが2になった！", "体力 ＋10　精神 ＋ 6攻撃 ＋ 3　防御 ＋ 3", "あいは速攻のとくぎをおぼえた" }, Go());
+            Assert.Equal(new[] { 903, 0, 23 }, Party.Select(c => c.Exp));
+            Assert.Equal(new[] { 9, 0, 1 }, Party.Select(c => c.Level));
+            Assert.Equal("interstitial YOUR_INTERSTITIAL_AD_UNIT_ID", Assert.Single(AdNetwork.Shown)); // level 10 of ゆうき only
+
+            // The field again: the room's BGM, no battle screen, the player walks.
+            Assert.Equal("洋館外観", Bgm);
+            Assert.False(Battle.IsRun || Shown("戦闘"));
+            Host.Drag(80, 0, 0.5f);
+            Assert.True(FieldPlayer.Instance.transform.position.x > 1);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         void Turn(EnemyData.Id id, int seed, System.Action setup, params string[] steps)
         {
             Appear(id, seed, setup);

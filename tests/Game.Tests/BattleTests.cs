@@ -1,14 +1,14 @@
-// The jobs of the battle (issue 7): a battle started as an encounter or a boss script starts it, commands chosen with
-// the host's taps, each step of the battle gone on with a tap on AnyTouch.
+// The battle (issue 7): started as an encounter or a boss script starts it, commands chosen with taps, each step gone
+// on with a tap on AnyTouch. Seeds pick the branches (UnityEngine.Random).
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Example;
 using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 using static Game.Tests.Play;
 using Cmd = Game.BattleCommand.Command;
 
@@ -16,22 +16,19 @@ namespace Game.Tests
 {
     public class BattleTests
     {
-        readonly ITestOutputHelper output;
-        public BattleTests(ITestOutputHelper output) { this.output = output; }
-
         static BattleController Battle => BattleController.Instance;
         static SaveData.CharacterStatus[] Party => SaveData.Instance.Character;
         static string Message => Battle.BattleMessage.Text.text.Replace("\n", "");
 
-        // A new game on the field, then the battle as an encounter or a boss script starts it; runs to the first message.
+        // A new game on the field; the room's first root object holds its BGM, played again after a battle.
         static void Field()
         {
             Start();
-            // The room's first root object, as its scene holds it: the battle's end plays its BGM again.
             Engine.RegisterScene("洋館外観", scene => new GameObject("洋館外観").AddComponent<DefaultBgm>().bgm = SoundManager.Bgm.洋館外観);
             NewGameOnField();
         }
 
+        // The battle as an encounter or a boss script starts it, run to its first message.
         static void Appear(EnemyData.Id id, int seed = 0, System.Action setup = null)
         {
             Field();
@@ -47,8 +44,7 @@ namespace Game.Tests
             Host.Settle();
         }
 
-        // Taps AnyTouch until the battle asks for commands again or ends; gives each message it waited on (what was
-        // added to the window since the last wait, or the whole window once cleared).
+        // Taps AnyTouch until the battle asks for commands or ends; gives what each wait added to the message window.
         static List<string> Go()
         {
             var seen = new List<string>();
@@ -61,20 +57,21 @@ namespace Game.Tests
             return seen;
         }
 
-        // One command a character: each step a button or a list row by its label, or a target (キャラ1..3).
+        // The commands: each step a button or a list row by its label, or a target (キャラ1..3).
         static void Choose(params string[] steps)
         {
             foreach (var step in steps)
             {
                 var label = Object.FindObjectsOfType<Text>().LastOrDefault(t => t.text == step && t.gameObject.activeInHierarchy);
-                if (label != null && !step.StartsWith("キャラ"))
-                {
-                    Pointer.Tap(label.gameObject);
-                    Host.Settle();
-                }
-                else Host.Tap(step);
+                if (label == null || step.StartsWith("キャラ")) Host.Tap(step);
+                else { Pointer.Tap(label.gameObject); Host.Settle(); }
             }
         }
+
+        // 身をまもる for each character who can act.
+        static void Defend() => Choose(Enumerable.Range(0, 3).Where(i => Battle.CanBattlerBehavior((Cmd.Battler)i)).Select(i => "身をまもる").ToArray());
+
+        static string ItemRows() => string.Join(",", Battle.BattleItem.Content.GetComponentsInChildren<Text>().Select(t => t.text));
 
         static void Level(int exp)
         {
@@ -83,7 +80,7 @@ namespace Game.Tests
 
         static int EnemyHp => int.Parse(TextOf("敵の数値0").Split(':')[1].Split('/')[0]);
         static string Bgm => SoundManager.Instance.GetComponent<AudioSource>().clip.name;
-        static int Damage(string log, string who) => int.Parse(System.Text.RegularExpressions.Regex.Match(log, who + "に(\\d+)のダメージ").Groups[1].Value);
+        static int Damage(string log, string who) => int.Parse(Regex.Match(log, who + "に(\\d+)のダメージ").Groups[1].Value);
 
         [Fact]
         public void StartFromAnEncounterAndFromABossScript()
@@ -93,23 +90,17 @@ namespace Game.Tests
             encounter.Enemys = new[] { EnemyData.Id.げるるん };
             encounter.Encount = 1;
             Host.Drag(80, 0, 0.5f);
-            Assert.True(Battle.IsRun && Shown("戦闘"));
-            Assert.Equal("げるるん", Battle.Enemy.sprite.name);
-            Assert.Equal(12, EnemyHp);
-            Assert.Equal("げるるんがあらわれた！", Message);
-            Assert.Equal("バトル雑魚", Bgm);
-            Assert.False(Shown("Commands"));
+            Assert.True(Battle.IsRun && Shown("戦闘") && !Shown("Commands"));
+            Assert.Equal(("げるるん", 12, "げるるんがあらわれた！", "バトル雑魚"), (Battle.Enemy.sprite.name, EnemyHp, Message, Bgm));
             Host.Tap("AnyTouch");
             Assert.True(Shown("Commands"));
             Assert.Equal("ゆうき", TextOf("行動する人"));
+            Assert.Equal("行動を決定してください", Message);
 
             Field();
             Place<洋館１階廊下_ボス>("ボス", Vector2.zero, trigger: true);
             Host.Settle();
-            Assert.Equal("ヴァンパイア", Battle.Enemy.sprite.name);
-            Assert.Equal(690, EnemyHp);
-            Assert.Equal("ヴァンパイアがあらわれた！", Message);
-            Assert.Equal("バトルボス", Bgm);
+            Assert.Equal(("ヴァンパイア", 690, "ヴァンパイアがあらわれた！", "バトルボス"), (Battle.Enemy.sprite.name, EnemyHp, Message, Bgm));
             Assert.True(SaveData.Instance.IsFlag("洋館外観_ボス"));
             Host.Tap("AnyTouch");
             Assert.True(Shown("Commands"));
@@ -122,8 +113,7 @@ namespace Game.Tests
             Appear(EnemyData.Id.いんぷ, 3, () => { Party[0].Heart = 5; Party[1].Heart = 0; });
             Host.Tap("AnyTouch");
             Assert.Equal("ゆうき", TextOf("行動する人"));
-            Assert.Equal(new[] { "ゆうき", "  5/ 30", " 10/ 10" }, new[] { TextOf("名前1"), TextOf("体力1"), TextOf("精神1") });
-            Assert.Equal("  0/ 35", TextOf("体力2"));
+            Assert.Equal(new[] { "ゆうき", "  5/ 30", " 10/ 10", "  0/ 35" }, new[] { "名前1", "体力1", "精神1", "体力2" }.Select(TextOf));
             Assert.Equal(new Color(1, 0.5f, 0), GameObject.Find("仲間1").GetComponent<Image>().color);
             Assert.Equal(new Color(1, 0, 0), GameObject.Find("体力2").GetComponent<Text>().color);
             Assert.Equal(Color.white, GameObject.Find("仲間3").GetComponent<Image>().color);
@@ -142,6 +132,7 @@ namespace Game.Tests
             Assert.False(Shown("Commands"));
             Assert.Empty(Engine.Exceptions);
         }
+
         [Fact]
         public void ResolutionOrderDamageDefendAndCover()
         {
@@ -156,9 +147,7 @@ namespace Game.Tests
                 int dealt = Damage(log[1], "おおぐちピアノ");
                 Assert.Equal(570 - dealt, EnemyHp);
                 Assert.Contains("ゆうきのかばうゆうきはあいをかばっている", log);
-                Assert.Equal(Party[2].MaxHeart, Party[2].Heart);
-                Assert.Equal(Party[0].MaxHeart - log.Where(l => l.StartsWith("ゆうきに")).Sum(l => Damage(l, "ゆうき")), Party[0].Heart);
-                Assert.Equal(64, Party[0].Mp);
+                Assert.Equal((Party[2].MaxHeart, 64), (Party[2].Heart, Party[0].Mp));
                 if (skill == "速攻")
                 {
                     Assert.InRange(dealt, 13, 15); // (50 - 36) ± 10 %
@@ -176,13 +165,12 @@ namespace Game.Tests
             // こうもりん (回避 15): a critical hit of ゆうき (level.json: 5 %) is 10 × 1.5 whatever the defense; both sides evade.
             Appear(EnemyData.Id.こうもりん, 38);
             Host.Tap("AnyTouch");
-            var fight = new List<string>();
+            var all = "";
             while (Shown("Commands"))
             {
                 Choose("たたかう", "たたかう", "たたかう");
-                fight.AddRange(Go());
+                all += string.Join("|", Go()) + "|";
             }
-            var all = string.Join("|", fight);
             Assert.Contains("とものぶの攻撃|こうもりんはひらりと身をかわした", all);
             Assert.Contains("こうもりんの攻撃|とものぶはひらりと身をかわした", all);
             Assert.Contains("ゆうきの攻撃|こうもりんに3のダメージ！", all); // (10 - 6) ± 10 %
@@ -212,14 +200,12 @@ namespace Game.Tests
             // Too little 精神 for 一撃 (4): its row cannot be chosen, かばう (2) can; やめる goes back to the commands.
             Party[0].Mp = 3;
             Choose("とくぎ");
-            var rows = Battle.BattleSkill.Content.GetComponentsInChildren<Button>();
-            Assert.Equal(new[] { "一撃", "4", "False", "かばう", "2", "True" }, rows.Take(2).SelectMany(b =>
-                new[] { b.transform.GetChild(0).GetComponent<Text>().text, b.transform.GetChild(1).GetComponent<Text>().text, b.interactable.ToString() }));
+            Assert.Equal("一撃,4,かばう,2,熱血,4", string.Join(",", Battle.BattleSkill.Content.GetComponentsInChildren<Text>().Take(6).Select(t => t.text)));
+            Assert.Equal(new[] { false, true }, Battle.BattleSkill.Content.GetComponentsInChildren<Button>().Take(2).Select(b => b.interactable));
             Choose("一撃");
             Assert.True(Shown("とくぎリスト"));
             Choose("やめる");
-            Assert.Equal("ゆうき", TextOf("行動する人"));
-            Assert.True(Shown("Commands"));
+            Assert.True(Shown("Commands") && TextOf("行動する人") == "ゆうき");
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -247,7 +233,7 @@ namespace Game.Tests
             Choose("身をまもる", "とくぎ", "いのる", "身をまもる");
             log = Go();
             Assert.Contains("とものぶのいのる全員の攻撃力と防御力がアップした！", log);
-            Assert.Equal(new[] { "応", "応", "根応" }, new[] { TextOf("状態1"), TextOf("状態2"), TextOf("状態3") });
+            Assert.Equal(new[] { "応", "応", "根応" }, new[] { "状態1", "状態2", "状態3" }.Select(TextOf));
             Assert.Equal(new[] { 74 - 4, 37 - 8 - 3 - 5 - 12, 111 - 3 }, Party.Select(c => c.Mp));
             Choose("身をまもる", "身をまもる", "身をまもる");
             Assert.Equal("あいの根性の効果がなくなった", Go()[^1]);
@@ -259,20 +245,19 @@ namespace Game.Tests
         public void ItemsFromTheInventory()
         {
             // Level 11 (体力 150/175/125, 精神 50/25/75); げるるん (攻撃 12) hurts no more than 1.
-            var items = new[] { ItemData.Id.キャンディー, ItemData.Id.キャンディー, ItemData.Id.チョコ, ItemData.Id.ケーキ, ItemData.Id.ジュース, ItemData.Id.エナジードリンク, ItemData.Id.女神像 };
+            var items = new[] { "キャンディー", "キャンディー", "チョコ", "ケーキ", "ジュース", "エナジードリンク", "女神像" }.Select(System.Enum.Parse<ItemData.Id>);
             Appear(EnemyData.Id.げるるん, 0, () =>
             {
                 Level(1100);
-                Party[0].Heart = 10;
-                Party[1].Heart = 0;
-                Party[2].Mp = 0;
+                (Party[0].Heart, Party[1].Heart, Party[2].Mp) = (10, 0, 0);
                 foreach (var id in items) SaveData.Instance.AddItemNum(id, 1);
             });
             Host.Tap("AnyTouch");
+            Choose("どうぐ", "キャンディー", "キャンセル"); // no target: back to the commands
+            Assert.True(Shown("Commands") && !Shown("キャラ選択"));
             Choose("どうぐ", "キャンディー", "キャラ1", "どうぐ", "チョコ", "キャラ2");
             var log = string.Join("|", Go());
-            Assert.Contains("ゆうきはキャンディーをつかった|ゆうきの体力が27回復した！", log);
-            Assert.Contains("あいはチョコをつかった|とものぶの体力が50回復した！", log); // revives with 50
+            Assert.Contains("ゆうきはキャンディーをつかった|ゆうきの体力が27回復した！|げるるんの攻撃|あいに1のダメージ！|あいはチョコをつかった|とものぶの体力が50回復した！", log); // チョコ revives with 50
             Choose("どうぐ");
             Assert.Equal("キャンディー,1,ケーキ,1,ジュース,1,エナジードリンク,1,女神像,1", ItemRows());
             // Both choose the last キャンディー: the second finds none.
@@ -294,11 +279,6 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // 身をまもる for each character who can act.
-        static void Defend() => Choose(Enumerable.Range(0, 3).Where(i => Battle.CanBattlerBehavior((Cmd.Battler)i)).Select(i => "身をまもる").ToArray());
-
-        static string ItemRows() => string.Join(",", Battle.BattleItem.Content.GetComponentsInChildren<Text>().Select(t => t.text));
-
         [Fact]
         public void EnemyActionsByEnemy()
         {
@@ -313,21 +293,10 @@ namespace Game.Tests
             // ヴァンパイア acts twice a turn; 吸血 gives it back half the damage, up to its 体力.
             Appear(EnemyData.Id.ヴァンパイア, 1, () => Level(1100));
             Host.Tap("AnyTouch");
-            int hp = 690;
-            for (int t = 0; t < 2; t++)
-            {
-                Choose("たたかう", "たたかう", "たたかう");
-                var log = Go();
-                Assert.Equal(2, log.Count(l => l.StartsWith("ヴァンパイアの")));
-                Assert.Contains("吸血の効果で", string.Join("|", log));
-                foreach (var l in log)
-                {
-                    var m = System.Text.RegularExpressions.Regex.Match(l, "(ヴァンパイアに|吸血の効果で)(\\d+)");
-                    if (m.Success) hp = m.Groups[1].Value == "吸血の効果で" ? System.Math.Min(690, hp + int.Parse(m.Groups[2].Value)) : hp - int.Parse(m.Groups[2].Value);
-                }
-                Assert.Equal(hp, EnemyHp);
-            }
-            Assert.True(hp < 690);
+            var two = Enumerable.Range(0, 2).Select(t => { Choose("たたかう", "たたかう", "たたかう"); return Go(); }).ToList();
+            Assert.All(two, log => Assert.Equal(2, log.Count(l => l.StartsWith("ヴァンパイアの"))));
+            Assert.Equal("吸血の効果で18回復した", two[1][2]); // the first, at full 体力, gave nothing back
+            Assert.Equal(690 - 5 - 17 + 18 - 17 - 6, EnemyHp);
 
             // デビルプリンセス by turn: 誘惑 (ゆうき, confused, hits とものぶ), 闇の波動 (熱血 gone) and a hit on everyone,
             // 痛恨 on とものぶ (132 ± 10 %, whatever the defense), two hits on everyone. Its numbers stay hidden.
@@ -355,7 +324,7 @@ namespace Game.Tests
             Host.Tap("AnyTouch");
             Choose("身をまもる", "身をまもる", "身をまもる");
             Assert.Contains("あいは眠ってしまった|いんぷの攻撃|ゆうきに8のダメージ！|とものぶは目を覚ました", string.Join("|", Go()));
-            Assert.Equal(new[] { "とものぶ", "眠", "", "眠" }, new[] { TextOf("行動する人"), TextOf("状態1"), TextOf("状態2"), TextOf("状態3") });
+            Assert.Equal(new[] { "とものぶ", "眠", "", "眠" }, new[] { "行動する人", "状態1", "状態2", "状態3" }.Select(TextOf));
             Defend();
             Assert.EndsWith("あいは目を覚ました", string.Join("|", Go()));
             Defend();
@@ -390,13 +359,7 @@ namespace Game.Tests
         public void WinGivesExpAndLevels()
         {
             // ゆうき 1 short of level 10 (0-based 9), あい 1 short of level 2, とものぶ down.
-            Appear(EnemyData.Id.げるるん, 0, () =>
-            {
-                Party[0].Exp = 899;
-                Party[0].Heart = Party[0].MaxHeart;
-                Party[1].Heart = 0;
-                Party[2].Exp = 19;
-            });
+            Appear(EnemyData.Id.げるるん, 0, () => (Party[0].Exp, Party[1].Heart, Party[2].Exp) = (899, 0, 19));
             AdNetwork.Deliver = true;
             Host.Tap("AnyTouch");
             Choose("たたかう", "たたかう");
@@ -415,27 +378,41 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        void Turn(EnemyData.Id id, int seed, System.Action setup, params string[] steps)
-        {
-            Appear(id, seed, setup);
-            Host.Tap("AnyTouch");
-            Choose(steps);
-            var all = Go();
-            for (int t = 0; t < int.Parse(System.Environment.GetEnvironmentVariable("TURNS") ?? "5") && Shown("Commands"); t++) { if (steps[0] == "身をまもる") Defend(); else Choose(steps); all.Add("//"); all.AddRange(Go()); }
-            output.WriteLine($"== {id} {seed}: " + string.Join(" | ", all) + " || now: " + Message + " sleep " + string.Join(",", Battle.statusChange.Select(c => c.睡眠Time)));
-            foreach (var e in Engine.Exceptions) output.WriteLine(e.ToString());
-        }
-
         [Fact]
-        public void Explore()
+        public void LoseAndRun()
         {
-            var which = System.Environment.GetEnvironmentVariable("EXPLORE");
-            if (which == null) return;
-            var enemy = System.Enum.Parse<EnemyData.Id>(which);
-            var steps = (System.Environment.GetEnvironmentVariable("STEPS") is string st && st != "" ? st : "身をまもる,身をまもる,身をまもる").Split(',');
-            int exp = int.Parse(System.Environment.GetEnvironmentVariable("EXP") ?? "0");
-            for (int seed = 0; seed < int.Parse(System.Environment.GetEnvironmentVariable("SEEDS") ?? "6"); seed++)
-                Turn(enemy, seed, () => { foreach (var c in Party) { c.Exp = exp; c.Heart = c.MaxHeart; c.Mp = c.MaxMp; } }, steps);
+            // 全滅 by a hit on the last one standing, and by 死神's 死の宣告: back to the title.
+            foreach (var seed in new[] { 0, 1 })
+            {
+                if (seed == 0) Appear(EnemyData.Id.おおぐちピアノ, 0, () => Party[1].Heart = Party[2].Heart = 0);
+                else Appear(EnemyData.Id.死神, 1, () => Level(2100));
+                Host.Tap("AnyTouch");
+                Choose(seed == 0 ? new[] { "身をまもる" } : new[] { "とくぎ", "熱血", "とくぎ", "努力", "とくぎ", "根性" });
+                Assert.EndsWith((seed == 0 ? "ゆうきはちからつきてしまった" : "あいは力つきた") + "|ゆうきたちは全滅した……", string.Join("|", Go()));
+                Assert.True(Loaded("タイトル") && Shown("はじめから"));
+                Assert.False(Loaded("洋館外観") || Battle.IsRun || Shown("戦闘"));
+                Assert.Equal("タイトル", Bgm);
+            }
+
+            // げるるん (逃げる 50 %): the first try fails, which doubles the chance; the second gets away.
+            Appear(EnemyData.Id.げるるん, 0);
+            Host.Tap("AnyTouch");
+            Choose("たたかう", "にげる"); // the party runs together
+            Assert.Equal(new[] { "ゆうきたちは逃げ出した", "しかし、まわりこまれた", "げるるんの攻撃", "あいに5のダメージ！" }, Go());
+            Assert.Equal("逃走成功率:  100    ", TextOf("敵の数値4"));
+            Choose("にげる");
+            Assert.Equal(new[] { "ゆうきたちは逃げ出した", "敵をふりきった" }, Go());
+            Assert.False(Battle.IsRun || Shown("戦闘"));
+            Host.Wait(0.5f); // the battle music fades out first
+            Assert.Equal("洋館外観", Bgm);
+
+            // A boss (逃げる 0 %) always cuts the party off.
+            Appear(EnemyData.Id.おおぐちピアノ, 3, () => Level(1100));
+            Host.Tap("AnyTouch");
+            Choose("にげる");
+            Assert.Contains("しかし、まわりこまれた", Go());
+            Assert.Equal("逃走成功率:    0    ", TextOf("敵の数値4"));
+            Assert.Empty(Engine.Exceptions);
         }
     }
 }

@@ -31,6 +31,10 @@ namespace Example
             Engine.TemporaryCachePath = Temp();
             Host.Clear();
 
+            // The project's layer collision matrix, as far as the code shows it: only the ground circle feels a hole
+            // (JumpAbility turns that circle off to cross one, and FallHole measures the floor with it).
+            for (int layer = 0; layer < 32; layer++)
+                if (layer != LayerMask.NameToLayer("GroundHit")) Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Hole"), layer);
             Engine.CreateScene("常駐");
             roots = new List<GameObject>();
             var prefabHolder = new GameObject("Prefabs");
@@ -135,6 +139,15 @@ namespace Example
             ground.isTrigger = true;
             ground.radius = 0.2f;
             ground.gameObject.layer = LayerMask.NameToLayer("GroundHit");
+            // Where traps hit it (HitArea, hidden while it falls) and what sets traps off.
+            foreach (var layer in new[] { "PlayerDamage", "PlayerTrigger" })
+            {
+                var area = Child(layer, go).AddComponent<CircleCollider2D>();
+                area.isTrigger = true;
+                area.radius = 0.3f;
+                area.gameObject.layer = LayerMask.NameToLayer(layer);
+            }
+            go.transform.Find("PlayerDamage").gameObject.AddComponent<HitArea>();
             player.SearchArea = Child("SearchArea", go).AddComponent<CircleCollider2D>();
             player.SearchArea.radius = 0.6f;
             player.SearchArea.enabled = false;

@@ -232,6 +232,10 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
 
         static readonly Dictionary<long, KeyValuePair<Collider2D, Collider2D>> contacts = new Dictionary<long, KeyValuePair<Collider2D, Collider2D>>();
+        static readonly bool[,] ignored = new bool[32, 32];
+
+        /// <summary>The layer collision matrix (the project's settings): colliders of these two layers never touch. Queries are not affected.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { ignored[layer1, layer2] = ignored[layer2, layer1] = ignore; }
 
         static List<Collider2D> Colliders(int layerMask)
         {
@@ -307,6 +311,7 @@ namespace UnityEngine
                 {
                     if (bodies[i] == null && bodies[j] == null) continue;
                     if (bodies[i] != null && (object)bodies[i] == bodies[j]) continue;
+                    if (ignored[cols[i].gameObject.layer, cols[j].gameObject.layer]) continue;
                     if (!shapes[i].Overlaps(shapes[j])) continue;
                     var a = cols[i]; var b = cols[j];
                     if (a.instanceId > b.instanceId) { var t = a; a = b; b = t; }
@@ -353,6 +358,6 @@ namespace UnityEngine
                     if (c is MonoBehaviour mb && !mb.destroyed) Engine.Call(mb, message, arg, true);
         }
 
-        internal static void ResetAll() { contacts.Clear(); }
+        internal static void ResetAll() { contacts.Clear(); Array.Clear(ignored, 0, ignored.Length); }
     }
 }

@@ -1,0 +1,384 @@
+// The field: walking, room moves, holes, traps, floors, encounters, flag-driven objects, breaking and drops, and the
+// abilities no room starts; each room object built as its scene would hold it, next to the player.
+using System;
+using System.Collections.Generic;
+using Example;
+using Game;
+using Game.Dungeon;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using static Game.Tests.Play;
+
+namespace Game.Tests
+{
+    public class FieldTests
+    {
+        static FieldPlayer P => FieldPlayer.Instance;
+        static Vector2 At => P.transform.position;
+        static GameObject Axis => GameObject.Find("Axis");
+
+        // The joystick held (dx, dy) pixels off for that time, not yet let go; Steer moves the finger on; Release lets go.
+        static void Hold(float dx, float dy, float seconds)
+        {
+            Pointer.Down(Axis);
+            Pointer.Drag(Axis, Vector2.zero);
+            Engine.Frame();
+            Steer(dx, dy, seconds);
+        }
+        static void Steer(float dx, float dy, float seconds)
+        {
+            Pointer.Drag(Axis, new Vector2(dx, dy));
+            Engine.RunSeconds(seconds);
+        }
+        static void Release()
+        {
+            Pointer.Up(Axis);
+            Host.Settle();
+        }
+
+        // A room object at a world position, built inactive so that its parts are in place before it wakes.
+        static GameObject Obj(string name, Vector2 at, string layer = "Default", Action<GameObject> build = null, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.layer = LayerMask.NameToLayer(layer);
+            if (parent) go.transform.SetParent(parent, false);
+            go.transform.position = at;
+            build?.Invoke(go);
+            go.SetActive(true);
+            return go;
+        }
+        static T Box<T>(GameObject go, Vector2 size, bool trigger = true) where T : Collider2D
+        {
+            var c = go.AddComponent<T>();
+            c.isTrigger = trigger;
+            if (c is BoxCollider2D b) b.size = size;
+            if (c is CircleCollider2D r) r.radius = size.x / 2;
+            return c;
+        }
+        static GameObject Wall(Vector2 at, Vector2 size) => Obj("壁", at, "Map", go => Box<BoxCollider2D>(go, size, false));
+        static AttackArea Attack(GameObject go, float interval = 0, float power = 0)
+        {
+            var a = go.AddComponent<AttackArea>();
+            a.intervalTime = interval;
+            a.forcePower = power;
+            return a;
+        }
+        // A field object's parts: a HitArea child that takes attacks, a ground circle that feels holes.
+        static void HitArea(GameObject go, float size = 0.8f) => Obj("HitArea", go.transform.position, "EnemyDamage", h => { Box<BoxCollider2D>(h, new Vector2(size, size)); h.AddComponent<HitArea>(); }, go.transform);
+        static void Ground(GameObject go) => Obj("GroundHit", go.transform.position, "GroundHit", g => Box<CircleCollider2D>(g, new Vector2(0.4f, 0)), go.transform);
+        static DropItem Drop(GameObject go, ItemData.Id id, float chance, SaveData.Flags on = default, SaveData.Flags off = default)
+        {
+            var d = go.AddComponent<DropItem>();
+            var item = new DropItem.AppearItem { kakuritu = chance, id = new ItemId(), itemValue = 1, SaveFlagId = new SaveData.FlagId(), OnFlagId = new SaveData.FlagId(), OffFlagId = new SaveData.FlagId() };
+            item.id.value = id;
+            item.SaveFlagId.value = SaveData.Flags.シーン名_オブジェクト名;
+            item.OnFlagId.value = on;
+            item.OffFlagId.value = off;
+            d.items = new[] { item };
+            return d;
+        }
+        static void Near(Vector2 expected, Vector3 actual) => Assert.InRange(((Vector2)actual - expected).magnitude, 0, 0.1f);
+        static FieldItem Dropped() => UnityEngine.Object.FindObjectOfType<FieldItem>();
+
+        [Fact]
+        public void WalkingMovesThePlayerAndFacesTheWay()
+        {
+            Start();
+            NewGameOnField();
+            Hold(100, 0, 0.3f);
+            Assert.Equal(FieldCharacter.STATE_WALK, P.GetState());
+            Assert.Equal(P.WalkSpeed, P.Move.Speed);
+            Release();
+            Assert.Equal(FieldCharacter.STATE_WAIT, P.GetState());
+            Assert.Equal(Vector2.zero, P.rb.velocity);
+            Assert.Equal("プレイヤー7", P.Renderer.sprite.name); // standing, the right-facing row
+
+            var ways = new[] { (0f, 100f, IxledexActor.Direction.Up), (-100f, 0f, IxledexActor.Direction.Left),
+                               (0f, -100f, IxledexActor.Direction.Down), (100f, 40f, IxledexActor.Direction.Right) };
+            foreach (var (dx, dy, facing) in ways)
+            {
+                var before = At;
+                Host.Drag(dx, dy, 0.5f);
+                var moved = At - before;
+                Assert.Equal(facing, P.Actor.GetDirection());
+                Assert.InRange((moved.normalized - new Vector2(dx, dy).normalized).magnitude, 0, 0.02f);
+                Assert.InRange(moved.magnitude, 2.4f, 3f); // WalkSpeed 6 for the half second the stick is held
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void NothingMovesWhileAScriptAFadeOrADialogRuns()
+        {
+            Start();
+            NewGameOnField();
+            var party = new FieldCharacter[] { FieldCharacter1.Instance, FieldCharacter2.Instance };
+            for (int i = 0; i < 2; i++)
+            {
+                party[i].transform.position = new Vector3(-1 - i, 0);
+                party[i].gameObject.SetActive(true);
+                ScriptEngine.Instance.AddMoveByForSpeed(party[i].gameObject, 0, 2, 4);
+            }
+            ScriptEngine.Instance.AddWaitTween();
+            ScriptEngine.Instance.Run();
+            Host.Drag(100, 0, 0.3f);
+            Assert.Equal(Vector2.zero, At);
+            Assert.Equal(new Vector2(-1, 2), (Vector2)party[0].transform.position);
+            Assert.Equal(new Vector2(-2, 2), (Vector2)party[1].transform.position);
+
+            GameDialog.Instance.ShowMessage("まって");
+            Host.Drag(100, 0, 0.3f);
+            Assert.Equal(Vector2.zero, At);
+            Host.Tap("ダイアログ");
+
+            Fade.StartAlphaFade(Color.black, false, null, 1f);
+            Host.Drag(100, 0, 0.3f);
+            Assert.Equal(Vector2.zero, At);
+            Fade.StartAlphaFade(Color.black, true, null, 0.2f);
+            Host.Settle();
+            Host.Drag(100, 0, 0.3f);
+            Assert.True(At.x > 1);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // A room as its scene holds it: the first root names its BGM, a MoveTo point, the camera's clamp area.
+        static void Room(string name, Vector2 to, Rect clamp)
+        {
+            Engine.RegisterScene(name, scene =>
+            {
+                new GameObject(name).AddComponent<DefaultBgm>().bgm = SoundManager.Bgm.バトルボス;
+                var moveTo = new GameObject("入口") { tag = "MoveTo" };
+                moveTo.transform.position = to;
+                moveTo.AddComponent<MovePosition>().Direction = IxledexActor.Direction.Up;
+                var area = new GameObject("範囲") { tag = "CameraClamp" };
+                area.transform.position = clamp.center;
+                area.transform.localScale = new Vector3(clamp.width, clamp.height, 1);
+                area.AddComponent<SpriteRenderer>().sprite = new Sprite();
+            });
+        }
+
+        [Fact]
+        public void SteppingOnAMoveRoomTakesThePlayerToTheOtherRoom()
+        {
+            Start();
+            NewGameOnField();
+            Room("庭", new Vector2(8, -5), new Rect(-10, -6, 20, 12));
+            Obj("入口", new Vector2(-4, 4)).tag = "MoveTo"; // a point of the same name in the room left behind
+            Place<MoveRoom>("扉", new Vector2(1.5f, 0), m => { m.SceneName = "庭"; m.PositionName = "入口"; }, trigger: true);
+            Host.Screen();
+            Host.Drag(100, 0, 0.5f);
+            Assert.Equal(new[] { "[洋館外観 unloaded]", "[庭 loaded]" }, Host.Screen());
+            Assert.Equal("庭", SaveData.Instance.RoomScene);
+            Assert.Equal(new Vector2(8, -5), At);
+            Assert.Equal(IxledexActor.Direction.Up, P.Actor.GetDirection());
+            Assert.Equal("バトルボス", SoundManager.Instance.GetComponent<AudioSource>().clip.name);
+            var auto = MyCommon.Load<SaveData>("auto.json");
+            Assert.Equal(("庭", new Vector3(8, -5)), (auto.RoomScene, auto.Position));
+            // The camera keeps the view (5 high, 5 * 640 / 1136 wide each way) inside the clamp area, else follows.
+            var camera = Camera.main.transform;
+            Assert.Equal(new Vector2(10 - 5 * 640f / 1136, -1), (Vector2)camera.position);
+            Host.Drag(-100, 0, 0.5f);
+            Assert.Equal(new Vector2(At.x, -1), (Vector2)camera.position);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void FadeAndSlideMovesStayInTheRoom()
+        {
+            Start();
+            NewGameOnField();
+            var top = Obj("上", new Vector2(0, 5));
+            Place<MoveRoom>("階段", new Vector2(1.5f, 0), m => { m.SceneName = "洋館外観"; m.PositionObj = top; m._MoveType = MoveRoom.MoveType.FadeMove; }, trigger: true);
+            Hold(100, 0, 0.3f);
+            Assert.True(Fade.IsFade());
+            Release();
+            Assert.Equal(new Vector2(0, 5), At);
+            Assert.True(Loaded("洋館外観"));
+            Assert.Null(MyCommon.Load<SaveData>("auto.json")); // no room left, nothing saved
+
+            var far = Obj("向こう", new Vector2(6, 5));
+            Place<MoveRoom>("氷", new Vector2(1.5f, 0), m => { m.SceneName = "洋館外観"; m.PositionObj = far; m._MoveType = MoveRoom.MoveType.SlideMove; }, trigger: true);
+            Hold(100, 0, 0.2f);
+            Pointer.Up(Axis);
+            Engine.RunSeconds(0.3f);
+            Assert.False(P.ToMapCollider.enabled);
+            Assert.Equal(0.5f, P.Actor.GetComponent<SpriteRenderer>().color.a);
+            Assert.InRange(At.x, 1.5f, 5.9f);
+            Host.Settle();
+            Assert.Equal(new Vector2(6, 5), At);
+            Assert.True(P.ToMapCollider.enabled);
+            Assert.Equal(1f, P.Actor.GetComponent<SpriteRenderer>().color.a);
+            Assert.Same(P.gameObject, CameraController.Instance.LookAtObject);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheSearchTakesTheNearestObjectTheWayThePlayerFaces()
+        {
+            Start();
+            NewGameOnField();
+            // Facing down: one note to the right (90° off), one up to the left (142° off).
+            var right = Place<洋館２階部屋04_紙>("紙1", new Vector2(0.5f, 0));
+            var left = Place<洋館２階部屋04_紙>("紙2", new Vector2(-0.45f, 0.35f));
+            foreach (var note in new Component[] { right, left }) note.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
+            Host.Settle();
+            Assert.True(Shown("Search"));
+            Host.Tap("Search");
+            Assert.Equal(IxledexActor.Direction.Right, P.Actor.GetDirection());
+            Assert.Contains("太陽と星と月", TextOf("MessageWindow"));
+            Host.Tap();
+            Host.Tap("Search"); // the one searched less comes first
+            Assert.Equal(IxledexActor.Direction.Left, P.Actor.GetDirection());
+            Host.Tap();
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AHoleSwallowsWhatFallsInAndGivesThePlayerBack()
+        {
+            Start();
+            NewGameOnField();
+            Obj("穴", new Vector2(2, 0), "Hole", go => Box<BoxCollider2D>(go, Vector2.one));
+            Hold(100, 0, 0.3f);
+            Pointer.Up(Axis);
+            Engine.RunSeconds(0.5f);
+            Assert.True(P.IsHole);
+            Assert.InRange(P.transform.localScale.x, 0, 0.9f);
+            Assert.False(P.transform.Find("PlayerDamage").gameObject.activeSelf);
+            Host.Settle();
+            Assert.False(P.IsHole);
+            Assert.Equal(Vector3.one, P.transform.localScale);
+            Assert.Null(Physics2D.OverlapCircle(P.GroundHitArea.transform.position, P.GroundHitArea.radius, LayerMask.GetMask("Hole")));
+            Assert.True(P.DamageMuteki.IsMuteki);
+            Assert.True(P.transform.Find("PlayerDamage").gameObject.activeSelf);
+
+            var pot = Obj("つぼ", new Vector2(2, 1.5f), "Gimmick", go => { go.AddComponent<Rigidbody2D>(); go.AddComponent<FieldObject>(); Ground(go); });
+            var stays = Obj("つぼ2", new Vector2(4, 1.5f), "Gimmick", go => { go.AddComponent<Rigidbody2D>(); go.AddComponent<FieldObject>(); Ground(go); });
+            pot.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -4);
+            Engine.RunSeconds(0.5f);
+            Assert.True(pot.GetComponent<FieldObject>().IsHole);
+            Host.Wait(1);
+            Assert.True(pot == null);
+            Assert.False(stays.GetComponent<FieldObject>().IsHole);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ASyurikenTrapDashesAtThePlayerKnocksItBackAndGoesBack()
+        {
+            Start();
+            NewGameOnField();
+            var trap = Obj("手裏剣", new Vector2(4, 0), "Default", go =>
+            {
+                Box<BoxCollider2D>(go, new Vector2(0.4f, 0.4f));
+                Attack(go, 0.5f, 5);
+                var t = go.AddComponent<SyurikenTrap>();
+                t.attackSpeed = 8;
+                t.reverseSpeed = 4;
+                // its line: the player stepping in sets it off
+                Obj("Left", new Vector2(2.3f, 0), "Default", line => { Box<BoxCollider2D>(line, new Vector2(2.8f, 0.5f)); line.AddComponent<SyurikenTrapAttackTriggerCollision>(); }, go.transform);
+            }).GetComponent<SyurikenTrap>();
+            Wall(new Vector2(-3, 0), new Vector2(0.5f, 2));
+            Wall(new Vector2(4.5f, 0), new Vector2(0.5f, 2));
+            Host.Drag(100, 0, 0.1f);
+            Assert.Equal(SyurikenTrap.State.Idole, trap._state);
+            Hold(100, 0, 0.1f);
+            Pointer.Up(Axis);
+            Assert.Equal(SyurikenTrap.State.Attack, trap._state);
+            var blinks = new HashSet<bool>();
+            float hitAt = 0;
+            for (int i = 0; i < 60 && !P.DamageMuteki.IsMuteki; i++) { hitAt = At.x; Engine.Frame(); }
+            for (int i = 0; i < 30; i++) { Engine.Frame(); blinks.Add(P.Renderer.enabled); }
+            Assert.True(At.x < hitAt - 0.2f);
+            Assert.Equal(2, blinks.Count);
+            Engine.RunSeconds(1);
+            Assert.True(P.Renderer.enabled && !P.DamageMuteki.IsMuteki);
+            Assert.Equal(SyurikenTrap.State.Reverse, trap._state);
+            Assert.InRange(trap.transform.position.x, -2.8f, 4);
+            Host.Drag(0, 100, 0.3f); // out of its line
+            Host.Wait(3);
+            Assert.Equal(SyurikenTrap.State.Idole, trap._state);
+            Assert.InRange(trap.transform.position.x, 3.7f, 4);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TrapsPatrolOrbitAndRiseOnTheirIntervals()
+        {
+            Start();
+            NewGameOnField();
+            var patrol = Obj("手裏剣", new Vector2(5, 5), "Default", go =>
+            {
+                foreach (var p in new[] { new Vector2(5, 5), new Vector2(7, 5), new Vector2(7, 7) })
+                    Obj("点", p, "Default", c => c.AddComponent<MoveChildrenSyurikenTrapChild>(), go.transform);
+                go.AddComponent<MoveChildrenSyurikenTrap>().Speed = 4;
+            });
+            var fire = Obj("炎", new Vector2(-4, 5), "Default", c => c.AddComponent<RollingFireChild>().Speed = 180, Obj("回る炎", new Vector2(-5, 5)).transform);
+            var needle = Obj("針山", new Vector2(0.3f, 0), "Default", go =>
+            {
+                Box<BoxCollider2D>(go, new Vector2(0.5f, 0.5f)).enabled = false;
+                Attack(go, 0.5f).IsGround = true;
+                var a = go.AddComponent<Animator>();
+                a.AddState("針山00_DownIdole");
+                a.AddState("針山00_Up", 0.1f);
+                a.AddState("針山00_UpIdole");
+                a.AddState("針山00_Down", 0.1f);
+                a.AddTransition("針山00_DownIdole", "Up", "針山00_Up");
+                a.AddTransition("針山00_Up", null, "針山00_UpIdole");
+                a.AddTransition("針山00_UpIdole", "Down", "針山00_Down");
+                a.AddTransition("針山00_Down", null, "針山00_DownIdole");
+                var n = go.AddComponent<GroundNeedle>();
+                n.UpInterval = 0.8f;
+                n.DownInterval = 0.5f;
+            }).GetComponent<GroundNeedle>();
+            bool Up() => needle.GetComponent<BoxCollider2D>().enabled;
+
+            bool Idle(string state) => needle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("針山00_" + state + "Idole");
+            Engine.RunSeconds(0.5f); // the patrol: 2 units a half second, along its points and back to the first
+            Near(new Vector2(7, 5), patrol.transform.position);
+            Near(new Vector2(-5, 6), fire.transform.position); // a quarter turn round its centre
+            Assert.False(Up() || P.DamageMuteki.IsMuteki);
+            Engine.RunSeconds(0.5f); // the needle rose at 0.8 s and hit the player beside it
+            Near(new Vector2(7, 7), patrol.transform.position);
+            Assert.True(Up() && Idle("Up"));
+            Assert.True(P.DamageMuteki.IsMuteki);
+            Engine.RunSeconds(0.7f); // down again 0.5 s after it stood up
+            Near(new Vector2(5, 5), patrol.transform.position);
+            Assert.False(Up());
+            Engine.RunSeconds(0.8f);
+            Assert.True(Up() && Idle("Up"));
+            needle.Stop();
+            Engine.RunSeconds(3);
+            Assert.False(Up());
+            Assert.True(Idle("Down"));
+            Assert.Equal(1, fire.transform.localPosition.magnitude, 3);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AnAttackWithAnIntervalHitsOncePerInterval()
+        {
+            Start();
+            NewGameOnField();
+            int Hits(float interval)
+            {
+                var enemy = Obj("おばけ", new Vector2(3, interval * 4), "Character", go =>
+                {
+                    go.AddComponent<Rigidbody2D>();
+                    go.AddComponent<MutekiAbility>().Time = 0.1f;
+                    go.AddComponent<SpriteRenderer>();
+                    go.AddComponent<FieldEnemy>().Hp = 100;
+                    HitArea(go);
+                }).GetComponent<FieldEnemy>();
+                Obj("とげ", enemy.transform.position, "Default", go => { Box<BoxCollider2D>(go, Vector2.one); Attack(go, interval); });
+                Engine.RunSeconds(1.3f);
+                return 100 - enemy.Hp;
+            }
+            Assert.Equal(3, Hits(0.5f)); // at 0, 0.5 and 1 s, though its muteki ends after 0.1 s
+            Assert.InRange(Hits(0), 7, 10); // each time the muteki ends
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}

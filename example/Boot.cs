@@ -32,9 +32,12 @@ namespace Example
             Host.Clear();
 
             // The project's layer collision matrix, as far as the code shows it: only the ground circle feels a hole
-            // (JumpAbility turns that circle off to cross one, and FallHole measures the floor with it).
+            // (JumpAbility turns that circle off to cross one, and FallHole measures the floor with it); only the
+            // player's body touches an item (FieldPlayer adds the item once for each of its colliders that touch it).
             for (int layer = 0; layer < 32; layer++)
                 if (layer != LayerMask.NameToLayer("GroundHit")) Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Hole"), layer);
+            foreach (var part in new[] { "GroundHit", "PlayerDamage", "PlayerTrigger" })
+                Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Item"), LayerMask.NameToLayer(part));
             Engine.CreateScene("常駐");
             roots = new List<GameObject>();
             var prefabHolder = new GameObject("Prefabs");

@@ -2,6 +2,7 @@
 // abilities no room starts; each room object built as its scene would hold it, next to the player.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Example;
 using Game;
 using Game.Dungeon;
@@ -378,6 +379,269 @@ namespace Game.Tests
             }
             Assert.Equal(3, Hits(0.5f)); // at 0, 0.5 and 1 s, though its muteki ends after 0.1 s
             Assert.InRange(Hits(0), 7, 10); // each time the muteki ends
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // A floor tile: its arrow's sprite, a trigger on the ground layer.
+        static MoveTile Tile(Vector2 at, MoveTile.DirectionType arrow) => Obj("床", at, "GimmickGround", go =>
+        {
+            go.AddComponent<SpriteRenderer>();
+            Box<BoxCollider2D>(go, Vector2.one);
+            var t = go.AddComponent<MoveTile>();
+            t.Direction = arrow;
+            t.Speed = 4;
+            t.sprites = new[] { new Sprite { name = "上" }, new Sprite { name = "下" }, new Sprite { name = "左" }, new Sprite { name = "右" } };
+        }).GetComponent<MoveTile>();
+        static GameObject Pot(string name, Vector2 at) => Obj(name, at, "Gimmick", go => { go.AddComponent<Rigidbody2D>(); go.AddComponent<MoveGroundAbility>(); go.AddComponent<FieldObject>(); Ground(go); });
+
+        [Fact]
+        public void MoveTilesCarryWhatStandsOnThemWhenTheWayIsFree()
+        {
+            Start();
+            NewGameOnField();
+            Assert.Equal("右", Tile(new Vector2(1, 0), MoveTile.DirectionType.Right).GetComponent<SpriteRenderer>().sprite.name);
+            Tile(new Vector2(2, 0), MoveTile.DirectionType.Up);
+            Host.Drag(100, 0, 0.1f);
+            Assert.True(P.MoveGroundTo.IsMove);
+            Host.Wait(1);
+            Near(new Vector2(2, 0.8f), P.transform.position); // along the first arrow, then the second
+
+            Tile(new Vector2(-2, 0), MoveTile.DirectionType.Left);
+            Tile(new Vector2(-2, 3), MoveTile.DirectionType.Left);
+            Wall(new Vector2(-3, 3), Vector2.one * 0.5f);
+            var free = Pot("つぼ", new Vector2(-2, 0));
+            var blocked = Pot("つぼ2", new Vector2(-2, 3));
+            Host.Wait(1);
+            Near(new Vector2(-3, -0.2f), free.transform.position);
+            Near(new Vector2(-2, 3), blocked.transform.position);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ASlipTileSlidesThePlayerUntilItMeetsSomething()
+        {
+            Start();
+            NewGameOnField();
+            var ice = Obj("氷", new Vector2(3.5f, 0), "Map", go => Box<BoxCollider2D>(go, new Vector2(6, 4)));
+            ice.tag = "SlipTile";
+            Wall(new Vector2(5, 0), new Vector2(0.5f, 1));
+            Hold(100, 0, 0.1f);
+            Steer(-100, 100, 0.4f); // the stick up: nothing ahead, the slide goes on
+            Assert.Equal(IxledexActor.Direction.Right, P.Actor.GetDirection());
+            Assert.Equal(0, At.y);
+            Assert.InRange(At.x, 1.5f, 4.4f);
+            Engine.RunSeconds(0.6f); // at the wall it turns the way of the stick
+            Assert.Equal(IxledexActor.Direction.Up, P.Actor.GetDirection());
+            Assert.InRange(At.x, 4.4f, 4.5f);
+            Assert.True(At.y > 0.5f);
+            Release();
+            Host.Wait(1); // let go, it slides on up until the ice ends
+            Assert.InRange(At.y, 2.2f, 2.4f);
+            Assert.Equal(FieldCharacter.STATE_WAIT, P.GetState());
+            Assert.True(P.Move.IsStop);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        static Encounter Encounter(double rate) => Obj("エンカウント", Vector2.zero, "Default", go =>
+        {
+            var e = go.AddComponent<Encounter>();
+            e.Enemys = new[] { EnemyData.Id.げるるん, EnemyData.Id.じじ };
+            e.Encount = rate;
+        }).GetComponent<Encounter>();
+        static bool Battle => BattleController.Instance.IsRun;
+
+        [Fact]
+        public void WalkingInAnEncounterRoomStartsABattle()
+        {
+            Start();
+            NewGameOnField();
+            Encounter(1);
+            Host.Drag(100, 0, 0.5f);
+            Assert.True(Battle);
+            Assert.InRange(At.x, 1, 1.3f); // after the first whole unit walked
+            Assert.Equal("げるるんが\nあらわれた！", TextOf("BattleMessage"));
+            Assert.Equal("バトル雑魚", SoundManager.Instance.GetComponent<AudioSource>().clip.name);
+            var at = At;
+            Host.Drag(100, 0, 0.3f);
+            Assert.Equal(at, At);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void NoBattleWithTheFlagOrInsideNonEncount()
+        {
+            Start();
+            NewGameOnField();
+            Encounter(1);
+            SaveData.Instance.SetFlag(SaveData.Flags.エンカウントなし, true);
+            Host.Drag(100, 0, 0.5f);
+            Assert.False(Battle);
+            Assert.Equal(0, P.Encount);
+            SaveData.Instance.SetFlag(SaveData.Flags.エンカウントなし, false);
+            Obj("安全地帯", new Vector2(2, 2.5f), "Default", go => Box<BoxCollider2D>(go, new Vector2(4, 3))).tag = "NonEncount";
+            Host.Drag(0, 100, 0.5f);
+            Assert.True(P.IsNonEncount);
+            Assert.False(Battle);
+            Assert.True(P.Encount > 2);
+            Host.Drag(0, 100, 0.7f); // out of it
+            Assert.True(Battle);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ProvokeAndSneakChangeTheRateAndWearOff()
+        {
+            int FirstBattle(SaveData.Encount type)
+            {
+                Start();
+                NewGameOnField();
+                Encounter(0.25);
+                SaveData.Instance.EncountType = type;
+                for (int i = 1; i <= 6; i++)
+                {
+                    Host.Drag(i % 2 == 1 ? 100 : -100, 0, 0.4f);
+                    if (Battle) return i;
+                }
+                return 0;
+            }
+            Assert.Equal(1, FirstBattle(SaveData.Encount.High));
+            Assert.True(FirstBattle(SaveData.Encount.Normal) > 1);
+            Assert.Equal(0, FirstBattle(SaveData.Encount.Low));
+
+            foreach (var (type, message, walked) in new[] { (SaveData.Encount.Low, "しのびあしの効果が消えた", 60), (SaveData.Encount.High, "挑発の効果が消えた", 30) })
+            {
+                Start();
+                NewGameOnField();
+                Encounter(0.000001);
+                SaveData.Instance.EncountType = type;
+                SaveData.Instance.EncountTypeWalk = walked - 1;
+                for (int i = 0; i < 40 && !GameDialog.Instance.IsShow; i++) Host.Drag(i % 2 == 0 ? 100 : -100, 0, 0.4f);
+                Assert.Equal(message, GameDialog.Instance.text.text);
+                Assert.Equal(SaveData.Encount.Normal, SaveData.Instance.EncountType);
+                Assert.False(Battle);
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void FlagDrivenObjectsFollowTheirFlags()
+        {
+            Start();
+            NewGameOnField();
+            var key = Obj("カギ", new Vector2(5, 5));
+            AutoEnable Door(string name, bool negative) => Obj(name, new Vector2(3, negative ? 2 : 0), "Map", go =>
+            {
+                Box<BoxCollider2D>(go, Vector2.one, false);
+                Obj("絵", go.transform.position, "Default", g => g.AddComponent<SpriteRenderer>(), go.transform);
+                go.AddComponent<AutoEnable>().Flags = new[] { new AutoEnable.Tmp { gameObject = key, Negative = negative } };
+            }).GetComponent<AutoEnable>();
+            bool Showing(AutoEnable a) => a.GetComponentInChildren<SpriteRenderer>().enabled && a.GetComponent<Collider2D>().enabled;
+            var door = Door("扉", false);
+            var wall = Door("板", true);
+            int on = 0, off = 0;
+            Obj("合図", Vector2.zero, "Default", go =>
+            {
+                var e = go.AddComponent<SaveFlagEvent>();
+                e.flag.value = SaveData.Flags.エンディング;
+                e.OnFlags.AddListener(() => on++);
+                e.OffFlags.AddListener(() => off++);
+            });
+            var lights = new[] { false, true }.Select(negative => Obj("明かり", Vector2.zero, "Default", go =>
+            {
+                Obj("光1", Vector2.zero, "Default", null, go.transform);
+                Obj("光2", Vector2.zero, "Default", null, go.transform);
+                go.AddComponent<LightUse>().IsNegative = negative;
+            })).ToArray();
+            bool Lit(GameObject l) => l.transform.GetChild(0).gameObject.activeSelf && l.transform.GetChild(1).gameObject.activeSelf;
+            Host.Settle();
+            Assert.False(Showing(door));
+            Assert.True(Showing(wall));
+            Assert.Equal((0, 1), (on, off));
+            Assert.False(Lit(lights[0]));
+            Assert.True(Lit(lights[1]));
+
+            SaveData.Instance.SetFlag("洋館外観_カギ", true);
+            SaveData.Instance.SetFlag(SaveData.Flags.エンディング, true);
+            SaveData.Instance.AddItemNum(ItemData.Id.電池入りライト, 1);
+            Engine.RunFrames(3);
+            Assert.True(Showing(door));
+            Assert.False(Showing(wall));
+            Assert.Equal((1, 1), (on, off));
+            Assert.True(Lit(lights[0]));
+            Assert.False(Lit(lights[1]));
+            SaveData.Instance.SetFlag(SaveData.Flags.エンディング, false);
+            Engine.RunFrames(3);
+            Assert.Equal((1, 2), (on, off));
+
+            var beam = Obj("光", Vector2.zero, "Default", go =>
+            {
+                var t = go.AddComponent<LightTrace>();
+                (t.up, t.down, t.left, t.right) = (new Vector3(0, 1), new Vector3(0, -1), new Vector3(-1, 0), new Vector3(1, 0));
+            }).transform;
+            foreach (var (dx, dy, angle) in new[] { (-100f, 0f, 90f), (0f, 100f, 0f), (100f, 0f, 270f), (0f, -100f, 180f) })
+            {
+                Host.Drag(dx, dy, 0.1f);
+                Near(At + new Vector2(dx, dy) / 100, beam.position);
+                Assert.Equal(angle, beam.localRotation.eulerAngles.z, 3);
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AttacksBreakGrassAndEnemiesWhichDropTheirItems()
+        {
+            Start();
+            NewGameOnField();
+            SaveData.Instance.SetFlag(SaveData.Flags.エンカウントなし, true);
+            var broken = new List<Vector3>();
+            FieldGrass Grass(float x, float chance, SaveData.Flags on = default, SaveData.Flags off = default) => Obj("草" + x, new Vector2(x, 2), "Gimmick", go =>
+            {
+                go.AddComponent<SpriteRenderer>();
+                go.AddComponent<FieldGrass>()._BreakCallback.AddListener(b => broken.Add(b.Position));
+                HitArea(go);
+                Drop(go, ItemData.Id.キャンディー, chance, on, off);
+            }).GetComponent<FieldGrass>();
+            Grass(1, 100);
+            Grass(2, 0); // never
+            Grass(3, 100, SaveData.Flags.エンディング); // only once the flag holds
+            Grass(4, 100, default, SaveData.Flags.エンカウントなし); // not while it holds
+            var enemies = Obj("敵たち", new Vector2(-3, 2));
+            enemies.tag = "Enemys";
+            var enemy = Obj("おばけ", new Vector2(-3, 2), "Character", go =>
+            {
+                go.AddComponent<Rigidbody2D>();
+                go.AddComponent<MutekiAbility>().Time = 0.3f;
+                go.AddComponent<SpriteRenderer>();
+                go.AddComponent<FieldEnemy>().Hp = 2;
+                HitArea(go);
+                Drop(go, ItemData.Id.チョコ, 100);
+            }, enemies.transform);
+            int allDie = 0;
+            Obj("扉", Vector2.zero, "Default", go => go.AddComponent<EnemyAllDie>().OnAllDie.AddListener(() => allDie++));
+            Engine.RunFrames(2);
+            Assert.Equal(0, allDie);
+
+            // a blow (its own rigidbody) over the grass, another over the enemy
+            Obj("一撃", new Vector2(2.5f, 2), "Default", go => { go.AddComponent<Rigidbody2D>(); Box<BoxCollider2D>(go, new Vector2(4, 0.5f)); Attack(go); });
+            Obj("一撃", new Vector2(-3, 2), "Default", go => { go.AddComponent<Rigidbody2D>(); Box<BoxCollider2D>(go, new Vector2(0.5f, 0.5f)); Attack(go); });
+            Engine.RunSeconds(0.25f);
+            Assert.Equal(new[] { 1f, 2, 3, 4 }, broken.Select(p => p.x).OrderBy(x => x));
+            Assert.True(enemy != null && enemy.GetComponent<FieldEnemy>().Hp == 1); // hit once; its muteki keeps the next away
+            Host.Wait(1);
+            Assert.True(enemy == null);
+            Assert.Equal(1, allDie);
+            Assert.True(SaveData.Instance.IsFlag("洋館外観_扉"));
+            var items = UnityEngine.Object.FindObjectsOfType<FieldItem>().OrderBy(i => i.transform.position.x).ToArray();
+            Assert.Equal(new[] { ItemData.Id.チョコ, ItemData.Id.キャンディー }, items.Select(i => (ItemData.Id)i.Id));
+            Assert.Equal(new Vector3(1, 2), items[1].transform.position);
+            Assert.Equal("洋館外観_草1", items[1].SaveId);
+
+            var candies = SaveData.Instance.GetItemNum(ItemData.Id.キャンディー);
+            Host.Drag(40, 200, 0.5f); // onto the candy
+            Assert.True(items[1] == null);
+            Assert.Equal(candies + 1, SaveData.Instance.GetItemNum(ItemData.Id.キャンディー));
+            Assert.True(SaveData.Instance.IsFlag("洋館外観_草1"));
+            Assert.Equal(1, allDie);
             Assert.Empty(Engine.Exceptions);
         }
     }

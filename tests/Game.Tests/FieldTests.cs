@@ -644,5 +644,142 @@ namespace Game.Tests
             Assert.Equal(1, allDie);
             Assert.Empty(Engine.Exceptions);
         }
+
+        // A pot the player can lift: its picture has a collider (off while carried), it stands on a ground circle.
+        static LiftObjectAbility Liftable(string name, Vector2 at, bool canBreak) => Obj(name, at, "Gimmick", go =>
+        {
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<FieldObject>();
+            Obj("絵", at, "Default", p => { p.AddComponent<SpriteRenderer>(); Box<BoxCollider2D>(p, Vector2.one * 0.5f, false); }, go.transform);
+            Ground(go);
+            go.AddComponent<LiftObjectAbility>().CanBreak = canBreak;
+            Drop(go, ItemData.Id.ケーキ, 100);
+        }).GetComponent<LiftObjectAbility>();
+
+        [Fact]
+        public void LiftingCarriesAPotAndThrowingLandsOrBreaksIt()
+        {
+            Start();
+            NewGameOnField();
+            SaveData.Instance.SetFlag(SaveData.Flags.エンカウントなし, true);
+            var hands = P.gameObject.AddComponent<LiftAbility>();
+            var pot = Liftable("つぼ", new Vector2(0.5f, 0), false);
+            Engine.Frame();
+            hands.Lift(pot);
+            Assert.True(pot.IsLift && hands.IsLift);
+            Assert.False(pot.FieldObject.Renderer.GetComponent<Collider2D>().enabled);
+            Host.Drag(0, 100, 0.3f);
+            Assert.Equal(P.transform.position, pot.transform.position);
+            Assert.Equal(new Vector3(0, 0.7f), pot.FieldObject.Renderer.transform.localPosition);
+            var from = At;
+            hands.Throw(LayerMask.NameToLayer("Default"), Vector2.right);
+            Assert.False(hands.IsLift || pot.IsLift);
+            Engine.RunSeconds(0.1f);
+            Assert.True(pot.IsThrow && pot.ThrowAttackCollider.enabled);
+            Assert.False(pot.FieldObject.GroundHitArea.enabled);
+            Host.Wait(1); // it lands: whole again, where it fell
+            Assert.False(pot.IsThrow);
+            Assert.True(pot != null && pot.FieldObject.Renderer.GetComponent<Collider2D>().enabled && pot.FieldObject.GroundHitArea.enabled);
+            Assert.Equal(Vector3.zero, pot.FieldObject.Renderer.transform.localPosition);
+            Assert.InRange(pot.transform.position.x - from.x, 3, 7);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<FieldItem>());
+
+            // One that breaks: it cuts the grass on its way, stops at the enemy it hits, breaks and drops its item there.
+            var start = At.x;
+            var grass = Obj("草", At + new Vector2(-1, 0), "Gimmick", go => { go.AddComponent<SpriteRenderer>(); go.AddComponent<FieldGrass>(); HitArea(go); });
+            var enemy = Obj("おばけ", At + new Vector2(-3, 0), "Character", go =>
+            {
+                go.AddComponent<Rigidbody2D>();
+                go.AddComponent<MutekiAbility>();
+                go.AddComponent<SpriteRenderer>();
+                go.AddComponent<FieldEnemy>();
+                HitArea(go);
+            });
+            var jar = Liftable("かめ", At, true);
+            Engine.Frame();
+            hands.Lift(jar);
+            Engine.Frame();
+            hands.Throw(LayerMask.NameToLayer("Default"), Vector2.left);
+            Host.Wait(1);
+            Assert.True(jar == null && grass == null && enemy == null);
+            var cake = Assert.Single(UnityEngine.Object.FindObjectsOfType<FieldItem>());
+            Assert.Equal(ItemData.Id.ケーキ, (ItemData.Id)cake.Id);
+            Assert.InRange(cake.transform.position.x, start - 3, start - 2);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AJumpArcsOverAHole()
+        {
+            Start();
+            NewGameOnField();
+            Obj("穴", new Vector2(2, 0), "Hole", go => Box<BoxCollider2D>(go, Vector2.one));
+            Hold(100, 0, 0.1f);
+            P.Jump.JumpVelocity = 10;
+            P.Jump.IsJump = true;
+            float top = 0;
+            for (int i = 0; i < 36; i++)
+            {
+                Engine.Frame();
+                top = Mathf.Max(top, P.Jump.JumpY);
+                Assert.Equal(P.Jump.JumpY, P.Renderer.transform.localPosition.y);
+                Assert.NotEqual(P.Jump.IsJump, P.GroundHitArea.enabled);
+            }
+            Release();
+            Assert.InRange(top, 1.2f, 1.4f); // about 10² / (2 * 40), in steps of 0.02 s
+            Assert.False(P.Jump.IsJump || P.IsHole);
+            Assert.Equal(0, P.Renderer.transform.localPosition.y);
+            Assert.True(At.x > 2.7f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheSwordSwingsTheWayThePlayerFacesAndTheShieldFollowsIt()
+        {
+            Start();
+            NewGameOnField();
+            SaveData.Instance.SetFlag(SaveData.Flags.エンカウントなし, true);
+            Host.Drag(100, 0, 0.05f);
+            // the blade points up its local y; the shield has a picture for each way
+            var sword = Obj("剣", At, "Default", go =>
+            {
+                go.AddComponent<SpriteRenderer>();
+                Box<BoxCollider2D>(go, new Vector2(0.2f, 0.8f)).offset = new Vector2(0, 0.6f);
+                Attack(go);
+                go.AddComponent<Sword>();
+            }, P.transform).GetComponent<Sword>();
+            var shield = Obj("盾", At, "Default", go =>
+            {
+                go.AddComponent<SpriteRenderer>();
+                var s = go.AddComponent<Shield>();
+                (s.UpSprite, s.DownSprite, s.LeftSprite, s.RightSprite) = (new Sprite { name = "上" }, new Sprite { name = "下" }, new Sprite { name = "左" }, new Sprite { name = "右" });
+            }, P.transform).GetComponent<Shield>();
+            FieldGrass Grass(float dx) => Obj("草", At + new Vector2(dx, 0), "Gimmick", go => { go.AddComponent<SpriteRenderer>(); go.AddComponent<FieldGrass>(); HitArea(go); }).GetComponent<FieldGrass>();
+            var front = Grass(1.1f);
+            var behind = Grass(-1.1f);
+            Engine.RunFrames(3);
+            Assert.True(front != null && !shield.gameObject.activeSelf);
+
+            sword.Attak();
+            sword.Attak(); // already swinging: nothing more
+            Assert.True(sword.IsAttack);
+            Engine.RunSeconds(0.3f);
+            Assert.True(front == null && behind != null);
+            Assert.False(sword.IsAttack || sword.GetComponent<Collider2D>().enabled);
+            Assert.Equal(180, sword.transform.localEulerAngles.z, 1); // from 315 down through the front
+            Assert.Equal(new Vector3(0.2f, 0.2f), sword.transform.localPosition);
+
+            shield.gameObject.SetActive(true);
+            foreach (var (dx, dy, name, at, above) in new[] { (0f, -100f, "下", new Vector2(0, -0.15f), true), (0f, 100f, "上", new Vector2(0, 1), false),
+                                                            (-100f, 0f, "左", new Vector2(-0.5f, 0.25f), true), (100f, 0f, "右", new Vector2(0.5f, 0.25f), true) })
+            {
+                Host.Drag(dx, dy, 0.05f);
+                var picture = shield.GetComponent<SpriteRenderer>();
+                Assert.Equal(name, picture.sprite.name);
+                Near(at, shield.transform.localPosition);
+                Assert.Equal(above, picture.sortingOrder > P.Renderer.sortingOrder);
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }

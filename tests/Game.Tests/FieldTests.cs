@@ -257,14 +257,14 @@ public class FieldTests : IDisposable
         bool Up() => needle.GetComponent<BoxCollider2D>().enabled;
         bool Idle(string state) => needle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("針山00_" + state + "Idole");
 
-        Run(0.5f);
+        Run(0.5f); // the patrol goes 2 units a half second, the fire a quarter turn
         Near(V(7, 5), patrol.position);
         Near(V(-5, 6), fire.position);
         Assert.False(Up() || P.DamageMuteki.IsMuteki);
         Run(0.5f); // the needle rose at 0.8 s
         Near(V(7, 7), patrol.position);
         Assert.True(Up() && Idle("Up") && P.DamageMuteki.IsMuteki);
-        Run(0.7f);
+        Run(0.7f); // back to its first point; the needle down 0.5 s after it stood up
         Near(V(5, 5), patrol.position);
         Assert.False(Up());
         Run(0.8f);

@@ -363,10 +363,10 @@ namespace UnityEngine
                 return nl;
             }
             if (!IsPlainSerializable(t)) return v;
-            var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+            var copy = Activator.CreateInstance(t, true);
             for (var bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                 foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    f.SetValue(copy, CopySerialized(f.GetValue(copy), map));
+                    if (IsSerialized(f) && UnitySerializable(f.FieldType)) f.SetValue(copy, CopySerialized(f.GetValue(v), map));
             return copy;
         }
 

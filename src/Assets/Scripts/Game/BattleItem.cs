@@ -63,7 +63,6 @@ namespace Game
                 var button = Instantiate(Prefab);
                 button.transform.SetParent(Content, false);
                 int index = i;
-                button.onClick = new Button.ButtonClickedEvent();
                 button.onClick.AddListener(() => OnSelect(index));
                 buttons.Add(button);
             }

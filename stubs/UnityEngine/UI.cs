@@ -58,7 +58,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
-        public class ButtonClickedEvent : UnityEvent { }
+        [System.Serializable] public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
@@ -70,7 +70,7 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        public class ToggleEvent : UnityEvent<bool> { }
+        [System.Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         public ToggleEvent onValueChanged = new ToggleEvent();
 

@@ -312,23 +312,11 @@ namespace Game.Tests
             var player = FieldPlayer.Instance;
             Host.Tap("Menu");
             var mark = Object.FindObjectOfType<InformationButton>().caution;
-            Assert.False(mark.activeSelf);
+            Assert.True(mark.activeSelf); // a new game starts with the how-to-play memos unread
             Host.Tap("情報");
             Assert.True(Shown("Information"));
             Assert.False(Shown("メニュー画面") || player.enabled); // the book in place of the menu; the field still paused
-            Assert.Empty(Memos()); // nothing in the game marks a memo as happened
-            Host.Tap("とじる");
-            Assert.False(Shown("Information"));
-            Assert.True(player.enabled);
-
-            // The book's own first memo, then two more (the entries take their ids once first shown).
-            SaveData.Instance.SetInformationState(Information.InformationId.情報について, SaveData.InformationState.happened);
-            SaveData.Instance.SetInformationState(Information.InformationId.移動方法, SaveData.InformationState.happened);
-            SaveData.Instance.SetInformationState(Information.InformationId.調べる, SaveData.InformationState.happenedLook);
-            Host.Tap("Menu");
-            Assert.True(mark.activeSelf);
-            Host.Tap("情報");
-            Assert.Equal(new[] { ("情報について", true), ("移動方法", true), ("調べる", false) }, Memos().Select(m => (m.text.text, m.newImage.enabled)));
+            Assert.Equal(new[] { ("情報について", true), ("移動方法", true), ("調べる", true) }, Memos().Select(m => (m.text.text, m.newImage.enabled)));
             Pointer.Tap(Memos()[1].gameObject);
             Host.Settle();
             Assert.Equal("移動方法", TextOf("題"));
@@ -337,11 +325,12 @@ namespace Game.Tests
             Assert.Equal(SaveData.InformationState.end, SaveData.Instance.GetInformationState(Information.InformationId.移動方法));
             Host.Tap("とじる");
             Assert.False(Shown("詳細"));
-            Assert.Equal(new[] { true, false, false }, Memos().Select(m => m.newImage.enabled));
+            Assert.Equal(new[] { true, false, true }, Memos().Select(m => m.newImage.enabled));
             Host.Tap("とじる");
             Assert.False(Shown("Information"));
+            Assert.True(player.enabled);
             Host.Tap("Menu");
-            Assert.True(mark.activeSelf); // 情報について is still unread
+            Assert.True(mark.activeSelf); // 情報について and 調べる are still unread
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -223,6 +223,10 @@ namespace Game
                 Character[i].Heart = Character[i].MaxHeart;
                 Character[i].Mp = Character[i].MaxMp;
             }
+            // 最初から読める情報（遊び方）
+            SetInformationState(Information.InformationId.情報について, InformationState.happened);
+            SetInformationState(Information.InformationId.移動方法, InformationState.happened);
+            SetInformationState(Information.InformationId.調べる, InformationState.happened);
         }
 
         /// <summary>エンカウント率（変えると歩数を数えなおす）</summary>

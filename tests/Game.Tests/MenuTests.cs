@@ -331,6 +331,21 @@ namespace Game.Tests
             Assert.True(player.enabled);
             Host.Tap("Menu");
             Assert.True(mark.activeSelf); // 情報について and 調べる are still unread
+
+            // Back to the title, and つづきから a save whose memos stand otherwise: the book lists that game's, in
+            // Initialize's order (the happened ones as they happened, then those read to the end).
+            var save = new SaveData { RoomScene = "庭" };
+            save.SetInformationState(Information.InformationId.情報について, SaveData.InformationState.end);
+            save.SetInformationState(Information.InformationId.移動方法, SaveData.InformationState.happenedLook);
+            MyCommon.Save("slot1.json", save);
+            Engine.RegisterScene("庭", scene => new GameObject("庭"));
+            Host.Tap("タイトル");
+            Host.Tap("選択1");
+            Host.Tap("つづきから");
+            Host.Tap("選択1");
+            Host.Tap("Menu");
+            Host.Tap("情報");
+            Assert.Equal(new[] { ("移動方法", false), ("調べる", true), ("情報について", false) }, Memos().Select(m => (m.text.text, m.newImage.enabled)));
             Assert.Empty(Engine.Exceptions);
         }
 

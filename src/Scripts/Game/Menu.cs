@@ -11,12 +11,14 @@ namespace Game
         private void Start()
         {
             会話ログ.GetComponent<MessageLog>().Initialize();
-            Information.Instance.Initialize();
         }
 
         public void On情報()
         {
-            Show(false); // the memo book pauses the field itself, and its とじる resumes it
+            Show(false); // 情報画面が自分でフィールドを止め、とじるで戻す
+            // 遊んでいるセーブデータの情報で一覧を作り直す
+            foreach (Transform item in Information.Instance.content.transform) Destroy(item.gameObject);
+            Information.Instance.Initialize();
             Information.Instance.Open();
         }
         public void On会話ログ()

@@ -32,6 +32,29 @@ namespace Example
             return information;
         }
 
+        // The debug tools, a canvas of their own (DebugCanvas hides its children while a script runs): the item menu's
+        // button (its child 0 the window: a row of name, count, + and - that it clones for each item; 閉じる) and 全快.
+        static void DebugTools(Transform canvas)
+        {
+            canvas = Full(canvas.gameObject).transform;
+            canvas.gameObject.AddComponent<Canvas>();
+            canvas.gameObject.AddComponent<DebugCanvas>();
+            var open = Btn("アイテム増減", canvas, null, false);
+            var menu = open.gameObject.AddComponent<DebugItemMenu>();
+            open.onClick.AddListener(menu.Open);
+            var window = Go("アイテム増減ウィンドウ", menu.transform, false).transform;
+            Txt("アイテム増減", menu.transform, "アイテム増減");
+            menu.Content = Go("Content", window).transform;
+            var row = Go("項目", menu.Content).transform;
+            Txt("アイテム名", row);
+            Txt("個数", row);
+            Relay.Add(MyBtn("+", row, null).gameObject, menu, nameof(DebugItemMenu.Add));
+            Relay.Add(MyBtn("-", row, null).gameObject, menu, nameof(DebugItemMenu.Dec));
+            Btn("閉じる", window, menu.Close);
+            var zenkai = Btn("全快", canvas, null);
+            zenkai.onClick.AddListener(zenkai.gameObject.AddComponent<DebugZenkai>().OnClick);
+        }
+
         // The field's touch controls: the joystick area, the buttons (named as their touch names) and the layout editor.
         static void Controls(Transform canvas)
         {

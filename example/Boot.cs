@@ -64,6 +64,7 @@ namespace Example
             Character<FieldCharacter1>("キャラクター1");
             Character<FieldCharacter2>("キャラクター2");
             var information = Canvas(Root("Canvas").transform);
+            DebugTools(Root("DebugCanvas").transform);
 
             foreach (var root in roots) root.SetActive(true);
             information.SetActive(false); // awake once (it registers itself), then hidden: it shows itself
@@ -309,14 +310,18 @@ namespace Example
         static void Static(Type t, string name, object value) => Field(t, name, BindingFlags.Static).SetValue(null, value);
     }
 
-    /// <summary>Calls target.method on a click; Instantiate points a clone's relay at the clone's own component
-    /// (as Unity does with a button's persistent listener).</summary>
+    /// <summary>Calls target.method on a click, with the clicked object if the method takes one; Instantiate points a
+    /// clone's relay at the clone's own component (as Unity does with a button's persistent listener).</summary>
     class Relay : MonoBehaviour, IPointerClickHandler
     {
         public MonoBehaviour target;
         public string method;
 
-        public void OnPointerClick(PointerEventData eventData) => ((Action)Delegate.CreateDelegate(typeof(Action), target, method))();
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (Delegate.CreateDelegate(typeof(Action<GameObject>), target, method, false, false) is Action<GameObject> withObject) withObject(gameObject);
+            else ((Action)Delegate.CreateDelegate(typeof(Action), target, method))();
+        }
 
         public static void Add(GameObject go, MonoBehaviour target, string method)
         {

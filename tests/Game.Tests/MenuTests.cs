@@ -399,54 +399,17 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // A debug button: the scene wires its click to DebugItemMenu.Add / Dec with the button itself.
-        class Press : MonoBehaviour, IPointerClickHandler
-        {
-            public DebugItemMenu menu;
-            public bool add;
-            public void OnPointerClick(PointerEventData e) { if (add) menu.Add(gameObject); else menu.Dec(gameObject); }
-        }
-
-        static Button Button(Transform parent, string name)
-        {
-            var go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
-            go.transform.SetParent(parent, false);
-            return go.GetComponent<Button>();
-        }
-
         [Fact]
         public void DebugTools_ItemMenuListsEveryItem_ZenkaiHeals_CanvasHidesDuringScripts()
         {
             Field();
-            // The debug canvas as its scene holds it: the item menu (window, rows of name, count, +, -), the heal button.
-            var canvas = new GameObject("DebugCanvas", typeof(RectTransform));
-            canvas.SetActive(false);
-            var menu = new GameObject("DebugItemMenu", typeof(RectTransform), typeof(Image), typeof(Button)).AddComponent<DebugItemMenu>();
-            menu.GetComponent<Button>().onClick.AddListener(menu.Open);
-            menu.transform.SetParent(canvas.transform, false);
-            var window = new GameObject("アイテム増減", typeof(RectTransform));
-            window.transform.SetParent(menu.transform, false);
-            window.SetActive(false);
-            menu.Content = new GameObject("Content", typeof(RectTransform)).transform;
-            menu.Content.SetParent(window.transform, false);
-            var row = new GameObject("項目", typeof(RectTransform)).transform;
-            row.SetParent(menu.Content, false);
-            foreach (var n in new[] { "名前", "数" }) new GameObject(n, typeof(RectTransform), typeof(Text)).transform.SetParent(row, false);
-            foreach (var add in new[] { true, false })
-            {
-                var b = new GameObject(add ? "+" : "-", typeof(RectTransform), typeof(Image), typeof(MyButton), typeof(Press));
-                b.GetComponent<Press>().menu = menu;
-                b.GetComponent<Press>().add = add;
-                b.transform.SetParent(row, false);
-            }
-            Button(window.transform, "閉じる").onClick.AddListener(menu.Close);
-            var zenkai = Button(canvas.transform, "全快").gameObject;
-            zenkai.GetComponent<Button>().onClick.AddListener(zenkai.AddComponent<DebugZenkai>().OnClick);
-            canvas.AddComponent<DebugCanvas>();
-            canvas.SetActive(true);
-            Host.Settle();
+            // The start's debug canvas: the item menu (window, rows of name, count, +, -), the heal button.
+            var menu = Object.FindObjectOfType<DebugItemMenu>();
+            var window = menu.transform.GetChild(0).gameObject;
+            var zenkai = Object.FindObjectOfType<DebugZenkai>().gameObject;
 
-            Host.Tap("DebugItemMenu");
+            Host.Tap("アイテム増減");
+            Assert.True(window.activeSelf);
             var rows = Enumerable.Range(0, menu.Content.childCount).Select(menu.Content.GetChild).ToArray();
             Assert.Equal(Enumerable.Range(1, (int)Id.女神像).Select(i => ItemData.GetName((Id)i)), rows.Select(r => r.GetChild(0).GetComponent<Text>().text));
             Click(rows[(int)Id.クギ - 1].GetChild(2).gameObject);

@@ -71,12 +71,13 @@ namespace Example
             }
         }
 
-        // Fading, loading a room, a tween playing (one that ends), or a script or a battle going on without asking anything.
+        // Fading, loading a room, a tween playing (one that ends, not a room object's own move: a gimmick may restart it
+        // forever), or a script or a battle going on without asking anything.
         static bool Busy()
         {
             var game = GameController.Instance;
             if (Fade.IsFade() || GameData.Instance.loadingScene || (game != null && game._isLoadingRoom)) return true;
-            if (DOTween.PlayingTweens().Exists(t => t.Loops() >= 0)) return true; // an endless loop is never waited for
+            if (DOTween.PlayingTweens().Exists(t => t.Loops() >= 0 && !(t is Tweener { target: Component c } && c.gameObject.scene.name != "常駐"))) return true;
             var script = ScriptEngine.Instance;
             var battle = BattleController.Instance;
             bool running = (script != null && !script.IsEnd && !script.isTapWait) || (battle != null && battle.IsRun);

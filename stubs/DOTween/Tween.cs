@@ -94,7 +94,7 @@ namespace DG.Tweening
     // (plus the number of loops done when the loop type is Incremental).
     public sealed class Tweener : Tween
     {
-        internal readonly UnityEngine.Object target;
+        public readonly UnityEngine.Object target;
         internal Action startup;
         internal Action<float, int> apply;
 

@@ -240,6 +240,16 @@ public class FieldTests : IDisposable
     }
 
     [Fact]
+    public void HostWaitsForThePlayer_NotForARoomsPatrol()
+    {
+        Obj("手裏剣", V(5, 5), go => { foreach (var p in new[] { V(5, 5), V(7, 5), V(7, 7) }) Obj("点", p, c => c.AddComponent<MoveChildrenSyurikenTrapChild>(), parent: go.transform); go.AddComponent<MoveChildrenSyurikenTrap>().Speed = 4; });
+        void Takes(float seconds, Action step) { var start = Time.time; step(); Assert.InRange(Time.time - start, seconds, seconds + 0.1f); }
+        Takes(0, () => Host.Tap("Search"));
+        Takes(0.5f, () => Host.Drag(100, 0, 0.5f));
+        Takes(1, () => Host.Wait(1));
+    }
+
+    [Fact]
     public void TrapsPatrolOrbitAndRise()
     {
         var patrol = Obj("手裏剣", V(5, 5), go => { foreach (var p in new[] { V(5, 5), V(7, 5), V(7, 7) }) Obj("点", p, c => c.AddComponent<MoveChildrenSyurikenTrapChild>(), parent: go.transform); go.AddComponent<MoveChildrenSyurikenTrap>().Speed = 4; }).transform;

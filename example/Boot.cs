@@ -38,6 +38,8 @@ namespace Example
                 if (layer != LayerMask.NameToLayer("GroundHit")) Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Hole"), layer);
             foreach (var part in new[] { "GroundHit", "PlayerDamage", "PlayerTrigger" })
                 Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Item"), LayerMask.NameToLayer(part));
+            // The search circle (Ignore Raycast) rides no conveyor (MoveTile moves whatever FieldObject touches it).
+            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("GimmickGround"));
             Engine.CreateScene("常駐");
             roots = new List<GameObject>();
             var prefabHolder = new GameObject("Prefabs");
@@ -124,6 +126,7 @@ namespace Example
         }
 
         // プレイヤー: the actor's sprite is the first SpriteRenderer; ToMapCollider on the root; the search circle is a trigger of its own.
+        // The body circles sit 0.2 above the feet, where MoveTile's targets and FieldPlayer's reads of their offsets put them.
         static void Player()
         {
             var go = Root("プレイヤー");
@@ -136,12 +139,14 @@ namespace Example
             var toMap = go.AddComponent<CircleCollider2D>();
             toMap.isTrigger = true;
             toMap.radius = 0.3f;
+            toMap.offset = new Vector2(0, 0.2f);
             var player = go.AddComponent<FieldPlayer>();
             player.ToMapCollider = toMap;
             player.Actor = Actor(go);
             var ground = Child("GroundHit", go).AddComponent<CircleCollider2D>();
             ground.isTrigger = true;
             ground.radius = 0.2f;
+            ground.offset = toMap.offset;
             ground.gameObject.layer = LayerMask.NameToLayer("GroundHit");
             // Where traps hit it (HitArea, hidden while it falls) and what sets traps off.
             foreach (var layer in new[] { "PlayerDamage", "PlayerTrigger" })
@@ -149,6 +154,7 @@ namespace Example
                 var area = Child(layer, go).AddComponent<CircleCollider2D>();
                 area.isTrigger = true;
                 area.radius = 0.3f;
+                area.offset = toMap.offset;
                 area.gameObject.layer = LayerMask.NameToLayer(layer);
             }
             go.transform.Find("PlayerDamage").gameObject.AddComponent<HitArea>();

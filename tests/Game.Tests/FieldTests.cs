@@ -315,6 +315,8 @@ public class FieldTests : IDisposable
         Assert.True(P.MoveGroundTo.IsMove);
         Host.Wait(1);
         Near(V(2, 0.8f), P.transform.position); // one arrow, then the next
+        Host.Drag(100, 0, 0.5f);
+        Assert.True(At.x > 3 && !P.MoveGroundTo.IsMove); // and it walks off the end
 
         Tile(V(-2, 0), MoveTile.DirectionType.Left);
         Tile(V(-2, 3), MoveTile.DirectionType.Left);
@@ -340,7 +342,7 @@ public class FieldTests : IDisposable
         Assert.True(Facing == D.Up && At.x > 4.4f && At.x < 4.5f && At.y > 0.5f);
         Release();
         Host.Wait(1); // it slides on off the ice
-        Assert.InRange(At.y, 2.2f, 2.4f);
+        Assert.InRange(At.y, 1.9f, 2.1f);
         Assert.True(P.GetState() == FieldCharacter.STATE_WAIT && P.Move.IsStop);
     }
 
@@ -354,7 +356,7 @@ public class FieldTests : IDisposable
         Host.Drag(100, 0, 0.5f);
         Assert.Equal((false, 0f), (Battle, P.Encount));
         Save.SetFlag(F.エンカウントなし, false);
-        Obj("安全地帯", V(2, 2.5f), go => Box(go, 4, 3)).tag = "NonEncount";
+        Obj("安全地帯", V(2, 2.7f), go => Box(go, 4, 3)).tag = "NonEncount";
         Host.Drag(0, 100, 0.5f);
         Assert.True(P.IsNonEncount && !Battle && P.Encount > 2);
         Host.Drag(0, 100, 0.7f); // out of it at y 4.2, on to the next whole unit walked

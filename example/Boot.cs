@@ -273,14 +273,19 @@ namespace Example
             return go.AddComponent<Toggle>();
         }
 
-        // A ToggleGroup: turning one on turns the others off first.
+        // A ToggleGroup that allows no switching off: turning one on turns the others off first; a tap on the one that is
+        // on changes nothing.
         static void Group(params Toggle[] toggles)
         {
             foreach (var t in toggles)
+            {
+                t.interactable = !t.isOn;
                 t.onValueChanged.AddListener(on =>
                 {
+                    t.interactable = !on;
                     if (on) foreach (var other in toggles) if (other != t) other.isOn = false;
                 });
+            }
         }
 
         static GameObject Full(GameObject go)

@@ -66,7 +66,7 @@ public static class EnumUtil<T> where T : struct, IConvertible
         _table = new Dictionary<string, T>(values.Length);
         foreach (T value in values) {
             string name = value.ToString();
-            _table[name] = value; // an alias (ItemData.Id.None = なし) names a value twice
+            _table[name] = value; // 別名（ItemData.Id.None = なし）があると同じ値に名前が二つある
         }
         _isInitialized = true;
     }

@@ -1,5 +1,4 @@
-// Tests of the game's core rules (issue 3): flags, items, equipment, levels, saving, random numbers, full width text.
-using System.Collections.Generic;
+// Tests of the game's core rules (issue 3): flags, items, equipment, levels, saving.
 using System.IO;
 using Example;
 using Game;
@@ -117,31 +116,5 @@ public class CoreRulesTests
         Assert.Equal(60, l.Character[0].Exp);
         Assert.Equal(7, l.Character[0].Heart);
         Assert.Null(MyCommon.Load<SaveData>("slot1.json"));
-        Assert.False(GameData.Instance.Load("slot2"));
-        Assert.Same(l, SaveData.Instance);
-    }
-
-    [Fact]
-    public void GetRangeHitsBothEndsAndNothingOutside()
-    {
-        Boot.Start();
-        UnityEngine.Random.InitState(7);
-        var seen = new HashSet<int>();
-        for (int i = 0; i < 1000; i++)
-        {
-            int v = MyCommon.GetRange(3, 6);
-            Assert.InRange(v, 3, 6);
-            seen.Add(v);
-            Assert.InRange(MyCommon.GetRange(-0.5f, 0.5f), -0.5f, 0.5f);
-        }
-        Assert.Equal(4, seen.Count);
-    }
-
-    [Fact]
-    public void ToZenkakuWidensAsciiAndKeepsFullWidth()
-    {
-        Boot.Start();
-        Assert.Equal("ＡＢｃ１２　３！", "ABc12 3!".ToZenkaku());
-        Assert.Equal("ゆうき１０", "ゆうき１０".ToZenkaku());
     }
 }

@@ -402,14 +402,14 @@ namespace Game.Tests
             Host.Settle();
             Assert.Equal(new[] { "banner YOUR_BANNER_AD_UNIT_ID" }, AdNetwork.Shown);
 
-            // The scene's panel above the banner (640 wide canvas on a 1136 high screen: 90 px is 50.7 units).
+            // The scene's panel above the banner (a canvas 640 wide, matched on width, on a 640 wide screen: 90 px are 90 units).
             var panel = new GameObject("パネル", typeof(RectTransform));
             panel.SetActive(false);
             panel.transform.SetParent(GameObject.Find("Canvas").transform, false);
             panel.AddComponent<BannerResize>();
             panel.SetActive(true);
             var rect = panel.GetComponent<RectTransform>();
-            Assert.Equal(90f * 640 / 1136, rect.offsetMin.y, 3);
+            Assert.Equal(90, rect.offsetMin.y, 3);
             Assert.Equal(0, rect.offsetMax.y);
             Assert.Empty(Engine.Exceptions);
         }

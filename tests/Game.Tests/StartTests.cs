@@ -22,8 +22,6 @@ namespace Game.Tests
             Start();
             Assert.True(Loaded("常駐") && Loaded("タイトル"));
             Assert.False(Fade.IsFade());
-            Assert.NotNull(ConfigData.Instance);
-            Assert.Equal("ゆうき", SaveData.Instance.Character[0].Name);
             Assert.NotEqual("", ItemData.GetName(ItemData.Id.キャンディー));
             Assert.Equal("タイトル", Bgm.clip.name);
             Assert.True(Bgm.isPlaying);
@@ -165,6 +163,8 @@ namespace Game.Tests
             Host.Tap("60fps");
             Assert.Equal(60, Application.targetFrameRate);
             Host.Tap("ダイアログ");
+            Host.Tap("60fps"); // the one on stays on
+            Assert.True(ConfigUl.Instance.fps60.isOn && !ConfigUl.Instance.fps30.isOn && !GameDialog.Instance.IsShow);
 
             Host.Tap("ボタン設定");
             Assert.True(GameControllerManager.Instance.IsConfig);

@@ -8,7 +8,7 @@ namespace Game{
 
         private void Start(){
             ItemData.Load();
-            var e = Array.FindAll(Enum.GetNames(typeof(ItemData.Id)), n => n != nameof(ItemData.Id.None)); // one per item row: not the None alias
+            var e = Array.FindAll(Enum.GetNames(typeof(ItemData.Id)), n => n != nameof(ItemData.Id.None)); // アイテム一つに一行：別名の None は数えない
             for (int i = 1; i < e.Length - 1; i++) {
                 var obj = Instantiate(Content.GetChild(0));
                 obj.SetParent(Content, false);
@@ -23,7 +23,7 @@ namespace Game{
         }
 
         private void UpdateUi(){
-            var e = Array.FindAll(Enum.GetNames(typeof(ItemData.Id)), n => n != nameof(ItemData.Id.None)); // one per item row: not the None alias
+            var e = Array.FindAll(Enum.GetNames(typeof(ItemData.Id)), n => n != nameof(ItemData.Id.None)); // アイテム一つに一行：別名の None は数えない
             for (int i = 1; i < e.Length; i++) {
                 var obj = Content.GetChild(i - 1);
                 obj.GetChild(1).GetComponent<Text>().text = string.Empty + SaveData.Instance.GetItemNum((ItemData.Id)i);

@@ -154,8 +154,8 @@ namespace Game
         }
 
         //---広告
-        /// <summary>スマートバナーの高さ（キャンバスの単位）</summary>
-        public static float GetSmartBannerHeight(float referenceHeight)
+        /// <summary>スマートバナーの高さ（幅で合わせたキャンバスの単位）</summary>
+        public static float GetSmartBannerHeight(float referenceWidth)
         {
             float banner;
             if (Screen.height <= 400)
@@ -170,7 +170,7 @@ namespace Game
             {
                 banner = 90;
             }
-            return banner * referenceHeight / Screen.height;
+            return banner * referenceWidth / Screen.width;
         }
     }
 }

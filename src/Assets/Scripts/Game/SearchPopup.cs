@@ -14,7 +14,7 @@ namespace Game
 
         void Awake()
         {
-            if (Exclamation == null) // added at run time (洋館２階廊下_大穴): it holds its own "!"
+            if (Exclamation == null) // 実行時に追加されたとき（洋館２階廊下_大穴）は自分で「！」を持つ
             {
                 Exclamation = new GameObject("！");
                 Exclamation.transform.SetParent(transform, false);

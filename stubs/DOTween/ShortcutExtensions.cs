@@ -33,7 +33,7 @@ namespace DG.Tweening
             {
                 q0 = target.localRotation;
                 e0 = target.localEulerAngles;
-                var end = tw.relative ? e0 + endValue : endValue;
+                var end = endValue;
                 change = new Vector3(Turn(e0.x, end.x), Turn(e0.y, end.y), Turn(e0.z, end.z));
             };
             tw.apply = (e, inc) =>
@@ -50,7 +50,7 @@ namespace DG.Tweening
             var tw = new Tweener(target, duration);
             Vector3 start = Vector3.zero, end = Vector3.zero;
             int hops = Math.Max(1, numJumps);
-            tw.startup = () => { start = target.position; end = tw.relative ? start + endValue : endValue; };
+            tw.startup = () => { start = target.position; end = endValue; };
             tw.apply = (e, inc) =>
             {
                 float u = e * hops - (float)Math.Floor(e * hops);
@@ -71,7 +71,7 @@ namespace DG.Tweening
             {
                 pts = new Vector3[path.Length + 1];
                 pts[0] = target.position;
-                for (int i = 0; i < path.Length; i++) pts[i + 1] = tw.relative ? pts[0] + path[i] : path[i];
+                for (int i = 0; i < path.Length; i++) pts[i + 1] = path[i];
                 dist = new float[pts.Length];
                 for (int i = 1; i < pts.Length; i++) dist[i] = dist[i - 1] + (pts[i] - pts[i - 1]).magnitude;
             };
@@ -128,12 +128,12 @@ namespace DG.Tweening
             return Offset(target, duration, () => s0 = target.localScale, o => target.localScale = s0 + o, Punch(punch, vibrato, elasticity));
         }
 
-        // A tween from the current value to endValue (or by endValue when relative).
+        // A tween from the current value to endValue.
         static Tweener Vec(Transform target, Func<Vector3> get, Action<Vector3> set, Vector3 endValue, float duration)
         {
             var tw = new Tweener(target, duration);
             Vector3 start = Vector3.zero, end = Vector3.zero;
-            tw.startup = () => { start = get(); end = tw.relative ? start + endValue : endValue; };
+            tw.startup = () => { start = get(); end = endValue; };
             tw.apply = (e, inc) => set(start + (end - start) * (e + inc));
             return tw;
         }

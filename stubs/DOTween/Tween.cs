@@ -15,17 +15,14 @@ namespace DG.Tweening
         internal int loops = 1, loopIndex;
         internal LoopType loopType;
         internal Ease ease;
-        internal bool active = true, playing = true, autoKill = true, started, complete, relative, unscaled;
-        internal object id;
+        internal bool active = true, playing = true, started, complete;
         internal TweenCallback onComplete;
 
         internal Tween() { DOTween.Add(this); }
 
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : delay + duration * loops;
 
-        public bool IsActive() => active;
         public bool IsPlaying() => active && playing && !complete;
-        public bool IsComplete() => complete;
         public int Loops() => loops; // -1: endless
 
         public void Kill(bool complete = false)
@@ -41,18 +38,11 @@ namespace DG.Tweening
             if (active && !complete && loops >= 0) Advance(FullDuration);
         }
 
-        public void Restart()
-        {
-            if (!active) return;
-            playing = true;
-            Advance(0f);
-        }
-
-        // Moves a top-level tween to time t; a finished tween is killed unless SetAutoKill(false).
+        // Moves a top-level tween to time t; a finished tween is killed.
         internal void Advance(float t)
         {
             GotoTime(t);
-            if (complete && autoKill) Kill();
+            if (complete) Kill();
         }
 
         internal void GotoTime(float t)
@@ -115,19 +105,17 @@ namespace DG.Tweening
         sealed class Item { public float time; public Tween tween; public TweenCallback callback; }
 
         readonly List<Item> items = new List<Item>();
-        float lastStart, lastPos = -1f;
+        float lastPos = -1f;
 
         internal Sequence() { ease = Ease.Linear; }
 
         public Sequence Append(Tween t) => Insert(duration, t);
-        public Sequence Join(Tween t) => Insert(lastStart, t);
 
         public Sequence Insert(float atPosition, Tween t)
         {
             DOTween.tweens.Remove(t);
             if (t.loops < 0) t.loops = 1;
             items.Add(new Item { time = atPosition, tween = t });
-            lastStart = atPosition;
             duration = Math.Max(duration, atPosition + t.FullDuration);
             return this;
         }
@@ -163,19 +151,12 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
         {
             t.loops = loops == 0 ? 1 : loops;
             t.loopType = loopType;
             return t;
         }
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
-        // true: the tween runs on unscaled time (Time.unscaledDeltaTime).
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
         public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }

@@ -31,7 +31,7 @@ namespace GoogleMobileAds.Api
             => Later(() => { if (alive()) answer(deliver); });
 
         internal static AdFailedToLoadEventArgs NoFill()
-            => new AdFailedToLoadEventArgs { Message = "No fill: there is no ad network here" };
+            => new AdFailedToLoadEventArgs();
 
         static void Hook()
         {
@@ -89,13 +89,10 @@ namespace GoogleMobileAds.Api
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message { get; set; }
     }
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
     public class BannerView
@@ -123,7 +120,6 @@ namespace GoogleMobileAds.Api
         readonly string adUnitId;
         bool loaded, destroyed;
         public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdClosed;
 
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
@@ -133,7 +129,6 @@ namespace GoogleMobileAds.Api
             {
                 loaded = ok;
                 if (ok) OnAdLoaded?.Invoke(this, EventArgs.Empty);
-                else OnAdFailedToLoad?.Invoke(this, AdNetwork.NoFill());
             });
 
         public bool IsLoaded() => loaded;
@@ -186,7 +181,7 @@ namespace GoogleMobileAds.Api
             AdNetwork.Show("rewarded video " + adUnitId);
             AdNetwork.Later(() =>
             {
-                OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+                OnAdRewarded?.Invoke(this, new Reward());
                 OnAdClosed?.Invoke(this, EventArgs.Empty);
             });
         }

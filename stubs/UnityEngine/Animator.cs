@@ -7,16 +7,10 @@ namespace UnityEngine
     {
         readonly string name;
 
-        public AnimatorStateInfo(string name, float length, float normalizedTime)
+        public AnimatorStateInfo(string name)
         {
             this.name = name;
-            this.length = length;
-            this.normalizedTime = normalizedTime;
         }
-
-        public float length { get; }
-        // Time in the state divided by its length: past 1 the state has played through once.
-        public float normalizedTime { get; }
 
         public bool IsName(string name) { return this.name == name || "Base Layer." + this.name == name; }
     }
@@ -72,8 +66,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            float length = Length(state);
-            return new AnimatorStateInfo(state, length, stateTime / length);
+            return new AnimatorStateInfo(state);
         }
 
         float Length(string name)

@@ -13,14 +13,10 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
-        bool playing;        // clip started by Play and not stopped or paused
+        bool playing;        // clip started by Play and not stopped
         float startTime;     // Time.time at which the clip was at 0
-        float pausedAt;      // playback position kept by Pause
         float oneShotsEnd;   // Time.time at which the last PlayOneShot ends
 
         float Length { get { return clip == null ? 0f : clip.length; } }
@@ -31,28 +27,10 @@ namespace UnityEngine
             get { return (playing && (loop || Time.time < startTime + Length)) || Time.time < oneShotsEnd; }
         }
 
-        // Playback position of the clip in seconds.
-        public float time
-        {
-            get
-            {
-                if (!playing) return pausedAt;
-                float t = Time.time - startTime;
-                if (loop && Length > 0f) t %= Length;
-                return Mathf.Min(t, Length);
-            }
-            set
-            {
-                if (playing) startTime = Time.time - value;
-                else pausedAt = value;
-            }
-        }
-
         public void Play()
         {
             playing = clip != null;
             startTime = Time.time;
-            pausedAt = 0f;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
@@ -64,14 +42,6 @@ namespace UnityEngine
         public void Stop()
         {
             playing = false;
-            pausedAt = 0f;
-            oneShotsEnd = 0f;
-        }
-
-        public void Pause()
-        {
-            pausedAt = time;
-            playing = false;
             oneShotsEnd = 0f;
         }
     }
@@ -79,8 +49,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { }
-
     // Keeps the exposed parameters that were set.
     public class AudioMixer : Object
     {

@@ -59,11 +59,7 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, false, position, rotation);
-        public static Object Instantiate(Object original) => Engine.Clone(original, null, false, null, null);
 
         internal Object CloneRaw()
         {
@@ -74,7 +70,6 @@ namespace UnityEngine
         }
     }
 
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
     public enum Space { World = 0, Self = 1 }
 
     public sealed class GameObject : Object
@@ -87,7 +82,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -107,7 +101,6 @@ namespace UnityEngine
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => activeSelfFlag && !destroyed && (transformRef.parentRef is null || transformRef.parentRef.go.activeInHierarchy);
         public Scene scene => new Scene(sceneData);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -121,7 +114,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                foreach (var req in new[] { r.m_Type0 })
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             if (type == typeof(RectTransform))
             {
@@ -155,12 +148,6 @@ namespace UnityEngine
         {
             var list = new List<T>();
             foreach (var c in components) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in components) if (type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
         }
         public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
@@ -200,16 +187,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool found = false;
-            foreach (var c in components.ToArray())
-                if (c is MonoBehaviour mb && Engine.Call(mb, methodName, value, true)) found = true;
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
         public static GameObject Find(string name)
         {
             foreach (var go in Engine.objects)
@@ -220,12 +197,6 @@ namespace UnityEngine
                 if (name.StartsWith("/") ? path == name : path.EndsWith("/" + name)) return go;
             }
             return null;
-        }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            var all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
         }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
@@ -246,14 +217,11 @@ namespace UnityEngine
         internal override void SetName(string n) { if (go is not null) go.name = n; else base.SetName(n); }
         internal virtual void OnComponentDestroyed() { }
 
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -281,9 +249,9 @@ namespace UnityEngine
         internal bool awoken, enableCalled, started;
         internal List<Coroutine> coroutines = new List<Coroutine>();
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Run(routine, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => Run(routine);
 
-        Coroutine Run(IEnumerator routine, string methodName)
+        Coroutine Run(IEnumerator routine)
         {
             if (routine == null) return null;
             if (go is null || destroyed || !go.activeInHierarchy)
@@ -291,7 +259,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine(this, routine) { methodName = methodName };
+            var c = new Coroutine(this, routine);
             coroutines.Add(c);
             Engine.coroutines.Add(c);
             c.Step();
@@ -306,20 +274,12 @@ namespace UnityEngine
             object result;
             try { result = m.Invoke(this, ps.Length == 0 ? null : new[] { value }); }
             catch (TargetInvocationException e) { Engine.Report(e.InnerException); return null; }
-            return result is IEnumerator e2 ? Run(e2, methodName) : null;
+            return result is IEnumerator e2 ? Run(e2) : null;
         }
 
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null) routine.Stop();
-        }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in coroutines.ToArray()) if (c.root == routine) c.Stop();
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop();
         }
         public void StopAllCoroutines()
         {
@@ -333,7 +293,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
     }
 
@@ -374,7 +333,6 @@ namespace UnityEngine
         public int GetSiblingIndex() => parentRef is not null ? parentRef.children.IndexOf(this) : Engine.Siblings(this).IndexOf(go);
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentRef)) return;
@@ -407,7 +365,6 @@ namespace UnityEngine
             get => parentRef is null ? lr : parentRef.rotation * lr;
             set => lr = parentRef is null ? value : Quaternion.Inverse(parentRef.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentRef is null ? ls : Vector3.Scale(parentRef.lossyScale, ls);
 
         public Vector3 TransformPoint(Vector3 p)
@@ -423,13 +380,10 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * v : v;
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
     }
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
 
@@ -451,20 +405,12 @@ namespace UnityEngine
     // Attributes: markers only.
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 }

@@ -405,29 +405,25 @@ namespace UnityEngine
 
     public static class Time
     {
-        static float scaledTime, unscaled, fixedT;
+        static float scaledTime, fixedT;
         static bool inFixed;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }
         public static float deltaTime => inFixed ? fixedDeltaTime : (frameCount == 0 ? 0 : Engine.FrameTime * timeScale);
-        public static float unscaledDeltaTime => frameCount == 0 ? 0 : Engine.FrameTime;
         public static float time => inFixed ? fixedT : scaledTime;
         public static float fixedTime => fixedT;
-        public static float unscaledTime => unscaled;
-        public static float realtimeSinceStartup => unscaled;
 
         internal static void BeginFrame()
         {
             frameCount++;
-            unscaled += Engine.FrameTime;
             scaledTime += Engine.FrameTime * timeScale;
         }
         internal static void BeginFixed() { fixedT += fixedDeltaTime; inFixed = true; }
         internal static void EndFixed() { inFixed = false; }
         internal static void ResetAll()
         {
-            scaledTime = unscaled = fixedT = 0; frameCount = 0; inFixed = false;
+            scaledTime = fixedT = 0; frameCount = 0; inFixed = false;
             timeScale = 1f; fixedDeltaTime = 0.02f;
         }
     }
@@ -451,8 +447,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal bool done;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object wait;
@@ -462,7 +456,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
             stack.Push(routine);
         }
 

@@ -6,12 +6,10 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     // Listeners are called in the order they were added. The list is replaced, never changed in place, so a listener
-    // may add or remove listeners while the event runs, and a field-by-field copy of the event (Instantiate) has its own.
+    // may add listeners while the event runs, and a field-by-field copy of the event (Instantiate) has its own.
     [Serializable]
     public abstract class UnityEventBase<TAction> where TAction : Delegate
     {
@@ -23,14 +21,6 @@ namespace UnityEngine.Events
             listeners = l.ToArray();
         }
 
-        public void RemoveListener(TAction call)
-        {
-            var l = new List<TAction>(listeners);
-            l.Remove(call);
-            listeners = l.ToArray();
-        }
-
-        public void RemoveAllListeners() { listeners = new TAction[0]; }
         protected TAction[] Listeners() { return listeners; }
     }
 
@@ -47,20 +37,8 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>>
-    {
-        public void Invoke(T0 arg0, T1 arg1) { foreach (var l in Listeners()) l(arg0, arg1); }
-    }
-
-    [Serializable]
     public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>>
     {
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (var l in Listeners()) l(arg0, arg1, arg2); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase<UnityAction<T0, T1, T2, T3>>
-    {
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (var l in Listeners()) l(arg0, arg1, arg2, arg3); }
     }
 }

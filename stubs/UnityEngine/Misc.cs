@@ -11,16 +11,8 @@ namespace UnityEngine
         static bool On => Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
         static void Write(string kind, object message) { if (On) Console.Error.WriteLine(kind + message); }
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
-        public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogException(Exception e) => Write("Exception: ", e);
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
     public static class Input
@@ -31,8 +23,6 @@ namespace UnityEngine
 
         /// <summary>Host: the pointer position (screen pixels) and whether the left button (or a touch) is down.</summary>
         public static void SetMouse(Vector3 position, bool down) { mouse = position; mouseDown = down; }
-        /// <summary>Host: the state of a named virtual button (e.g. "Fire1").</summary>
-        public static void SetButton(string name, bool down) { buttons[name] = down; }
 
         public static Vector3 mousePosition => mouse;
         public static bool GetMouseButton(int button) => button == 0 && mouseDown;
@@ -41,7 +31,6 @@ namespace UnityEngine
         static bool State(Dictionary<string, bool> d, string name) => d.TryGetValue(name, out var v) && v;
         public static bool GetButton(string name) => State(buttons, name);
         public static bool GetButtonDown(string name) => State(buttons, name) && !State(buttonsPrev, name);
-        public static bool GetButtonUp(string name) => !State(buttons, name) && State(buttonsPrev, name);
 
         internal static void EndFrame()
         {
@@ -114,7 +103,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             string key = type.FullName + ":" + path;
@@ -172,18 +160,15 @@ namespace UnityEngine
         internal static void ResetAll() => cache.Clear();
     }
 
-    /// <summary>Reads a local file at once (isDone is true from the start).</summary>
+    /// <summary>Reads a local file at once.</summary>
     public sealed class WWW
     {
         public byte[] bytes { get; }
-        public string error { get; }
-        public bool isDone => true;
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public WWW(string url)
         {
             string path = url.StartsWith("file://") ? url.Substring(7) : url;
             if (File.Exists(path)) bytes = File.ReadAllBytes(path);
-            else { bytes = new byte[0]; error = "404 Not Found: " + url; }
+            else { bytes = new byte[0]; }
         }
     }
 

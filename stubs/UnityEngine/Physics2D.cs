@@ -94,14 +94,6 @@ namespace UnityEngine
             else { s.p = (Vector2[])p.Clone(); for (int i = 0; i < s.p.Length; i++) s.p[i] += d; }
             return s;
         }
-
-        public Vector2 Center()
-        {
-            if (kind == 0) return c;
-            var sum = Vector2.zero;
-            foreach (var v in p) sum += v;
-            return sum / p.Length;
-        }
     }
 
     public class Collider2D : Behaviour
@@ -190,9 +182,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit2D
@@ -200,7 +189,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public struct LayerMask
@@ -214,11 +202,7 @@ namespace UnityEngine
             for (int i = 0; i < game.Length; i++) names[8 + i] = game[i];
         }
 
-        public int value;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
         public static int GetMask(params string[] layerNames)
         {
             int m = 0;
@@ -348,7 +332,7 @@ namespace UnityEngine
             object arg = other;
             if (!trigger)
             {
-                arg = new Collision2D { collider = other, otherCollider = self };
+                arg = new Collision2D { collider = other };
             }
             var targets = new List<GameObject> { self.go };
             var body = self.attachedRigidbody;

@@ -11,9 +11,6 @@ namespace UnityEngine
     {
         Color[] pixels;
 
-        // A placeholder texture (1x1, white).
-        public Texture2D() : this(1, 1) { }
-
         public Texture2D(int width, int height)
         {
             this.width = width;
@@ -46,12 +43,6 @@ namespace UnityEngine
             this.pixelsPerUnit = pixelsPerUnit;
         }
 
-        // pivot is normalized (0..1 of the rect), as in Unity.
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite(texture, rect, pivot, pixelsPerUnit);
-        }
-
         Texture2D tex;
         public Texture2D texture
         {
@@ -70,9 +61,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 size = new Vector2(rect.width, rect.height) / pixelsPerUnit;
                 Vector2 center = (new Vector2(rect.width, rect.height) / 2f - pivot) / pixelsPerUnit;
-                return new Bounds(center, size);
+                return new Bounds(center);
             }
         }
     }
@@ -96,9 +86,8 @@ namespace UnityEngine
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class GUIStyleState

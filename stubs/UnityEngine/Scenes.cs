@@ -10,7 +10,6 @@ namespace UnityEngine
         static int nextHandle;
         internal readonly int handle = ++nextHandle;
         internal string name;
-        internal int buildIndex = -1;
         internal bool loaded, valid = true;
         internal List<GameObject> roots = new List<GameObject>();
         internal LoadSceneMode mode;
@@ -38,10 +37,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name;
         public bool isLoaded => data != null && data.valid && data.loaded;
-        public bool IsValid() => data != null && data.valid;
-        public int buildIndex => data != null ? data.buildIndex : -1;
         public int handle => data != null ? data.handle : 0;
-        public int rootCount => data != null ? data.roots.Count : 0;
         public GameObject[] GetRootGameObjects() => data != null ? data.roots.ToArray() : new GameObject[0];
         public static bool operator ==(Scene a, Scene b) => a.data == b.data;
         public static bool operator !=(Scene a, Scene b) => a.data != b.data;
@@ -56,9 +52,6 @@ namespace UnityEngine.SceneManagement
         internal static SceneData active;
         static List<SceneData> pendingLoads = new List<SceneData>();
         static List<SceneData> pendingUnloads = new List<SceneData>();
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         public static int sceneCount => scenes.Count;
         public static Scene GetActiveScene() => new Scene(active);
@@ -75,14 +68,10 @@ namespace UnityEngine.SceneManagement
             return new Scene(null);
         }
 
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var s = new SceneData { name = sceneName, mode = mode, loadOp = new AsyncOperation() };
-            int i = 0;
-            foreach (var k in Engine.builders.Keys) { if (k == sceneName) s.buildIndex = i; i++; }
             scenes.Add(s);
             pendingLoads.Add(s);
             return s.loadOp;
@@ -113,7 +102,6 @@ namespace UnityEngine.SceneManagement
                 Build(s);
                 if (s.mode == LoadSceneMode.Single || active == null) active = s;
                 s.loadOp.Complete();
-                sceneLoaded?.Invoke(new Scene(s), s.mode);
             }
         }
 
@@ -143,7 +131,6 @@ namespace UnityEngine.SceneManagement
             pendingLoads.Remove(s);
             if (active == s) active = scenes.Find(x => x.loaded);
             s.unloadOp?.Complete();
-            sceneUnloaded?.Invoke(new Scene(s));
         }
 
         internal static Scene CreateLoaded(string name)
@@ -158,8 +145,6 @@ namespace UnityEngine.SceneManagement
         {
             scenes.Clear(); pendingLoads.Clear(); pendingUnloads.Clear();
             active = null;
-            sceneLoaded = null;
-            sceneUnloaded = null;
         }
     }
 }

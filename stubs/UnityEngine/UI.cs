@@ -102,7 +102,6 @@ namespace UnityEngine.UI
 
         public ContentType contentType { get; set; }
         public int characterLimit { get; set; }
-        public bool isFocused { get; private set; }
 
         // Keeps only what the content type accepts (IntegerNumber: digits and a leading minus), cut to characterLimit (0 = no limit).
         public string text
@@ -123,7 +122,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ActivateInputField() { isFocused = true; }
+        public void ActivateInputField() { }
     }
 
     public class ScrollRect : UIBehaviour

@@ -8,10 +8,10 @@ namespace DG.Tweening
     public enum LoopType { Restart, Yoyo, Incremental }
     public delegate void TweenCallback();
 
-    // A tween runs over `delay + duration * loops` seconds of its own time; GotoTime(t) puts it at time t.
+    // A tween runs over `duration * loops` seconds of its own time; GotoTime(t) puts it at time t.
     public abstract class Tween
     {
-        internal float duration, delay, elapsed;
+        internal float duration, elapsed;
         internal int loops = 1, loopIndex;
         internal LoopType loopType;
         internal Ease ease;
@@ -20,7 +20,7 @@ namespace DG.Tweening
 
         internal Tween() { DOTween.Add(this); }
 
-        internal float FullDuration => loops < 0 ? float.PositiveInfinity : delay + duration * loops;
+        internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
 
         public bool IsPlaying() => active && playing && !complete;
         public int Loops() => loops; // -1: endless
@@ -48,9 +48,9 @@ namespace DG.Tweening
         internal void GotoTime(float t)
         {
             elapsed = t;
-            if (t < delay && !started) return;
+            if (t < 0 && !started) return;
             if (!started) { started = true; Startup(); }
-            float run = Math.Max(0f, t - delay);
+            float run = Math.Max(0f, t);
             bool done = loops >= 0 && run >= duration * loops - 1e-4f;
             int loop = done ? loops - 1 : duration > 0 ? (int)(run / duration) : 0;
             if (loop < loopIndex) { loopIndex = loop; NewLoop(); }

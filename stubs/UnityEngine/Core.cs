@@ -114,8 +114,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { r.m_Type0 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             if (type == typeof(RectTransform))
             {
                 if (transformRef is RectTransform existing) return existing;

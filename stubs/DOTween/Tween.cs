@@ -25,17 +25,11 @@ namespace DG.Tweening
         public bool IsPlaying() => active && playing && !complete;
         public int Loops() => loops; // -1: endless
 
-        public void Kill(bool complete = false)
+        public void Kill()
         {
             if (!active) return;
-            if (complete) Complete();
             active = false;
             DOTween.tweens.Remove(this);
-        }
-
-        public void Complete()
-        {
-            if (active && !complete && loops >= 0) Advance(FullDuration);
         }
 
         // Moves a top-level tween to time t; a finished tween is killed.

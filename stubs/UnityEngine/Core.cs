@@ -58,8 +58,8 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, false, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position, rotation);
 
         internal Object CloneRaw()
         {

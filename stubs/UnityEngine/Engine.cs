@@ -256,7 +256,7 @@ namespace UnityEngine
         }
 
         // ---- Instantiate ----
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original, Vector3? pos, Quaternion? rot)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcRoot = original as GameObject ?? (original as Component)?.go;
@@ -270,14 +270,13 @@ namespace UnityEngine
             var root = CloneTree(srcRoot, map);
             foreach (var kv in map) if (kv.Value is Component cc) Remap(cc, map);
             root.name = srcRoot.name + "(Clone)";
-            var scene = parent is not null ? parent.go.sceneData : SceneData.ForNewObject();
+            var scene = SceneData.ForNewObject();
             SetScene(root, scene);
             var before = ActiveStates(root);
             foreach (var k in new List<GameObject>(before.Keys)) before[k] = false;
             var t = root.transformRef;
-            if (parent is not null) { t.parentRef = parent; parent.children.Add(t); } else scene.roots.Add(root);
+            scene.roots.Add(root);
             if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
-            else if (parent is not null && worldStays) { t.position = srcRoot.transformRef.position; t.rotation = srcRoot.transformRef.rotation; }
             ApplyActivation(root, before);
             return map[original];
         }

@@ -19,7 +19,6 @@ namespace UnityEngine
     {
         static Vector3 mouse;
         static bool mouseDown, mousePrev;
-        static Dictionary<string, bool> buttons = new Dictionary<string, bool>(), buttonsPrev = new Dictionary<string, bool>();
 
         /// <summary>Host: the pointer position (screen pixels) and whether the left button (or a touch) is down.</summary>
         public static void SetMouse(Vector3 position, bool down) { mouse = position; mouseDown = down; }
@@ -28,19 +27,17 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button == 0 && mouseDown;
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown && !mousePrev;
         public static bool GetMouseButtonUp(int button) => button == 0 && !mouseDown && mousePrev;
-        static bool State(Dictionary<string, bool> d, string name) => d.TryGetValue(name, out var v) && v;
-        public static bool GetButton(string name) => State(buttons, name);
-        public static bool GetButtonDown(string name) => State(buttons, name) && !State(buttonsPrev, name);
+        // No keys or pads here: a named button is never down.
+        public static bool GetButton(string name) => false;
+        public static bool GetButtonDown(string name) => false;
 
         internal static void EndFrame()
         {
             mousePrev = mouseDown;
-            buttonsPrev = new Dictionary<string, bool>(buttons);
         }
         internal static void ResetAll()
         {
             mouse = Vector3.zero; mouseDown = mousePrev = false;
-            buttons.Clear(); buttonsPrev.Clear();
         }
     }
 }

@@ -90,7 +90,7 @@ namespace Example
             var battle = BattleController.Instance;
             return Shown(MessageWindowController.Instance.Choice) || GameDialog.Instance.IsShow || Shown(GameChoiceDialog.Instance.Title)
                 || Shown(GameInputDialog.Instance.Title) || Shown(GameHintDialog.Instance.button) || Shown(ChoiceCharacter.Instance.Title) || !NameInput.Instance.IsEnd
-                || Shown(battle.AnyTouch) || Shown(battle.BattleCommand.Commands) || Shown(battle.BattleItem) || Shown(battle.BattleSkill);
+                || battle != null && (Shown(battle.AnyTouch) || Shown(battle.BattleCommand.Commands) || Shown(battle.BattleItem) || Shown(battle.BattleSkill));
         }
 
         static bool Shown(Component c) => c.gameObject.activeInHierarchy;

@@ -38,8 +38,9 @@ public class GameDialog : SingletonMonoBehaviour<GameDialog> {
             transform.GetChild(i).gameObject.SetActive(flag);
         }
         if(EndAction != null){
-            EndAction();
+            Action endAction = EndAction;
             EndAction = null;
+            endAction();
         }
     }
 

@@ -10,6 +10,14 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        /// <summary>Kills every tween of this target.</summary>
+        public static int DOKill(this Component target)
+        {
+            var mine = DOTween.tweens.FindAll(t => ReferenceEquals(t is Tweener w ? w.target : t.setTarget, target));
+            mine.ForEach(t => t.Kill());
+            return mine.Count;
+        }
+
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
             => Vec(target, () => target.position, v => target.position = v, endValue, duration);
 

@@ -17,6 +17,7 @@ namespace DG.Tweening
         internal Ease ease;
         internal bool active = true, playing = true, started, complete;
         internal TweenCallback onComplete;
+        internal object setTarget; // SetTarget's (a Tweener's own is its target)
 
         internal Tween() { DOTween.Add(this); }
 
@@ -151,6 +152,7 @@ namespace DG.Tweening
             t.loopType = loopType;
             return t;
         }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.setTarget = target; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
         public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }

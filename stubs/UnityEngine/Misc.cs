@@ -44,11 +44,12 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    /// <summary>A phone held upright: 640 x 1136 pixels.</summary>
+    /// <summary>A phone held upright: 640 x 1136 pixels at 320 dpi.</summary>
     public static class Screen
     {
         public static int width = 640;
         public static int height = 1136;
+        public static float dpi = 320;
     }
 
     /// <summary>An orthographic camera looking down -z; main is the active camera tagged MainCamera.</summary>
@@ -158,7 +159,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads a local file at once.</summary>
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         public byte[] bytes { get; }
         public WWW(string url)
@@ -167,6 +168,7 @@ namespace UnityEngine
             if (File.Exists(path)) bytes = File.ReadAllBytes(path);
             else { bytes = new byte[0]; }
         }
+        public void Dispose() { }
     }
 
     public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }

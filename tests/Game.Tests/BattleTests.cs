@@ -238,6 +238,14 @@ namespace Game.Tests
             Choose("身をまもる", "身をまもる", "身をまもる");
             Assert.Equal("あいの根性の効果がなくなった", Go()[^1]);
             Assert.Equal("応", TextOf("状態3"));
+
+            // とものぶ's 努力 halves the 回避 of whom he attacks: こうもりん (15) would dodge this roll.
+            Appear(EnemyData.Id.こうもりん, 21, () => Level(2100));
+            Host.Tap("AnyTouch");
+            Choose("身をまもる", "とくぎ", "努力", "身をまもる");
+            Go();
+            Choose("身をまもる", "たたかう", "身をまもる");
+            Assert.StartsWith("とものぶの攻撃|こうもりんに", string.Join("|", Go()));
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -1,6 +1,7 @@
 // Room objects and event scripts (issue 5): hints, step-on triggers, cutscenes, walls and tiles, and the script engine
 // under them, played with the host's taps next to room objects built as their scenes hold them.
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using CreativeSpore.SuperTilemapEditor;
@@ -441,7 +442,8 @@ namespace Game.Tests
             Assert.Equal("まっくらだ", Said());
             Assert.False(Window.NameWindow.activeSelf);
             Assert.Equal(from + new Vector3(1, 0, 0), player.transform.position);
-            Assert.Equal(EmotionIcon.Id.ビックリ, Icon(player).Emotion);
+            var icon = Icon(player);
+            Assert.Equal(EmotionIcon.Id.ビックリ, icon.Emotion);
             Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<Fade>().m_TargetScreenOverlayColor.a);
             Assert.True(SoundManager.Instance.IsPlaySe());
             var before = Time.time;
@@ -457,6 +459,24 @@ namespace Game.Tests
             var log = GameObject.Find("ログ画面").GetComponentsInChildren<Text>().Where(t => t.name == "ログ")
                 .Select(t => Regex.Replace(t.text, "<[^>]*>", ""));
             Assert.Equal(new[] { "ゆうき\nこれはカギだ", "まっくらだ" }, log);
+            Host.Tap("とじる");
+            Host.Tap("とじる");
+
+            // The next icon is the one hidden at the end; a device writing 1,5 for 1.5 moves by the same numbers.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                from = player.transform.position;
+                se.AddShowEmotion("0", player, EmotionIcon.Id.ハート);
+                se.AddMoveByForSpeed(player, 1.5f, 0.5f, 2.5f).AddWaitTween();
+                se.Add("よし[tap]");
+                se.Run();
+                Host.Settle();
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.Same(icon, Icon(player));
+            Assert.Equal(from + new Vector3(1.5f, 0.5f, 0), player.transform.position);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -494,6 +514,18 @@ namespace Game.Tests
             Assert.False(hole.Board.activeSelf);
             Host.Tap("Search");
             Assert.Equal("床が抜け落ちたみたいだ", Said());
+            Host.Tap();
+
+            // Two choices queued before the script runs: each answers its own.
+            var answers = new System.Collections.Generic.List<string>();
+            ScriptEngine.Instance.AddShowChoice((s, i) => answers.Add("1" + s), "はい", "いいえ");
+            ScriptEngine.Instance.AddShowChoice((s, i) => answers.Add("2" + s), "うえ", "した");
+            ScriptEngine.Instance.Run();
+            Host.Settle();
+            answer("いいえ");
+            answer("うえ");
+            Assert.Equal(new[] { "1いいえ", "2うえ" }, answers);
+            Assert.True(ScriptEngine.Instance.IsEnd);
             Assert.Empty(Engine.Exceptions);
         }
     }

@@ -107,7 +107,11 @@ public class FieldTests : IDisposable
         Near(V(-1, 2), party[0].transform.position);
         Near(V(-2, 2), party[1].transform.position);
 
-        GameDialog.Instance.ShowMessage("まって");
+        GameDialog.Instance.ShowMessage("まって", () => GameDialog.Instance.ShowMessage("まだ")); // the next message as the first closes
+        Host.Drag(100, 0, 0.3f);
+        Assert.Equal(V(0, 0), At);
+        Host.Tap("ダイアログ");
+        Assert.Equal("まだ", GameDialog.Instance.text.text);
         Host.Drag(100, 0, 0.3f);
         Assert.Equal(V(0, 0), At);
         Host.Tap("ダイアログ");
@@ -475,6 +479,12 @@ public class FieldTests : IDisposable
         Host.Drag(40, 200, 0.5f); // onto the candy
         Assert.True(items[1] == null && Save.IsFlag("洋館外観_草1"));
         Assert.Equal((candies + 1, 1), (Save.GetItemNum(I.キャンディー), allDie));
+
+        // A door whose enemies are all gone when it wakes opens once.
+        int opened = 0;
+        Obj("扉2", V(0, 0), go => go.AddComponent<EnemyAllDie>().OnAllDie.AddListener(() => opened++));
+        Engine.RunFrames(2);
+        Assert.Equal(1, opened);
     }
 
     // A pot to lift: its picture has a collider (off while carried).

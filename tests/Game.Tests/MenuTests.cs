@@ -152,6 +152,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "ハンマー 1/ 1" }, Rows());
             Host.Tap("アイテム");
             Assert.Equal(new[] { "電池入りライト 1/ 1", "つないだ板 1/ 1", "ライター 1/ 1" }, Rows());
+            // Oil with no empty lighter to fill stays.
+            SaveData.Instance.AddItemNum(Id.オイル, 1);
+            Host.Tap("ぶき");
+            Host.Tap("アイテム");
+            Assert.Equal("ここでは使用できません", Use(Id.オイル));
+            Assert.Equal((1, 1), (SaveData.Instance.GetItemNum(Id.オイル), SaveData.Instance.GetItemNum(Id.ライター)));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -337,6 +343,7 @@ namespace Game.Tests
             var save = new SaveData { RoomScene = "庭" };
             save.SetInformationState(Information.InformationId.情報について, SaveData.InformationState.end);
             save.SetInformationState(Information.InformationId.移動方法, SaveData.InformationState.happenedLook);
+            save.SetInformationState(Information.InformationId.城の外へ, SaveData.InformationState.happened);
             MyCommon.Save("slot1.json", save);
             Engine.RegisterScene("庭", scene => new GameObject("庭"));
             Host.Tap("タイトル");
@@ -345,7 +352,14 @@ namespace Game.Tests
             Host.Tap("選択1");
             Host.Tap("Menu");
             Host.Tap("情報");
-            Assert.Equal(new[] { ("移動方法", false), ("調べる", true), ("情報について", false) }, Memos().Select(m => (m.text.text, m.newImage.enabled)));
+            Assert.Equal(new[] { ("移動方法", false), ("調べる", true), ("城の外へ", true), ("情報について", false) }, Memos().Select(m => (m.text.text, m.newImage.enabled)));
+            // A memo without a page of its own shows no text of the one read before it.
+            Pointer.Tap(Memos()[0].gameObject);
+            Host.Settle();
+            Host.Tap("とじる");
+            Pointer.Tap(Memos()[2].gameObject);
+            Host.Settle();
+            Assert.Equal(("城の外へ", ""), (TextOf("題"), Information.Instance.detailText.text));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -402,14 +416,15 @@ namespace Game.Tests
             Host.Settle();
             Assert.Equal(new[] { "banner YOUR_BANNER_AD_UNIT_ID" }, AdNetwork.Shown);
 
-            // The scene's panel above the banner (a canvas 640 wide, matched on width, on a 640 wide screen: 90 px are 90 units).
+            // The scene's panel above the banner (a canvas 640 wide, matched on width, on a 640 wide screen at 320 dpi:
+            // 1136 px are 568 dp, so the banner is 50 dp, 100 px, 100 units).
             var panel = new GameObject("パネル", typeof(RectTransform));
             panel.SetActive(false);
             panel.transform.SetParent(GameObject.Find("Canvas").transform, false);
             panel.AddComponent<BannerResize>();
             panel.SetActive(true);
             var rect = panel.GetComponent<RectTransform>();
-            Assert.Equal(90, rect.offsetMin.y, 3);
+            Assert.Equal(100, rect.offsetMin.y, 3);
             Assert.Equal(0, rect.offsetMax.y);
             Assert.Empty(Engine.Exceptions);
         }

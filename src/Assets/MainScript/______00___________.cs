@@ -71,6 +71,7 @@ namespace Game
                     //インクリメント
                     state = 1;
                     arrowTansu.SetActive(false);
+                    arrowTansu.transform.DOKill();
                     FieldPlayer.Instance.Move.Stop();
                     FieldPlayer.Instance.Actor.Stop();
 

@@ -228,7 +228,7 @@ namespace Game
                 SingletonMonoBehaviour<Menu>.Instance.Show(false);
             }
             // オイルを使用
-            else if(itemId == ItemData.Id.オイル)
+            else if(itemId == ItemData.Id.オイル && 1 <= SaveData.Instance.GetItemNum(ItemData.Id.ライターオイルぎれ))
             {
                 SingletonMonoBehaviour<GameDialog>.Instance.ShowMessage("ライターにオイルをいれた");
                 SaveData.Instance.AddItemNum(ItemData.Id.ライターオイルぎれ, -1);

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 
 namespace Game
@@ -385,9 +386,9 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 
-			Vector3 target = new Vector3(float.Parse(args[1]), float.Parse(args[2]), obj.transform.position.z);
+			Vector3 target = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), obj.transform.position.z);
 			Vector3 e = target - obj.transform.position;
-			float time = e.magnitude / float.Parse(args[3]);
+			float time = e.magnitude / float.Parse(args[3], CultureInfo.InvariantCulture);
 
 			Tweener tween = obj.transform.DOMove(target, time);
 
@@ -396,7 +397,7 @@ namespace Game
 
 		string MoveToForSpeed(GameObject obj, float x, float y, float speed)
 		{
-			return string.Format("[moveToForSpeed,{0},{1},{2},{3}]", GetObjectId(obj), x, y, speed);
+			return string.Format(CultureInfo.InvariantCulture, "[moveToForSpeed,{0},{1},{2},{3}]", GetObjectId(obj), x, y, speed);
 		}
 
 		public void AddMoveToForSpeed(GameObject obj, float x, float y, float speed)
@@ -414,8 +415,8 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 
-			Vector3 target = new Vector3(float.Parse(args[1]), float.Parse(args[2]), obj.transform.position.z);
-			float time = float.Parse(args[3]);
+			Vector3 target = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), obj.transform.position.z);
+			float time = float.Parse(args[3], CultureInfo.InvariantCulture);
 
 			Tweener tween = obj.transform.DOMove(target, time);
 
@@ -424,7 +425,7 @@ namespace Game
 
 		string MoveToForTime(GameObject obj, float x, float y, float time)
 		{
-			return string.Format("[moveToForTime,{0},{1},{2},{3}]", GetObjectId(obj), x, y, time);
+			return string.Format(CultureInfo.InvariantCulture, "[moveToForTime,{0},{1},{2},{3}]", GetObjectId(obj), x, y, time);
 		}
 
 		public void AddMoveToForTime(GameObject obj, float x, float y, float time)
@@ -442,8 +443,8 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 
-			Vector3 target = new Vector3(float.Parse(args[1]), float.Parse(args[2]), 0.0f);
-			float time = target.magnitude / float.Parse(args[3]);
+			Vector3 target = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), 0.0f);
+			float time = target.magnitude / float.Parse(args[3], CultureInfo.InvariantCulture);
 
 			Tweener tween = obj.transform.DOMove(obj.transform.position + target, time);
 			
@@ -452,7 +453,7 @@ namespace Game
 
 		string MoveByForSpeed(GameObject obj, float x, float y, float speed)
 		{
-			return string.Format("[moveByForSpeed,{0},{1},{2},{3}]", GetObjectId(obj), x, y, speed);
+			return string.Format(CultureInfo.InvariantCulture, "[moveByForSpeed,{0},{1},{2},{3}]", GetObjectId(obj), x, y, speed);
 		}
 
 		public ScriptEngine AddMoveByForSpeed(GameObject obj, float x, float y, float speed)
@@ -471,8 +472,8 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 
-			Vector3 target = new Vector3(float.Parse(args[1]), float.Parse(args[2]), 0.0f);
-			float time = float.Parse(args[3]);
+			Vector3 target = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), 0.0f);
+			float time = float.Parse(args[3], CultureInfo.InvariantCulture);
 
 			Tweener tween = obj.transform.DOMove(obj.transform.position + target, time);
 
@@ -481,7 +482,7 @@ namespace Game
 
 		string MoveByForTime(GameObject obj, float x, float y, float time)
 		{
-			return string.Format("[moveByForTime,{0},{1},{2},{3}]", GetObjectId(obj), x, y, time);
+			return string.Format(CultureInfo.InvariantCulture, "[moveByForTime,{0},{1},{2},{3}]", GetObjectId(obj), x, y, time);
 		}
 
 		public void AddMoveByForTime(GameObject obj, float x, float y, float time)
@@ -502,7 +503,7 @@ namespace Game
 
 			Vector3 target = new Vector3(obj2.transform.position.x, obj2.transform.position.y, obj1.transform.position.z);
 			Vector3 e = target - obj1.transform.position;
-			float time = e.magnitude / float.Parse(args[2]);
+			float time = e.magnitude / float.Parse(args[2], CultureInfo.InvariantCulture);
 			
 			Tweener tween = obj1.transform.DOMove(target, time);
 
@@ -511,7 +512,7 @@ namespace Game
 
 		string MoveToObjForSpeed(GameObject obj, GameObject to, float speed)
 		{
-			return string.Format("[moveToObjForSpeed,{0},{1},{2}]", GetObjectId(obj), GetObjectId(to), speed);
+			return string.Format(CultureInfo.InvariantCulture, "[moveToObjForSpeed,{0},{1},{2}]", GetObjectId(obj), GetObjectId(to), speed);
 		}
 
 		public void AddMoveToObjForSpeed(GameObject obj, GameObject to, float speed)
@@ -531,7 +532,7 @@ namespace Game
 			GameObject obj2 = GetObject(args[1]);
 
 			Vector3 target = new Vector3(obj2.transform.position.x, obj2.transform.position.y, obj1.transform.position.z);
-			float time = float.Parse(args[2]);
+			float time = float.Parse(args[2], CultureInfo.InvariantCulture);
 			Tweener tween = obj1.transform.DOMove(target, time);
 
 			tweenList.Add(tween);
@@ -539,7 +540,7 @@ namespace Game
 
 		string MoveToObjForTime(GameObject obj, GameObject to, float time)
 		{
-			return string.Format("[moveToObjForTime,{0},{1},{2}]", GetObjectId(obj), GetObjectId(to), time);
+			return string.Format(CultureInfo.InvariantCulture, "[moveToObjForTime,{0},{1},{2}]", GetObjectId(obj), GetObjectId(to), time);
 		}
 
 		public void AddMoveToObjForTime(GameObject obj, GameObject to, float time)
@@ -557,18 +558,18 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 			
-			float x = float.Parse(args[1]);
-			float y = float.Parse(args[2]);
-			Vector3 target = new Vector3(x, y, obj.transform.position.z);
+			float x = float.Parse(args[1], CultureInfo.InvariantCulture);
+			float y = float.Parse(args[2], CultureInfo.InvariantCulture);
+			Vector3 target = new Vector3(x, y, obj.transform.localScale.z);
 
-			Tweener tween = obj.transform.DOScale(target, float.Parse(args[3]));
+			Tweener tween = obj.transform.DOScale(target, float.Parse(args[3], CultureInfo.InvariantCulture));
 			
 			tweenList.Add(tween);
 		}
 
 		string ScaleTo(GameObject obj, Vector3 scale, float time)
 		{
-			return string.Format("[scaleTo,{0},{1},{2},{3}]", GetObjectId(obj), scale.x, scale.y, time);
+			return string.Format(CultureInfo.InvariantCulture, "[scaleTo,{0},{1},{2},{3}]", GetObjectId(obj), scale.x, scale.y, time);
 		}
 
 		public void AddScaleTo(GameObject obj, float scale, float time)
@@ -596,10 +597,10 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 			
-			Vector3 endPos = new Vector3(float.Parse(args[1]), float.Parse(args[2]), obj.transform.position.z);//終点位置
-			float jumpPower = float.Parse(args[3]);//ジャンプの強さ
+			Vector3 endPos = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), obj.transform.position.z);//終点位置
+			float jumpPower = float.Parse(args[3], CultureInfo.InvariantCulture);//ジャンプの強さ
 			int numJumps = int.Parse(args[4]);//ジャンプ回数
-			float duration = float.Parse(args[5]);//トランジション(遷移、移動)時間
+			float duration = float.Parse(args[5], CultureInfo.InvariantCulture);//トランジション(遷移、移動)時間
 			
 			Sequence tween = obj.transform.DOJump(endPos, jumpPower, numJumps, duration);
 
@@ -608,7 +609,7 @@ namespace Game
 
 		string JumpToObj(GameObject obj, Vector3 endPos, float jumpPower, int numJumps, float duration)
 		{
-			return string.Format(
+			return string.Format(CultureInfo.InvariantCulture,
 				"[jumpToObj,{0},{1},{2},{3},{4},{5}]",
 				GetObjectId(obj),
 				endPos.x,
@@ -633,10 +634,10 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 			
-			Vector3 addPos = new Vector3(float.Parse(args[1]), float.Parse(args[2]), 0.0f);//今の位置に足す位置
-			float jumpPower = float.Parse(args[3]);//ジャンプの強さ
+			Vector3 addPos = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), 0.0f);//今の位置に足す位置
+			float jumpPower = float.Parse(args[3], CultureInfo.InvariantCulture);//ジャンプの強さ
 			int numJumps = int.Parse(args[4]);//ジャンプ回数
-			float duration = float.Parse(args[5]);//トランジション(遷移、移動)時間
+			float duration = float.Parse(args[5], CultureInfo.InvariantCulture);//トランジション(遷移、移動)時間
 
 			Sequence tween = obj.transform.DOJump(
 				obj.transform.position + addPos, jumpPower, numJumps, duration);
@@ -646,7 +647,7 @@ namespace Game
 
 		string JumpByObj(GameObject obj, Vector3 addPos, float jumpPower, int numJumps, float duration)
 		{
-			return string.Format(
+			return string.Format(CultureInfo.InvariantCulture,
 				"[jumpByObj,{0},{1},{2},{3},{4},{5}]",
 				GetObjectId(obj),
 				addPos.x,
@@ -696,10 +697,10 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 			
-			Vector3 punch = new Vector3(float.Parse(args[1]), float.Parse(args[2]), 0.0f);//元の位置からどのタイミングで行うか
-			float duration = float.Parse(args[3]);//アニメーション時間
+			Vector3 punch = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), 0.0f);//元の位置からどのタイミングで行うか
+			float duration = float.Parse(args[3], CultureInfo.InvariantCulture);//アニメーション時間
 			int vibrato = int.Parse(args[4]);//カーブ回数
-			float elasticity = float.Parse(args[5]);//伸び率
+			float elasticity = float.Parse(args[5], CultureInfo.InvariantCulture);//伸び率
 
 			Tweener tween = obj.transform.DOPunchPosition(punch, duration, vibrato, elasticity);
 
@@ -708,7 +709,7 @@ namespace Game
 
 		string PunchPositionObj(GameObject obj, Vector3 punch, float duration, int vibrato, float elasticity)
 		{
-			return string.Format(
+			return string.Format(CultureInfo.InvariantCulture,
 				"[punchPositionObj,{0},{1},{2},{3},{4},{5}]",
 				GetObjectId(obj),
 				punch.x,
@@ -747,10 +748,10 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 			
-			Vector3 punch = new Vector3(float.Parse(args[1]), float.Parse(args[2]), 0.0f);//元の位置からどのタイミングで行うか
-			float duration = float.Parse(args[3]);//アニメーション時間
+			Vector3 punch = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), 0.0f);//元の位置からどのタイミングで行うか
+			float duration = float.Parse(args[3], CultureInfo.InvariantCulture);//アニメーション時間
 			int vibrato = int.Parse(args[4]);//カーブ回数
-			float elasticity = float.Parse(args[5]);//伸び率
+			float elasticity = float.Parse(args[5], CultureInfo.InvariantCulture);//伸び率
 
 			Tweener tween = obj.transform.DOPunchRotation(punch, duration, vibrato, elasticity);
 
@@ -759,7 +760,7 @@ namespace Game
 
 		string PunchRotationObj(GameObject obj, Vector3 punch, float duration, int vibrato, float elasticity)
 		{
-			return string.Format(
+			return string.Format(CultureInfo.InvariantCulture,
 				"[punchRotationObj,{0},{1},{2},{3},{4},{5}]",
 				GetObjectId(obj),
 				punch.x,
@@ -784,10 +785,10 @@ namespace Game
 		{
 			GameObject obj = GetObject(args[0]);
 
-			Vector3 punch = new Vector3(float.Parse(args[1]), float.Parse(args[2]), 0.0f);//元のスケールからどのタイミングで行うか
-			float duration = float.Parse(args[3]);//アニメーション時間
+			Vector3 punch = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), 0.0f);//元のスケールからどのタイミングで行うか
+			float duration = float.Parse(args[3], CultureInfo.InvariantCulture);//アニメーション時間
 			int vibrato = int.Parse(args[4]);//カーブ回数
-			float elasticity = float.Parse(args[5]);//伸び率
+			float elasticity = float.Parse(args[5], CultureInfo.InvariantCulture);//伸び率
 
 			Tweener tween = obj.transform.DOPunchScale(punch, duration, vibrato, elasticity);
 
@@ -796,7 +797,7 @@ namespace Game
 
 		string PunchScaleObj(GameObject obj, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1.0f)
 		{
-			return string.Format(
+			return string.Format(CultureInfo.InvariantCulture,
 				"[punchScaleObj,{0},{1},{2},{3},{4},{5}]",
 				GetObjectId(obj),
 				punch.x,
@@ -834,10 +835,10 @@ namespace Game
 			GameObject obj = GetObject(args[0]);
 			
 			//元の位置
-			float duration = float.Parse(args[1]);//アニメーション時間
-			Vector3 strength = new Vector3(float.Parse(args[2]), float.Parse(args[3]), obj.transform.position.z/*動かすと見えなくなるから*/);//振動の量Xは*2になる
+			float duration = float.Parse(args[1], CultureInfo.InvariantCulture);//アニメーション時間
+			Vector3 strength = new Vector3(float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture), 0.0f/*動かすと見えなくなるから*/);//振動の量Xは*2になる
 			int vibrato = int.Parse(args[4]);//どれくらいブルブル震えるか
-			float randomness = float.Parse(args[5]);//どれくらいブルブルするか
+			float randomness = float.Parse(args[5], CultureInfo.InvariantCulture);//どれくらいブルブルするか
 			bool snapping = bool.Parse(args[6]);//振動の結果の値が、小数第一位に四捨五入された値に置き換わる。
 			bool fadeOut = bool.Parse(args[7]);//振動時間を過ぎたら振動が徐々に小さくなるか
 			
@@ -850,7 +851,7 @@ namespace Game
 		string ShakePositionObj(
 			GameObject obj, float duration, Vector3 strength, int vibrato = 10, float randomness = 90.0f, bool snapping = false, bool fadeOut = true)
 		{
-			return string.Format(
+			return string.Format(CultureInfo.InvariantCulture,
 				"[shakePositionObj,{0},{1},{2},{3},{4},{5},{6},{7}]",
 				GetObjectId(obj),
 				duration,
@@ -906,10 +907,10 @@ namespace Game
 			GameObject obj = GetObject(args[0]);
 			
 			//元の位置
-			float duration = float.Parse(args[1]);//アニメーション時間
-			Vector3 strength = new Vector3(float.Parse(args[2]), float.Parse(args[3]), float.Parse(args[4]));//振動の量Xは*2になる
+			float duration = float.Parse(args[1], CultureInfo.InvariantCulture);//アニメーション時間
+			Vector3 strength = new Vector3(float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture), float.Parse(args[4], CultureInfo.InvariantCulture));//振動の量Xは*2になる
 			int vibrato = int.Parse(args[5]);//どれくらいブルブル震えるか
-			float randomness = float.Parse(args[6]);//どれくらいブルブルするか
+			float randomness = float.Parse(args[6], CultureInfo.InvariantCulture);//どれくらいブルブルするか
 			bool fadeOut = bool.Parse(args[7]);//振動時間を過ぎたら振動が徐々に小さくなるか
 
 			Tweener tween = obj.transform.DOShakeRotation(duration, strength, vibrato, randomness, fadeOut);
@@ -920,7 +921,7 @@ namespace Game
 		string ShakeRotationObj(
 			GameObject obj, float duration, Vector3 strength, int vibrato = 10, float randomness = 90.0f, bool fadeOut = true)
 		{
-			return string.Format(
+			return string.Format(CultureInfo.InvariantCulture,
 				"[shakeRotationObj,{0},{1},{2},{3},{4},{5},{6},{7}]",
 				GetObjectId(obj),
 				duration,
@@ -962,10 +963,10 @@ namespace Game
 			GameObject obj = GetObject(args[0]);
 			
 			//元の位置
-			float duration = float.Parse(args[1]);//アニメーション時間
-			Vector3 strength = new Vector3(float.Parse(args[2]), float.Parse(args[3]), float.Parse(args[4]));//振動の量Xは*2になる
+			float duration = float.Parse(args[1], CultureInfo.InvariantCulture);//アニメーション時間
+			Vector3 strength = new Vector3(float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture), float.Parse(args[4], CultureInfo.InvariantCulture));//振動の量Xは*2になる
 			int vibrato = int.Parse(args[5]);//どれくらいブルブル震えるか
-			float randomness = float.Parse(args[6]);//どれくらいブルブルするか
+			float randomness = float.Parse(args[6], CultureInfo.InvariantCulture);//どれくらいブルブルするか
 			bool fadeOut = bool.Parse(args[7]);//振動時間を過ぎたら振動が徐々に小さくなるか
 
 			Tweener tween = obj.transform.DOShakeScale(duration, strength, vibrato, randomness, fadeOut);
@@ -976,7 +977,7 @@ namespace Game
 		string ShakeScaleObj(
 			GameObject obj, float duration, Vector3 strength, int vibrato, float randomness, bool fadeOut)
 		{
-			return string.Format(
+			return string.Format(CultureInfo.InvariantCulture,
 				"[shakeScaleObj,{0},{1},{2},{3},{4},{5},{6},{7}]",
 				GetObjectId(obj),
 				duration,
@@ -1262,13 +1263,13 @@ namespace Game
 				return;
 			}
 			
-			Vector3 pos = new Vector3(float.Parse(args[1]), float.Parse(args[2]), 0.0f);
+			Vector3 pos = new Vector3(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), 0.0f);
 			actor.LookAt(pos);
 		}
 
 		string CharaLookAtPosition(GameObject obj, Vector3 vec)
 		{
-			return string.Format("[charaLookAtPosition,{0},{1},{2}]", GetObjectId(obj), vec.x, vec.y);
+			return string.Format(CultureInfo.InvariantCulture, "[charaLookAtPosition,{0},{1},{2}]", GetObjectId(obj), vec.x, vec.y);
 		}
 
 		public void AddCharaLookAtPosition(GameObject obj, Vector3 vec)
@@ -1305,18 +1306,18 @@ namespace Game
 
 		IEnumerator wait(string[] args)
 		{
-			yield return new WaitForSeconds(float.Parse(args[0]));
+			yield return new WaitForSeconds(float.Parse(args[0], CultureInfo.InvariantCulture));
 		}
 
 		public ScriptEngine AddWait(float time)
 		{
-			Add("[wait," + time + "]", false);
+			Add("[wait," + time.ToString(CultureInfo.InvariantCulture) + "]", false);
 			return this;
 		}
 
 		public void InsertWait(int index, float time)
 		{
-			Insert(index, "[wait," + time + "]", false);
+			Insert(index, "[wait," + time.ToString(CultureInfo.InvariantCulture) + "]", false);
 		}
 
 		IEnumerator waitFrame(string[] args)
@@ -1340,7 +1341,7 @@ namespace Game
 
 		IEnumerator waitOrTap(string[] args)
 		{
-			float time = float.Parse(args[0]);
+			float time = float.Parse(args[0], CultureInfo.InvariantCulture);
 			float timeCount = 0.0f;
 
 			isTapWait = true;
@@ -1357,12 +1358,12 @@ namespace Game
 
 		public void AddWaitOrTap(float time)
 		{
-			Add("[waitOrTap," + time + "]", false);
+			Add("[waitOrTap," + time.ToString(CultureInfo.InvariantCulture) + "]", false);
 		}
 
 		public void InsertWaitOrTap(int index, float time)
 		{
-			Insert(index, "[waitOrTap," + time + "]", false);
+			Insert(index, "[waitOrTap," + time.ToString(CultureInfo.InvariantCulture) + "]", false);
 		}
 
 		IEnumerator waitTap(string[] args)
@@ -1433,18 +1434,18 @@ namespace Game
 			}
 			else
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySe(se, float.Parse(args[1]));
+				SingletonMonoBehaviour<SoundManager>.Instance.PlaySe(se, float.Parse(args[1], CultureInfo.InvariantCulture));
 			}
 		}
 
 		public void AddSe(SoundManager.Se se, float delay = 0.0f)
 		{
-			Add("[se," + ((int)se) + "," + delay + "]", false);
+			Add("[se," + ((int)se) + "," + delay.ToString(CultureInfo.InvariantCulture) + "]", false);
 		}
 
 		public void InsertSe(int index, SoundManager.Se se, float delay = 0.0f)
 		{
-			Insert(index, "[se," + ((int)se) + "," + delay + "]", false);
+			Insert(index, "[se," + ((int)se) + "," + delay.ToString(CultureInfo.InvariantCulture) + "]", false);
 		}
 
 		void stopSe(string[] args)
@@ -1556,7 +1557,8 @@ namespace Game
 
 		public void AddShowChoice(ChoiceCallback choiceCallback, params string[] args)
 		{
-			this.choiceCallback = choiceCallback;
+			// 選択肢ごとのコールバックは、その選択肢を表示する直前に設定する
+			Add(() => this.choiceCallback = choiceCallback);
 
 			string s = "[showChoice";
 			foreach (string a in args)
@@ -1569,7 +1571,7 @@ namespace Game
 
 		public void InsertShowChoice(int index, ChoiceCallback choiceCallback, params string[] args)
 		{
-			this.choiceCallback = choiceCallback;
+			Insert(index++, () => this.choiceCallback = choiceCallback);
 
 			string s = "[showChoice";
 			foreach (string a in args)
@@ -1616,8 +1618,8 @@ namespace Game
 
 		void fadeOut(string[] args)
 		{
-			Color color = new Color(float.Parse(args[1]), float.Parse(args[2]), float.Parse(args[3]));
-			float time = float.Parse(args[0]);
+			Color color = new Color(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture));
+			float time = float.Parse(args[0], CultureInfo.InvariantCulture);
 			Fade.StartAlphaFade(color, false, null, time);
 		}
 
@@ -1625,7 +1627,7 @@ namespace Game
 
 		public void AddFadeOut(float time = defaultFadeTime, float r = 0.0f, float g = 0.0f, float b = 0.0f, bool wait = true)
 		{
-			Add(string.Format("[fadeOut,{0},{1},{2},{3}]", time, r, g, b), false);
+			Add(string.Format(CultureInfo.InvariantCulture, "[fadeOut,{0},{1},{2},{3}]", time, r, g, b), false);
 			if (wait)
 			{
 				AddWaitFade();
@@ -1634,19 +1636,19 @@ namespace Game
 
 		public void InsertFadeOut(int index, float time = defaultFadeTime, float r = 0.0f, float g = 0.0f, float b = 0.0f)
 		{
-			Insert(index, string.Format("[fadeOut,{0},{1},{2},{3}]", time, r, g, b), false);
+			Insert(index, string.Format(CultureInfo.InvariantCulture, "[fadeOut,{0},{1},{2},{3}]", time, r, g, b), false);
 		}
 
 		void fadeIn(string[] args)
 		{
-			Color color = new Color(float.Parse(args[1]), float.Parse(args[2]), float.Parse(args[3]));
-			float time = float.Parse(args[0]);
+			Color color = new Color(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture));
+			float time = float.Parse(args[0], CultureInfo.InvariantCulture);
 			Fade.StartAlphaFade(color, true, null, time);
 		}
 
 		public ScriptEngine AddFadeIn(float time = defaultFadeTime, float r = 0.0f, float g = 0.0f, float b = 0.0f, bool wait = true)
 		{
-			Add(string.Format("[fadeIn,{0},{1},{2},{3}]", time, r, g, b), false);
+			Add(string.Format(CultureInfo.InvariantCulture, "[fadeIn,{0},{1},{2},{3}]", time, r, g, b), false);
 			if (wait)
 			{
 				AddWaitFade();
@@ -1656,7 +1658,7 @@ namespace Game
 
 		public void InsertFadeIn(int index, float time = defaultFadeTime, float r = 0.0f, float g = 0.0f, float b = 0.0f)
 		{
-			Insert(index, string.Format("[fadeIn,{0},{1},{2},{3}]", time, r, g, b), false);
+			Insert(index, string.Format(CultureInfo.InvariantCulture, "[fadeIn,{0},{1},{2},{3}]", time, r, g, b), false);
 		}
 
 		public void showEmotion(string[] args)
@@ -1669,7 +1671,7 @@ namespace Game
 				iconDictionary.Add(args[0], emotion);
 			}
 			emotion.Emotion = (EmotionIcon.Id)System.Enum.Parse(typeof (EmotionIcon.Id), args[1]);
-			emotion.transform.position = new Vector3(float.Parse(args[2]), float.Parse(args[3]), float.Parse(args[4]));
+			emotion.transform.position = new Vector3(float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture), float.Parse(args[4], CultureInfo.InvariantCulture));
 			emotion.transform.gameObject.SetActive(true);
 		}
 

@@ -269,6 +269,7 @@ namespace Game
             if (flag == false)
             {
                 _targetObject = null;
+                this.transform.SetParent(SingletonMonoBehaviour<EmotionIconController>.Instance.transform, false);
             }
         }
     }

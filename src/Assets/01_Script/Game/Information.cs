@@ -149,6 +149,9 @@ namespace Game
                     image.sprite = Resources.Load<Sprite>("Information/tutorial_search");
                     SaveData.Instance.SetInformationState(id, SaveData.InformationState.end);
                     break;
+                default:
+                    detailText.text = string.Empty;
+                    break;
             }
 
             MyCommon.ShowWindow(detailInfo.transform);

@@ -109,8 +109,8 @@ namespace Game
                             if (touch.IsDown)
                             {
                                 Vector3 target = buttons[I].transform.localScale;
-                                target.x -= 0.1f;
-                                target.y -= 0.1f;
+                                target.x = Mathf.Max(0.1f, target.x - 0.1f);
+                                target.y = Mathf.Max(0.1f, target.y - 0.1f);
                                 buttons[I].transform.localScale = target;
                             }
                             break;

@@ -136,6 +136,7 @@ namespace Game
         /// <summary>ウィンドウを開く（拡大して表示）</summary>
         public static Tween ShowWindow(Transform t)
         {
+            t.DOKill(); // 閉じている途中なら閉じずに開きなおす
             t.gameObject.SetActive(true);
             t.localScale = Vector3.zero;
             return t.DOScale(Vector3.one, WindowTime);
@@ -144,7 +145,7 @@ namespace Game
         /// <summary>ウィンドウを閉じる（縮小してから非表示）</summary>
         public static Tween HideWindow(Transform t)
         {
-            return DOTween.Sequence()
+            return DOTween.Sequence().SetTarget(t)
                 .Append(t.DOScale(Vector3.zero, WindowTime))
                 .AppendCallback(() =>
                 {
@@ -154,15 +155,16 @@ namespace Game
         }
 
         //---広告
-        /// <summary>スマートバナーの高さ（幅で合わせたキャンバスの単位）</summary>
+        /// <summary>スマートバナーの高さ（幅で合わせたキャンバスの単位）。バナーの高さと区切りは dp（160 dpi での px）</summary>
         public static float GetSmartBannerHeight(float referenceWidth)
         {
+            float density = Screen.dpi / 160;
             float banner;
-            if (Screen.height <= 400)
+            if (Screen.height / density <= 400)
             {
                 banner = 32;
             }
-            else if (Screen.height <= 720)
+            else if (Screen.height / density <= 720)
             {
                 banner = 50;
             }
@@ -170,7 +172,7 @@ namespace Game
             {
                 banner = 90;
             }
-            return banner * referenceWidth / Screen.width;
+            return banner * density * referenceWidth / Screen.width;
         }
     }
 }

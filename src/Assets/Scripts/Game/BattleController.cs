@@ -352,7 +352,7 @@ namespace Game
                 }
                 else
                 {
-                    name = Enemy.name;
+                    name = GetBattlerName(BattleCommand.Command.Battler.Enemy00);
                 }
 
                 bool 熱血 = false;
@@ -624,7 +624,7 @@ namespace Game
                                 damage = GetAttackDamage(command.Attack, v);
                             }
 
-                            bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(v);
+                            bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(v, command.Character);
 
                             BattleMessage.Clear();
                             yield return ToDamage(v, damage, kaihi);
@@ -642,7 +642,7 @@ namespace Game
                     }
 
                     int damage = GetAttackDamage(command.Character, command.Target);
-                    bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target);
+                    bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target, command.Character);
 
                     yield return ToDamage(command.Target, damage, kaihi);
                 }
@@ -665,7 +665,7 @@ namespace Game
                     yield return ActionPlayer(command.Character, ActionPlayerType.Slide);
 
                     int damage = GetAttackDamage(command.Character, command.Target);
-                    bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target);
+                    bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target, command.Character);
 
                     SingletonMonoBehaviour<SoundManager>.Instance.PlaySe(SoundManager.Se.攻撃プレイヤー);
                     yield return ToDamage(command.Target, damage, kaihi);
@@ -1154,6 +1154,15 @@ namespace Game
 
             Debug.LogError("GetBattlerAttack " + battler);
             return 0;
+        }
+
+        /// <summary>
+        /// 攻撃する側の命中率アップ（努力）を加味した回避率を取得
+        /// </summary>
+        public int GetBattlerKaihi(BattleCommand.Command.Battler battler, BattleCommand.Command.Battler attacker)
+        {
+            int kaihi = GetBattlerKaihi(battler);
+            return 0 < GetBattlerStatusChange(attacker).努力Time ? kaihi / 2 : kaihi;
         }
 
         /// <summary>
@@ -2011,6 +2020,12 @@ namespace Game
                 BattleMessage.Add(name + "は\n力つきた");
                 this.AddBattlerHp(battler, -9999);
 
+                // 敵を倒した
+                if (battler == BattleCommand.Command.Battler.Enemy00)
+                {
+                    yield return AnyTouch.WaitOnPointerDown(0.3f);
+                    yield return _battleEndWin();
+                }
                 // 全滅した
                 if (SaveData.Instance.GetCanBehaviorCharacterNum() <= 0)
                 {
@@ -2379,7 +2394,7 @@ namespace Game
             while (true)
             {
                 int damage = GetAttackDamage(command.Character, command.Target);
-                bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target);
+                bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target, command.Character);
                 if (command.Character == BattleCommand.Command.Battler.Enemy00)
                 {
                     yield return ActionEnemy(ActionEnemyType.Jump);
@@ -2416,7 +2431,7 @@ namespace Game
             for (int i = 0; i < 2 && 0 < GetBattlerHp(command.Target); ++i)
             {
                 int damage = GetAttackDamage(command.Character, command.Target);
-                bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target);
+                bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target, command.Character);
                 if (command.Character == BattleCommand.Command.Battler.Enemy00)
                 {
                     yield return ActionEnemy(ActionEnemyType.Jump);
@@ -2490,7 +2505,7 @@ namespace Game
         private IEnumerator Skill速攻(BattleCommand.Command command)
         {
             int damage = GetAttackDamage(command.Character, command.Target);
-            bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target);
+            bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target, command.Character);
             if (command.Character == BattleCommand.Command.Battler.Enemy00)
             {
                 yield return ActionEnemy(ActionEnemyType.Jump);
@@ -2512,7 +2527,7 @@ namespace Game
         private IEnumerator Skill一撃(BattleCommand.Command command)
         {
             int damage = GetAttackDamage(command.Character, command.Target);
-            bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target);
+            bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target, command.Character);
             if (command.Character == BattleCommand.Command.Battler.Enemy00)
             {
                 yield return ActionEnemy(ActionEnemyType.Jump);
@@ -2534,7 +2549,7 @@ namespace Game
         private IEnumerator Skill吸血(BattleCommand.Command command)
         {
             int damage = GetAttackDamage(command.Character, command.Target);
-            bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target);
+            bool kaihi = MyCommon.GetRange(0, 99) < GetBattlerKaihi(command.Target, command.Character);
             if (command.Character == BattleCommand.Command.Battler.Enemy00)
             {
                 yield return ActionEnemy(ActionEnemyType.Blink);

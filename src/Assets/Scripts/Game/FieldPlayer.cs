@@ -504,9 +504,9 @@ namespace Game
                 for (var j = i + 1; j < r.Count; j++)
                     if (_searchCount[r[j].gameObject] < _searchCount[r[i].gameObject])
                     {
-                        var tmp = r[i];
-                        r[i] = r[j];
-                        r[j] = tmp;
+                        var tmp = r[j];
+                        r.RemoveAt(j);
+                        r.Insert(i, tmp);
                     }
 
             return r;

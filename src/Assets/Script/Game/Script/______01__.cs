@@ -27,7 +27,7 @@ namespace Game
 
     public override bool IsRunUseItem(ItemData.Id id)
     {
-      return (id == ItemData.Id.雑巾 || id == ItemData.Id.洗剤);
+      return IsSave == false && (id == ItemData.Id.雑巾 || id == ItemData.Id.洗剤);
     }
 
 

@@ -30,6 +30,7 @@ namespace Game.Dungeon
 
             if (_enemys.childCount <= 0 || SaveData.Instance.IsFlag(SaveIdString))
             {
+                SaveData.Instance.SetFlag(SaveIdString, true);
                 OnAllDie.Invoke();
             }
         }

@@ -195,6 +195,7 @@ namespace Game
 
             string imagePath = Application.temporaryCachePath + "/shareimage.png";
             File.WriteAllBytes(imagePath, www.bytes);
+            www.Dispose();
 
             SocialConnector.SocialConnector.Share(text, url, imagePath);
         }

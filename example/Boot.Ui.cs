@@ -342,7 +342,7 @@ namespace Example
 
         static void Config(Transform canvas)
         {
-            var ui = Go("ConfigUl", canvas).AddComponent<ConfigUl>();
+            var ui = Go("ConfigUi", canvas).AddComponent<ConfigUi>();
             var panel = Go("設定画面", ui.transform, false).transform;
             ui.fps30 = Tgl("30fps", panel);
             ui.fps60 = Tgl("60fps", panel);

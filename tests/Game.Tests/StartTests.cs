@@ -164,7 +164,7 @@ namespace Game.Tests
             Assert.Equal(60, Application.targetFrameRate);
             Host.Tap("ダイアログ");
             Host.Tap("60fps"); // the one on stays on
-            Assert.True(ConfigUl.Instance.fps60.isOn && !ConfigUl.Instance.fps30.isOn && !GameDialog.Instance.IsShow);
+            Assert.True(ConfigUi.Instance.fps60.isOn && !ConfigUi.Instance.fps30.isOn && !GameDialog.Instance.IsShow);
 
             Host.Tap("ボタン設定");
             Assert.True(GameControllerManager.Instance.IsConfig);

@@ -37,7 +37,7 @@ namespace Game
 
         public void On設定()
         {
-            ConfigUl.Instance.Open();
+            ConfigUi.Instance.Open();
         }
         public void Onとくぎ()
         {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace Game
 {
-    public class ConfigUl : SingletonMonoBehaviour<ConfigUl>
+    public class ConfigUi : SingletonMonoBehaviour<ConfigUi>
     {
         public Toggle fps30;
         public Toggle fps60;

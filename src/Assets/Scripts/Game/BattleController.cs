@@ -241,16 +241,16 @@ namespace Game
         /// </summary>
         public void SelectCommand()
         {
-            int cantBehaviorCharacterNum = 0;
+            int canBehaviorCharacterNum = 0;
             for (int i = (int)BattleCommand.Command.Battler.Player00; i <= (int)BattleCommand.Command.Battler.Player02; ++i)
             {
                 if (CanBattlerBehavior((BattleCommand.Command.Battler)i))
                 {
-                    cantBehaviorCharacterNum++;
+                    canBehaviorCharacterNum++;
                 }
             }
 
-            if (0 < cantBehaviorCharacterNum)
+            if (0 < canBehaviorCharacterNum)
             {
                 this.BattleMessage.Clear();
                 this.BattleMessage.Add("行動を決定してください");

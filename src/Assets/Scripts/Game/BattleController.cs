@@ -321,10 +321,10 @@ namespace Game
             {
                 while (true)
                 {
-                    int name = MyCommon.GetRange(0, 2);
-                    if (0 < SaveData.Instance.Character[name].Heart)
+                    int index = MyCommon.GetRange(0, 2);
+                    if (0 < SaveData.Instance.Character[index].Heart)
                     {
-                        return name;
+                        return index;
                     }
                 }
             }

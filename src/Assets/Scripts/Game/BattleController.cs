@@ -432,48 +432,48 @@ namespace Game
                 if (熱血 || 根性 || 努力 || 応援)
                 {
                     BattleMessage.Clear();
-                    string arr = string.Empty;
+                    string message = string.Empty;
                     bool add = false;
 
-                    arr = name + "の\n";
+                    message = name + "の\n";
                     if (熱血)
                     {
-                        arr += "熱血";
+                        message += "熱血";
                         add = true;
                     }
                     if (根性)
                     {
                         if (add)
                         {
-                            arr += "\u3000";
+                            message += "\u3000";
                         }
 
-                        arr += "根性";
+                        message += "根性";
                         add = true;
                     }
                     if (努力)
                     {
                         if (add)
                         {
-                            arr += "\u3000";
+                            message += "\u3000";
                         }
 
-                        arr += "努力";
+                        message += "努力";
                         add = true;
                     }
                     if (応援)
                     {
                         if (add)
                         {
-                            arr += "\u3000";
+                            message += "\u3000";
                         }
 
-                        arr += "応援";
+                        message += "応援";
                         add = true;
                     }
-                    arr += "\nの効果がなくなった";
+                    message += "\nの効果がなくなった";
 
-                    BattleMessage.Add(arr);
+                    BattleMessage.Add(message);
                     yield return AnyTouch.WaitOnPointerDown(0.3f);
                     BattleStatus.UpdateUi();
                 }

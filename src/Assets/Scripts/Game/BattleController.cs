@@ -1584,7 +1584,7 @@ namespace Game
             if (SaveData.Instance.GetItemNum((ItemData.Id)command.Value) <= 0)
             {
                 yield return ActionPlayer(command.Character, ActionPlayerType.Slide);
-                BattleMessage.Add(string.Format("しかし、{0}が無かった", ItemData.GetName((ItemData.Id)itemId)));
+                BattleMessage.Add(string.Format("しかし、{0}が無かった", ItemData.GetName(itemId)));
                 yield return AnyTouch.WaitOnPointerDown(0.3f);
             }
             else

@@ -241,16 +241,16 @@ namespace Game
         /// </summary>
         public void SelectCommand()
         {
-            int cantBehaviorCharacterNum = 0;
+            int canBehaviorCharacterNum = 0;
             for (int i = (int)BattleCommand.Command.Battler.Player00; i <= (int)BattleCommand.Command.Battler.Player02; ++i)
             {
                 if (CanBattlerBehavior((BattleCommand.Command.Battler)i))
                 {
-                    cantBehaviorCharacterNum++;
+                    canBehaviorCharacterNum++;
                 }
             }
 
-            if (0 < cantBehaviorCharacterNum)
+            if (0 < canBehaviorCharacterNum)
             {
                 this.BattleMessage.Clear();
                 this.BattleMessage.Add("行動を決定してください");
@@ -321,10 +321,10 @@ namespace Game
             {
                 while (true)
                 {
-                    int name = MyCommon.GetRange(0, 2);
-                    if (0 < SaveData.Instance.Character[name].Heart)
+                    int index = MyCommon.GetRange(0, 2);
+                    if (0 < SaveData.Instance.Character[index].Heart)
                     {
-                        return name;
+                        return index;
                     }
                 }
             }
@@ -432,48 +432,48 @@ namespace Game
                 if (熱血 || 根性 || 努力 || 応援)
                 {
                     BattleMessage.Clear();
-                    string arr = string.Empty;
+                    string message = string.Empty;
                     bool add = false;
 
-                    arr = name + "の\n";
+                    message = name + "の\n";
                     if (熱血)
                     {
-                        arr += "熱血";
+                        message += "熱血";
                         add = true;
                     }
                     if (根性)
                     {
                         if (add)
                         {
-                            arr += "\u3000";
+                            message += "\u3000";
                         }
 
-                        arr += "根性";
+                        message += "根性";
                         add = true;
                     }
                     if (努力)
                     {
                         if (add)
                         {
-                            arr += "\u3000";
+                            message += "\u3000";
                         }
 
-                        arr += "努力";
+                        message += "努力";
                         add = true;
                     }
                     if (応援)
                     {
                         if (add)
                         {
-                            arr += "\u3000";
+                            message += "\u3000";
                         }
 
-                        arr += "応援";
+                        message += "応援";
                         add = true;
                     }
-                    arr += "\nの効果がなくなった";
+                    message += "\nの効果がなくなった";
 
-                    BattleMessage.Add(arr);
+                    BattleMessage.Add(message);
                     yield return AnyTouch.WaitOnPointerDown(0.3f);
                     BattleStatus.UpdateUi();
                 }
@@ -1584,7 +1584,7 @@ namespace Game
             if (SaveData.Instance.GetItemNum((ItemData.Id)command.Value) <= 0)
             {
                 yield return ActionPlayer(command.Character, ActionPlayerType.Slide);
-                BattleMessage.Add(string.Format("しかし、{0}が無かった", ItemData.GetName((ItemData.Id)itemId)));
+                BattleMessage.Add(string.Format("しかし、{0}が無かった", ItemData.GetName(itemId)));
                 yield return AnyTouch.WaitOnPointerDown(0.3f);
             }
             else

@@ -411,7 +411,7 @@ public class FieldTests : IDisposable
         {
             Box(go, 1, 1, false);
             Obj("絵", go.transform.position, g => g.AddComponent<SpriteRenderer>(), parent: go.transform);
-            go.AddComponent<AutoEnable>().Flags = new[] { new AutoEnable.Tmp { gameObject = key, Negative = negative } };
+            go.AddComponent<AutoEnable>().Flags = new[] { new AutoEnable.Flag { gameObject = key, Negative = negative } };
         }, "Map").transform;
         bool Showing(Component a) => a.GetComponentInChildren<SpriteRenderer>().enabled && a.GetComponent<Collider2D>().enabled;
         var (door, wall) = (Door(false), Door(true));

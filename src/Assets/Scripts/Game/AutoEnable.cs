@@ -9,7 +9,7 @@ namespace Game
     public class AutoEnable : MonoBehaviour
     {
         [System.Serializable]
-        public class Tmp
+        public class Flag
         {
             public GameObject gameObject;
             public bool Negative;
@@ -18,7 +18,7 @@ namespace Game
             public string SaveFlagIdString;
         }
 
-        public Tmp[] Flags;
+        public Flag[] Flags;
 
         bool old;
 

@@ -413,7 +413,7 @@ namespace Game
                         p.x += collider.offset.x;
                         p.y += collider.offset.y;
                     }
-                    float r = ((float)script.transform.localEulerAngles.z) / 180.0f * Mathf.PI;
+                    float r = script.transform.localEulerAngles.z / 180.0f * Mathf.PI;
                     pos.x = p.x * Mathf.Cos(r) - p.y * Mathf.Sin(r);
                     pos.y = p.x * Mathf.Sin(r) + p.y * Mathf.Cos(r);
                     pos += script.transform.position;

@@ -630,7 +630,6 @@ namespace Game
                 .AppendInterval(0.5f)
                 .AppendCallback(() =>
                 {
-                    var radius = GroundHitArea;
                     for (var i = 0; i < 10; i++)
                     {
                         float tmpSpeed = 0.7f * i;
@@ -639,7 +638,7 @@ namespace Game
                         tmpCheckPos.x += GroundHitArea.offset.x;
                         tmpCheckPos.y += GroundHitArea.offset.y;
 
-                        if (!Physics2D.OverlapCircle(tmpCheckPos, radius.radius, LayerMask.GetMask("Hole")))
+                        if (!Physics2D.OverlapCircle(tmpCheckPos, GroundHitArea.radius, LayerMask.GetMask("Hole")))
                         {
                             transform.position += beforeHole.normalized * tmpSpeed;
                             break;

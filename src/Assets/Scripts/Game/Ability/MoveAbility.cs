@@ -70,8 +70,7 @@ namespace Game
 
         public Vector2 GetAngleVector()
         {
-            var d = (Vector2)(_nextPosition - this.transform.position).normalized;
-            return d;
+            return (Vector2)(_nextPosition - this.transform.position).normalized;
         }
 
         public float GetAngle()

@@ -50,14 +50,14 @@ namespace Game
 
                 List<EnemyData.Id> list = new List<EnemyData.Id>();
 
-                int pleve = SaveData.Instance.Character[0].Level;
+                int playerLevel = SaveData.Instance.Character[0].Level;
 
-                int apply = EnemyData.GetApperLevel(Enemys[0]);
+                int firstApper = EnemyData.GetApperLevel(Enemys[0]);
                 for (int i = 0; i < Enemys.Length; i++)
                 {
                     int apper = EnemyData.GetApperLevel(Enemys[i]);
 
-                    if (apper <= pleve || apper <= apply)
+                    if (apper <= playerLevel || apper <= firstApper)
                     {
                         list.Add(Enemys[i]);
                     }

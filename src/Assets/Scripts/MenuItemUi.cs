@@ -204,16 +204,16 @@ namespace Game
                 {
                     if (id != -1)
                     {
-                        int healHp = 0;
+                        int healMp = 0;
                         switch (itemId)
                         {
-                            case ItemData.Id.ジュース: healHp = GameController.GetHealMpSmall(); break;
-                            case ItemData.Id.エナジードリンク: healHp = GameController.GetHealMpBig(); break;
+                            case ItemData.Id.ジュース: healMp = GameController.GetHealMpSmall(); break;
+                            case ItemData.Id.エナジードリンク: healMp = GameController.GetHealMpBig(); break;
                         }
 
-                        SaveData.Instance.Character[id].Mp += healHp;
+                        SaveData.Instance.Character[id].Mp += healMp;
                         SingletonMonoBehaviour<MiniStatus>.Instance.UpdateUi();
-                        SingletonMonoBehaviour<GameDialog>.Instance.ShowMessage(string.Format("{0}に{1}を使った\nMPが{2}回復した", SaveData.Instance.Character[id].Name, ItemData.GetName(itemId), (healHp).ToString().ToZenkaku()), () =>
+                        SingletonMonoBehaviour<GameDialog>.Instance.ShowMessage(string.Format("{0}に{1}を使った\nMPが{2}回復した", SaveData.Instance.Character[id].Name, ItemData.GetName(itemId), (healMp).ToString().ToZenkaku()), () =>
                         {
                             DecItem(itemId);
                         });

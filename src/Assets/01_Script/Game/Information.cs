@@ -57,7 +57,7 @@ namespace Game
 
             foreach (InformationId id in SaveData.Instance.informationHappenedOrder)
             {
-                SaveData.InformationState state = SaveData.Instance.GetInformationState((InformationId)id);
+                SaveData.InformationState state = SaveData.Instance.GetInformationState(id);
                 if (state == SaveData.InformationState.happened ||
                     state == SaveData.InformationState.happenedLook)
                 {
@@ -69,7 +69,7 @@ namespace Game
 
             foreach (InformationId id in SaveData.Instance.informationHappenedOrder)
             {
-                SaveData.InformationState state = SaveData.Instance.GetInformationState((InformationId)id);
+                SaveData.InformationState state = SaveData.Instance.GetInformationState(id);
                 if (state == SaveData.InformationState.end)
                 {
                     var obj = Instantiate(informationItemPrefab);

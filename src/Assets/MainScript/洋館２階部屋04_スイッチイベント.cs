@@ -30,9 +30,9 @@ namespace Game
 
         public void OnChangeSwitch()
         {
-            var sk = 0;
-            var sz = 0;
-            var tk = 0;
+            var sunCount = 0;
+            var starCount = 0;
+            var moonCount = 0;
             for (int i = 0; i < Content.childCount; i++)
             {
                 var s = Content.GetChild(i).GetComponent<洋館２階部屋04_スイッチ>();
@@ -41,19 +41,19 @@ namespace Game
                     switch (s.type)
                     {
                         case 洋館２階部屋04_スイッチ.SwitchType.太陽:
-                            sk++;
+                            sunCount++;
                             break;
                         case 洋館２階部屋04_スイッチ.SwitchType.星:
-                            sz++;
+                            starCount++;
                             break;
                         case 洋館２階部屋04_スイッチ.SwitchType.月:
-                            tk++;
+                            moonCount++;
                             break;
                     }
                 }
             }
 
-            if (sk == 6 && sz == 7 && tk == 8)
+            if (sunCount == 6 && starCount == 7 && moonCount == 8)
             {
                 for (int i = 0; i < Content.childCount; i++)
                 {

@@ -23,8 +23,7 @@ namespace Game
         }
         public void On会話ログ()
         {
-            Game.MessageLog m = 会話ログ.GetComponent<Game.MessageLog>();
-            m.Open();
+            会話ログ.GetComponent<Game.MessageLog>().Open();
         }
         public void Onステータス()
         {
@@ -76,8 +75,7 @@ namespace Game
                     {
                         GameController.Instance.LoadRoomScene("タイトル", () =>
                         {
-                            var pm = PauseManager.Instance;
-                            pm.Resume();
+                            PauseManager.Instance.Resume();
                             Show(false);
                             Fade.StartAlphaFade(Color.black, true, null, 0.4f);
                         });
@@ -123,8 +121,7 @@ namespace Game
                 MiniStatus.Instance.UpdateUi();
             }
 
-            var disp = this.transform;
-            disp.GetChild(0).gameObject.SetActive(flag);
+            this.transform.GetChild(0).gameObject.SetActive(flag);
             MiniStatus.Instance.Show(flag);
             PauseManager.Instance.pausing = flag;
         }

@@ -26,7 +26,7 @@ namespace DG.Tweening
         {
             if (hooked) return;
             hooked = true;
-            Engine.TweenUpdate += Update;
+            Engine.AfterUpdate += Update;
             Engine.ResetHooks += Reset;
         }
 
@@ -35,7 +35,7 @@ namespace DG.Tweening
             tweens.Clear();
             defaultEaseType = Ease.OutQuad;
             random = new System.Random(0);
-            Engine.TweenUpdate -= Update;
+            Engine.AfterUpdate -= Update;
             Engine.ResetHooks -= Reset;
             hooked = false;
         }

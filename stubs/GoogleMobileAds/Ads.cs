@@ -37,7 +37,7 @@ namespace GoogleMobileAds.Api
         {
             if (hooked) return;
             hooked = true;
-            Engine.TweenUpdate += Update;
+            Engine.AfterUpdate += Update;
             Engine.ResetHooks += Reset;
         }
 
@@ -58,7 +58,7 @@ namespace GoogleMobileAds.Api
             pending.Clear();
             Shown.Clear();
             RewardBasedVideoAd.instance = null;
-            Engine.TweenUpdate -= Update;
+            Engine.AfterUpdate -= Update;
             Engine.ResetHooks -= Reset;
             hooked = false;
         }

@@ -27,7 +27,7 @@ namespace UnityEngine
 
         static Animator()
         {
-            Engine.TweenUpdate += StepAll;
+            Engine.AfterUpdate += StepAll;
         }
 
         State[] states = new State[0];

@@ -13,7 +13,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         public static event Action ResetHooks;
-        public static event Action TweenUpdate;
+        public static event Action AfterUpdate;
         public static string ResourcesPath = "Resources";
         public static string PersistentDataPath = System.IO.Path.GetTempPath();
         public static string StreamingAssetsPath = "StreamingAssets";
@@ -79,7 +79,7 @@ namespace UnityEngine
                 }
             foreach (var c in coroutines.ToArray()) if (!c.done && c.Ready()) c.Step();
             coroutines.RemoveAll(c => c.done);
-            TweenUpdate?.Invoke();
+            AfterUpdate?.Invoke();
             foreach (var mb in behaviours.ToArray()) if (Runs(mb)) Call(mb, "LateUpdate");
             foreach (var mb in behaviours.ToArray()) if (Runs(mb)) Call(mb, "OnGUI");
             EndOfFrameDestroy();

@@ -16,7 +16,7 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
             pixels = new Color[width * height];
-            for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color(1f, 1f, 1f, 1f);
+            for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.white;
         }
 
         // Coordinates outside the texture are clamped to its edge.
@@ -77,7 +77,7 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+        public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
     }
 

@@ -30,7 +30,7 @@ namespace UnityEngine.UI
     {
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
-        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+        public Color color { get; set; } = Color.white;
 
         // The nearest Canvas on this object or above it.
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }

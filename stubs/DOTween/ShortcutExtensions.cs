@@ -41,8 +41,7 @@ namespace DG.Tweening
             {
                 q0 = target.localRotation;
                 e0 = target.localEulerAngles;
-                var end = endValue;
-                change = new Vector3(Turn(e0.x, end.x), Turn(e0.y, end.y), Turn(e0.z, end.z));
+                change = new Vector3(Turn(e0.x, endValue.x), Turn(e0.y, endValue.y), Turn(e0.z, endValue.z));
             };
             tw.apply = (e, inc) =>
             {
@@ -56,13 +55,13 @@ namespace DG.Tweening
         public static Sequence DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
         {
             var tw = new Tweener(target, duration);
-            Vector3 start = Vector3.zero, end = Vector3.zero;
+            Vector3 start = Vector3.zero;
             int hops = Math.Max(1, numJumps);
-            tw.startup = () => { start = target.position; end = endValue; };
+            tw.startup = () => { start = target.position; };
             tw.apply = (e, inc) =>
             {
                 float u = e * hops - (float)Math.Floor(e * hops);
-                var p = start + (end - start) * (e + inc);
+                var p = start + (endValue - start) * (e + inc);
                 p.y += jumpPower * 4f * u * (1f - u);
                 target.position = Snap(p, snapping);
             };
@@ -140,9 +139,9 @@ namespace DG.Tweening
         static Tweener Vec(Transform target, Func<Vector3> get, Action<Vector3> set, Vector3 endValue, float duration)
         {
             var tw = new Tweener(target, duration);
-            Vector3 start = Vector3.zero, end = Vector3.zero;
-            tw.startup = () => { start = get(); end = endValue; };
-            tw.apply = (e, inc) => set(start + (end - start) * (e + inc));
+            Vector3 start = Vector3.zero;
+            tw.startup = () => { start = get(); };
+            tw.apply = (e, inc) => set(start + (endValue - start) * (e + inc));
             return tw;
         }
 

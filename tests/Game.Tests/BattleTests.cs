@@ -1,4 +1,4 @@
-// The battle (issue 7): started as an encounter or a boss script starts it, commands chosen with taps, each step gone
+// The battle: started as an encounter or a boss script starts it, commands chosen with taps, each step gone
 // on with a tap on AnyTouch. Seeds pick the branches (UnityEngine.Random).
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Tests of the game's core rules (issue 3): flags, items, equipment, levels, saving.
+// Tests of the game's core rules: flags, items, equipment, levels, saving.
 using System.IO;
 using Example;
 using Game;

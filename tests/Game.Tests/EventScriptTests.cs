@@ -1,4 +1,4 @@
-// Room objects and event scripts (issue 5): hints, step-on triggers, cutscenes, walls and tiles, and the script engine
+// Room objects and event scripts: hints, step-on triggers, cutscenes, walls and tiles, and the script engine
 // under them, played with the host's taps next to room objects built as their scenes hold them.
 using System;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// The menus (issue 8): items, equipment, status, skills, log, memo book, heal, MiniStatus, ads, debug tools.
+// The menus: items, equipment, status, skills, log, memo book, heal, MiniStatus, ads, debug tools.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Example;

@@ -1,4 +1,4 @@
-// Room objects (issue 5): examine, pick up, use an item, locks and switch puzzles, each built as its scene holds it
+// Room objects: examine, pick up, use an item, locks and switch puzzles, each built as its scene holds it
 // next to the player and driven with the player's buttons and taps; the lines reach the message window and the log.
 using System;
 using System.Collections.Generic;

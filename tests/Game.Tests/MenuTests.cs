@@ -408,9 +408,9 @@ namespace Game.Tests
             AdNetwork.Deliver = true;
             Time.timeScale = 60; // the clock 60 times faster: five minutes in 300 frames
             Time.fixedDeltaTime *= 60;
-            Engine.RunSeconds(298f / 60);
+            Engine.RunSeconds(298 * Engine.FrameTime);
             Assert.Empty(AdNetwork.Shown);
-            Engine.RunSeconds(3f / 60);
+            Engine.RunSeconds(3 * Engine.FrameTime);
             Time.timeScale = 1;
             Time.fixedDeltaTime /= 60;
             Host.Settle();
